@@ -72,15 +72,13 @@ namespace lornevia.imaging
 		[JavaFlags(4)]
 		public virtual string me()
 		{
-			string a = this.identity;
-			return a;
+			return this.identity;
 		}
 
 		[JavaFlags(4)]
 		public virtual string loaded()
 		{
-			string a = this.loadedKey;
-			return a;
+			return this.loadedKey;
 		}
 
 		#endregion
@@ -117,28 +115,24 @@ namespace lornevia.imaging
 
 		public virtual bool isAttached()
 		{
-			bool a = this.m_attached;
-			return a;
+			return this.m_attached;
 		}
 
 		public override DataSet host()
 		{
-			DataSet a = base.host();
-			return a;
+			return base.host();
 		}
 
 		[JavaFlags(4)]
 		public virtual Text text(ImagingAspect parent)
 		{
-			Text a = ((GraphicAnnotation)(object)parent).text();
-			return a;
+			return ((GraphicAnnotation)(object)parent).text();
 		}
 
 		[JavaFlags(4)]
 		public virtual Geometry geom(ImagingAspect parent)
 		{
-			Geometry a = ((GraphicAnnotation)(object)parent).geom();
-			return a;
+			return ((GraphicAnnotation)(object)parent).geom();
 		}
 
 		public override void parentAdded(ImagingAspect parent)
@@ -331,8 +325,7 @@ namespace lornevia.imaging
 			[JavaFlags(4)]
 			public virtual DataSet host()
 			{
-				DataSet a = this.child.host();
-				return a;
+				return this.child.host();
 			}
 
 			[JavaFlags(4)]
@@ -369,8 +362,7 @@ namespace lornevia.imaging
 
 			public virtual int id(int tag)
 			{
-				int a = this.cmds[this.indexOf(tag)].id;
-				return a;
+				return this.cmds[this.indexOf(tag)].id;
 			}
 
 			public virtual void noop(int tag)
@@ -453,8 +445,7 @@ namespace lornevia.imaging
 			[JavaFlags(4)]
 			public virtual DataSet host()
 			{
-				DataSet a = this.owner.child.host();
-				return a;
+				return this.owner.child.host();
 			}
 
 			public virtual void visibility()
@@ -488,15 +479,13 @@ namespace lornevia.imaging
 				// An explicit value on the host outranks the preference, and the preference
 				// outranks dflt.
 				bool b = StringAttribute.isTrue(AnnotationAspect.getStringPreference(a, (!dflt) ? "N" : "Y"));
-				bool c = this.host().getBooleanAt(tag, 0, b);
-				return c;
+				return this.host().getBooleanAt(tag, 0, b);
 			}
 
 			[JavaFlags(4)]
 			public virtual double thickness(double dflt)
 			{
-				double a = this.host().getDoubleAt(536940615, 0, dflt);
-				return a;
+				return this.host().getDoubleAt(536940615, 0, dflt);
 			}
 
 			[JavaFlags(4)]
@@ -527,8 +516,7 @@ namespace lornevia.imaging
 				{
 					a = ImagingUtility.getString(this.owner.parent.getResourceProvider(), this.host(), tag);
 				}
-				string b = a;
-				return b;
+				return a;
 			}
 
 			[JavaFlags(4)]

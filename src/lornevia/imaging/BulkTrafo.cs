@@ -15,8 +15,7 @@ public class BulkTrafo : PropertyTrafo {
   }
   
   public virtual BulkRaster getBulkRaster(){
-    BulkRaster BulkTrafo_getBulkRaster_rv = ((BulkRaster)this.propertySet);
-    return BulkTrafo_getBulkRaster_rv;
+    return ((BulkRaster)this.propertySet);
   }
 }
 

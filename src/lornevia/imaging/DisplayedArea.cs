@@ -40,8 +40,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override int[] attributeTags()
         {
-            int[] tags = m_tags;
-            return tags;
+            return m_tags;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -345,8 +344,7 @@ namespace lornevia.imaging
         {
             double x = da.getIntAt(cornerTag, 0, 0) + da.getDoubleAt(offsetTag, 0, 0.0);
             double y = da.getIntAt(cornerTag, 1, 0) + da.getDoubleAt(offsetTag, 1, 0.0);
-            java.awt.geom.Point2D corner = new java.awt.geom.Point2D.Double(x, y);
-            return corner;
+            return new java.awt.geom.Point2D.Double(x, y);
         }
 
         private static void setCorner(DataSet da, java.awt.geom.Point2D corner, int cornerTag, int offsetTag)
@@ -369,8 +367,7 @@ namespace lornevia.imaging
 
         public static java.awt.geom.Point2D getTLHC(DataSet da)
         {
-            java.awt.geom.Point2D corner = DisplayedArea.getCorner(da, 7340114, 537350290);
-            return corner;
+            return DisplayedArea.getCorner(da, 7340114, 537350290);
         }
 
         public static void setTLHC(DataSet da, java.awt.geom.Point2D corner)
@@ -381,8 +378,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual java.awt.geom.Point2D getTLHC()
         {
-            java.awt.geom.Point2D corner = DisplayedArea.getTLHC(base.host());
-            return corner;
+            return DisplayedArea.getTLHC(base.host());
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -393,8 +389,7 @@ namespace lornevia.imaging
 
         public static java.awt.geom.Point2D getBRHC(DataSet da)
         {
-            java.awt.geom.Point2D corner = DisplayedArea.getCorner(da, 7340115, 537350291);
-            return corner;
+            return DisplayedArea.getCorner(da, 7340115, 537350291);
         }
 
         public static void setBRHC(DataSet da, java.awt.geom.Point2D corner)
@@ -417,8 +412,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual java.awt.geom.Point2D getBRHC()
         {
-            java.awt.geom.Point2D corner = DisplayedArea.getBRHC(base.host());
-            return corner;
+            return DisplayedArea.getBRHC(base.host());
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]

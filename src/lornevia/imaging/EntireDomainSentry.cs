@@ -32,8 +32,7 @@ namespace lornevia.imaging
 		{
 			// Every candidate is accepted regardless of its parent, so the whole host is treated
 			// as the estimation area.
-			bool returnValue = true;
-			return returnValue;
+			return true;
 		}
 	}
 }

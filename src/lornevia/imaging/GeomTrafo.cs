@@ -26,8 +26,7 @@ namespace lornevia.imaging
 
 		public virtual DataSet getDisplayedArea()
 		{
-			DataSet result = this.da;
-			return result;
+			return this.da;
 		}
 
 		/// <summary>
@@ -73,14 +72,12 @@ namespace lornevia.imaging
 
 		public virtual double[] getNormalizedAspectRatio()
 		{
-			double[] result = GeomTrafo.getNormalizedAspectRatio(this.da);
-			return result;
+			return GeomTrafo.getNormalizedAspectRatio(this.da);
 		}
 
 		public virtual DataSet getSpatialTransformation()
 		{
-			DataSet result = this.st;
-			return result;
+			return this.st;
 		}
 
 		public virtual void flip()
@@ -594,26 +591,22 @@ namespace lornevia.imaging
 
 		public static Point2D getTLHC(DataSet da)
 		{
-			Point2D tlhc = DisplayedArea.getTLHC(da);
-			return tlhc;
+			return DisplayedArea.getTLHC(da);
 		}
 
 		public virtual Point2D getTLHC()
 		{
-			Point2D result = GeomTrafo.getTLHC(this.da);
-			return result;
+			return GeomTrafo.getTLHC(this.da);
 		}
 
 		public static Point2D getBRHC(DataSet da)
 		{
-			Point2D brhc = DisplayedArea.getBRHC(da);
-			return brhc;
+			return DisplayedArea.getBRHC(da);
 		}
 
 		public virtual Point2D getBRHC()
 		{
-			Point2D result = GeomTrafo.getBRHC(this.da);
-			return result;
+			return GeomTrafo.getBRHC(this.da);
 		}
 
 		/// <summary>
@@ -622,26 +615,22 @@ namespace lornevia.imaging
 		/// </summary>
 		public static Point2D getRotationOffsetCenter(DataSet st)
 		{
-			Point2D ofsc = new Point2D.Double(st.getDoubleAt(537350292, 1, 0.0), st.getDoubleAt(537350292, 2, 0.0));
-			return ofsc;
+			return new Point2D.Double(st.getDoubleAt(537350292, 1, 0.0), st.getDoubleAt(537350292, 2, 0.0));
 		}
 
 		public virtual Point2D getRotationOffsetCenter()
 		{
-			Point2D result = GeomTrafo.getRotationOffsetCenter(this.st);
-			return result;
+			return GeomTrafo.getRotationOffsetCenter(this.st);
 		}
 
 		public static double getRotationOffsetAngle(DataSet st)
 		{
-			double ofsa = st.getDoubleAt(537350292, 0, 0.0);
-			return ofsa;
+			return st.getDoubleAt(537350292, 0, 0.0);
 		}
 
 		public virtual double getRotationOffsetAngle()
 		{
-			double result = GeomTrafo.getRotationOffsetAngle(this.st);
-			return result;
+			return GeomTrafo.getRotationOffsetAngle(this.st);
 		}
 
 		public static void setCorners(DataSet da, Point2D tlhc, Point2D brhc)

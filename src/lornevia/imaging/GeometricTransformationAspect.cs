@@ -19,8 +19,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override int self()
         {
-            int aspectId = 1074598150;
-            return aspectId;
+            return 1074598150;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -28,8 +27,7 @@ namespace lornevia.imaging
         {
             // Every proxy passed to this aspect's subclasses is cast to this type, so the two must
             // stay in step.
-            java.lang.Class transformerClass = java.lang.Class.FromType(typeof(GeometricTransformer));
-            return transformerClass;
+            return java.lang.Class.FromType(typeof(GeometricTransformer));
         }
     }
 }

@@ -21,22 +21,19 @@ namespace lornevia.imaging
 		[JavaFlags(20)]
 		public sealed override int self()
 		{
-			int result = 1074598151;
-			return result;
+			return 1074598151;
 		}
 
 		[JavaFlags(4)]
 		public override java.lang.Class transformer()
 		{
-			java.lang.Class result = java.lang.Class.FromType(typeof(GreyLevelTransformer));
-			return result;
+			return java.lang.Class.FromType(typeof(GreyLevelTransformer));
 		}
 
 		[JavaFlags(4)]
 		public override DataSentry initSentry()
 		{
-			DataSentry result = new EntireDomainSentry(base.host());
-			return result;
+			return new EntireDomainSentry(base.host());
 		}
 
 		[JavaFlags(24)]

@@ -158,18 +158,15 @@ namespace lornevia.imaging
 		
 		public int selfGeometry()
 		{
-			int self = 1074598153;
-			return self;
+			return 1074598153;
 		}
 		public int selfText()
 		{
-			int self = 1074598154;
-			return self;
+			return 1074598154;
 		}
 		public int selfTransformer3D()
 		{
-			int self = 1074598157;
-			return self;
+			return 1074598157;
 		}
 		public virtual Geometry geom()
 		{

@@ -66,8 +66,7 @@ namespace lornevia.imaging
 				annotationSet = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
 				context.bind(annotationSet);
 			}
-			DataSet result = annotationSet;
-			return result;
+			return annotationSet;
 		}
 		
 		public class Port

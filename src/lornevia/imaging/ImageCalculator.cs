@@ -143,8 +143,7 @@ namespace lornevia.imaging
 			Vector origin = getImageOrigin(image, orientationvectorcross);
 			
 			// make a three element array
-			Vector[] result = new Vector[]{origin, orientationvectors[0], orientationvectors[1]};
-			return result;
+			return new Vector[]{origin, orientationvectors[0], orientationvectors[1]};
 		}
 		
 		private static Vector getImageOrigin(DataSet image, Vector dir)

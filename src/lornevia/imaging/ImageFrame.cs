@@ -412,8 +412,7 @@ namespace lornevia.imaging
         
         public override string ToString()
         {
-            string toString = new StringBuffer(base.ToString()).append("@").append(this.raster().ToString()).ToString();
-            return toString;
+            return new StringBuffer(base.ToString()).append("@").append(this.raster().ToString()).ToString();
         }
         
         public virtual void load()
@@ -537,32 +536,27 @@ namespace lornevia.imaging
             {
                 syntax = @params.getStringAt(131088, 0);
             }
-            RasterOptions ro = this.options(syntax, @params, -1);
-            return ro;
+            return this.options(syntax, @params, -1);
         }
         
         public virtual Context context()
         {
-            Context _context = this.factory();
-            return _context;
+            return this.factory();
         }
         
         public virtual bool canRead()
         {
-            bool _canRead = true;
-            return _canRead;
+            return true;
         }
         
         public virtual bool canWrite()
         {
-            bool _canWrite = true;
-            return _canWrite;
+            return true;
         }
         
         public virtual AsyncResult obtain(DataSet options, bool @readonly)
         {
-            AsyncResult ar = new ExportAsyncResult(this, options, @readonly).init();
-            return ar;
+            return new ExportAsyncResult(this, options, @readonly).init();
         }
         
         public virtual bool canImport()
@@ -570,8 +564,7 @@ namespace lornevia.imaging
             Bulk bulk = this.bulk();
             // With no bulk or a bulk that is not an engager the static default decides; an engager
             // decides for itself.
-            bool _canImport = ((((object)(bulk)) == null) || (!(bulk is BulkEngager))) ? ImageFrame.importDefault : ((BulkEngager)(bulk)).shouldImport();
-            return _canImport;
+            return ((((object)(bulk)) == null) || (!(bulk is BulkEngager))) ? ImageFrame.importDefault : ((BulkEngager)(bulk)).shouldImport();
         }
         
         /// <exception cref="UnsupportedOperationException">if (!canImport()) throw new UnsupportedOperationException()</exception>
@@ -583,8 +576,7 @@ namespace lornevia.imaging
             {
                 throw new UnsupportedOperationException();
             }
-            AsyncResult result = new ImportAsyncResult(this, mapping, options, @readonly).init();
-            return result;
+            return new ImportAsyncResult(this, mapping, options, @readonly).init();
         }
         
         private Venue venue(int which)
@@ -592,8 +584,7 @@ namespace lornevia.imaging
             // The venue array is shared by every frame on the same connection, so pacing limits
             // apply per connection and not per frame.
             Venue[] venueSet = ((Venue[])this.raster().connection.getAssociation().@get(KEY, ImageFrame.FACTORY, ((object)(null))));
-            Venue v = venueSet[which];
-            return v;
+            return venueSet[which];
         }
         
         private MemoryBulk.Supplier supplier()
@@ -787,8 +778,7 @@ namespace lornevia.imaging
                 
                 public override string ToString()
                 {
-                    string toString = new StringBuffer(this.owner.ToString()).append("\n\t.. ").append(this.cause).ToString();
-                    return toString;
+                    return new StringBuffer(this.owner.ToString()).append("\n\t.. ").append(this.cause).ToString();
                 }
                 
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -837,8 +827,7 @@ namespace lornevia.imaging
                 // it, which queues it in its venue.
                 this.frame.cache(this);
                 ((Connection)(this.frame.connection())).postmaster.post(this);
-                AsyncResult ar = this;
-                return ar;
+                return this;
             }
             
             /// <summary>
@@ -849,8 +838,7 @@ namespace lornevia.imaging
             {
                 // Read-only requests queue in the readers venue (index 0) and all others in the
                 // writers venue (index 1); imports override this to use index 2.
-                Venue v = (this.@readonly ? this.frame.venue(0) : this.frame.venue(1));
-                return v;
+                return (this.@readonly ? this.frame.venue(0) : this.frame.venue(1));
             }
             
             public virtual void run()
@@ -860,8 +848,7 @@ namespace lornevia.imaging
             
             public override object identity()
             {
-                object identity = this.frame;
-                return identity;
+                return this.frame;
             }
             
             [JavaFlags(4)]
@@ -898,8 +885,7 @@ namespace lornevia.imaging
             public virtual bool isSink()
             {
                 Raster r = ((Raster)this.frame.@get(1074598148));
-                bool _sink = ((r != null) && (r.getInput() != null));
-                return _sink;
+                return ((r != null) && (r.getInput() != null));
             }
             
             [JavaFlags(0)]
@@ -908,8 +894,7 @@ namespace lornevia.imaging
                 // A sink, meaning a raster that already has input, reports -1 for an unknown
                 // length; otherwise the length comes from a mapping or a stream, or -1 if the bulk
                 // is neither.
-                int length = (!this.isSink() ? ((!(bulk is BulkMapping)) ? ((!(bulk is BulkStreaming)) ? -1 : ((BulkStreaming)(bulk)).getStream().getLength()) : ((BulkMapping)(bulk)).getLength()) : -1);
-                return length;
+                return (!this.isSink() ? ((!(bulk is BulkMapping)) ? ((!(bulk is BulkStreaming)) ? -1 : ((BulkStreaming)(bulk)).getStream().getLength()) : ((BulkMapping)(bulk)).getLength()) : -1);
             }
             
             [JavaFlags(0)]
@@ -930,15 +915,13 @@ namespace lornevia.imaging
                 // A read-only request with no parameters uses the fixed placeholder syntax;
                 // writers and requests with parameters use the bulk's own transfer syntax.
                 string ts = (((!this.@readonly) || (this.@params != null)) ? bulk.getTransferSyntax() : "0.0.0.0.0.0.0");
-                RasterOptions opts = this.frame.options(ts, this.@params, this.total(bulk));
-                return opts;
+                return this.frame.options(ts, this.@params, this.total(bulk));
             }
             
             public override string ToString()
             {
                 EncodedBulk bulk = this.ebulk();
-                string toString = new StringBuffer(ObjectImpl.jloToString(this)).append("\n\t.. bulk: ").append(((object)(bulk)) != null ? ((object)(bulk)).ToString() : "<<null>>").append("\n\t.. opts: ").append(((object)(this.opts(bulk)))).append("\n\t.. opcode: ").append(ImageMarshaller.getOperationName(((Connection)(this.frame.connection())), this.opts(bulk))).ToString();
-                return toString;
+                return new StringBuffer(ObjectImpl.jloToString(this)).append("\n\t.. bulk: ").append(((object)(bulk)) != null ? ((object)(bulk)).ToString() : "<<null>>").append("\n\t.. opts: ").append(((object)(this.opts(bulk)))).append("\n\t.. opcode: ").append(ImageMarshaller.getOperationName(((Connection)(this.frame.connection())), this.opts(bulk))).ToString();
             }
             
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -973,15 +956,13 @@ namespace lornevia.imaging
             
             public override object state()
             {
-                object _state = this.inner;
-                return _state;
+                return this.inner;
             }
             
             [JavaFlags(4)]
             public override Venue venue()
             {
-                Venue v = this.frame.venue(2);
-                return v;
+                return this.frame.venue(2);
             }
             
             public override void begin()
@@ -1018,8 +999,7 @@ namespace lornevia.imaging
             
             public override string ToString()
             {
-                string toString = new StringBuffer(base.ToString()).append("\n\tinner: ").append(((object)(this.inner))).ToString();
-                return toString;
+                return new StringBuffer(base.ToString()).append("\n\tinner: ").append(((object)(this.inner))).ToString();
             }
         }
         
@@ -1078,8 +1058,7 @@ namespace lornevia.imaging
             
             public override object state()
             {
-                object _state = this.inner;
-                return _state;
+                return this.inner;
             }
             
             public override void begin()
@@ -1138,8 +1117,7 @@ namespace lornevia.imaging
             
             public override string ToString()
             {
-                string toString = new StringBuffer(base.ToString()).append("\n\t.. inner: ").append(this.inner != null ? ((object)(this.inner)).ToString() : "<<null>>").ToString();
-                return toString;
+                return new StringBuffer(base.ToString()).append("\n\t.. inner: ").append(this.inner != null ? ((object)(this.inner)).ToString() : "<<null>>").ToString();
             }
         }
         
@@ -1217,8 +1195,7 @@ namespace lornevia.imaging
             {
                 // Returns the given argument unchanged, so the association stores whatever value
                 // the caller supplied.
-                object instance = arg;
-                return instance;
+                return arg;
             }
             
             [JavaFlags(4227077)]
@@ -1245,8 +1222,7 @@ namespace lornevia.imaging
             {
                 // Always returns the shared empty-options marker, which differs() treats as a
                 // change.
-                object instance = ((object)(ImageFrame.EMPTY_OPTIONS));
-                return instance;
+                return ((object)(ImageFrame.EMPTY_OPTIONS));
             }
             
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -1317,8 +1293,7 @@ namespace lornevia.imaging
                 // An importer limit of zero or less gives an immediate venue that starts every
                 // import at once and never queues, so imports are unpaced by default.
                 venues[2] = ((importers <= 0) ? new VenueFactory.ImmediateVenue(this, 0) : new Venue(importers));
-                object instance = ((object)(venues));
-                return instance;
+                return ((object)(venues));
             }
             
             [JavaFlags(4227077)]
@@ -1490,14 +1465,12 @@ namespace lornevia.imaging
             
             public virtual bool canRead()
             {
-                bool _canRead = true;
-                return _canRead;
+                return true;
             }
             
             public virtual bool canWrite()
             {
-                bool _canWrite = true;
-                return _canWrite;
+                return true;
             }
             
             public AsyncMapper(ImageFrame frame)

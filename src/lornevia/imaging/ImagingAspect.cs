@@ -353,8 +353,7 @@ namespace lornevia.imaging
 		/// <returns>New DataSentry object.</returns>
 		public virtual DataSentry initSentry()
 		{
-			DataSentry retSentry = new DataSentry(source);
-			return retSentry;
+			return new DataSentry(source);
 		}
 		
 		/// <summary>Appends the candidate to the host's local ContextAspect family (column).</summary>
@@ -433,8 +432,7 @@ namespace lornevia.imaging
 			}
 			// This returns null when nothing is registered. The cast throws if the column holds a
 			// non-aspect value.
-			ContextAspect retAspect = (ContextAspect)host.aspects(factory).get(AspectGroup);
-			return retAspect;
+			return (ContextAspect)host.aspects(factory).get(AspectGroup);
 		}
 		
 		/// <summary>

@@ -271,8 +271,7 @@ namespace lornevia.imaging
 		[com.ms.vjsharp.cor.JavaFlags(8)]
 		public static Logger logger()
 		{
-			Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ImagingContext)));
-			return logger;
+			return Logger.getLogger(java.lang.Class.FromType(typeof(ImagingContext)));
 		}
 
 		public static void  init()
@@ -546,8 +545,7 @@ namespace lornevia.imaging
 				// Clearing the toolkit lets set() accept a replacement connection. Returning false
 				// leaves the report unhandled for any other handler.
 				context.toolkit = null;
-				bool result = false;
-				return result;
+				return false;
 			}
 
 			

@@ -320,15 +320,13 @@ namespace lornevia.imaging
 		public static System.Object getObject(ResourceProvider rm, System.String resource)
 		{
 			// A null provider yields null instead of throwing.
-			System.Object obj = (rm == null)?null:rm.getObject(resource);
-			return obj;
+			return (rm == null)?null:rm.getObject(resource);
 		}
 		
 		public static java.io.InputStream getStream(ResourceProvider rm, System.String resource)
 		{
 			// A null provider yields null instead of throwing.
-			java.io.InputStream stream = (rm == null)?null:rm.getStream(resource);
-			return stream;
+			return (rm == null)?null:rm.getStream(resource);
 		}
 		
 		static ImagingUtility()

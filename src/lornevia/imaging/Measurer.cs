@@ -775,8 +775,7 @@ namespace lornevia.imaging
 		{
 			int nbits = image.getIntAt(IMAGING_HISTOGRAM_NBITS, 0, 8);
 			nbits = image.getIntAt(IMAGING_HISTOGRAM_BYTE_PER_PIXEL, 0, nbits);
-			int num_bins = 1 << nbits;
-			return num_bins;
+			return 1 << nbits;
 		}
 		
 		/// <summary>

@@ -20,8 +20,7 @@ namespace lornevia.imaging
 		[JavaFlags(4)]
 		public override int[] attributeTags()
 		{
-			int[] result = m_tags;
-			return result;
+			return m_tags;
 		}
 
 		[JavaFlags(4)]

@@ -20,13 +20,11 @@ namespace lornevia.imaging
 
         public int selfGeometry()
         {
-            int SELFGEOMETRY = 0x400D1109;
-            return SELFGEOMETRY;
+            return 0x400D1109;
         }
         public int selfBitplane()
         {
-            int SELFBITPLANE = 0x400D1108;
-            return SELFBITPLANE;
+            return 0x400D1108;
         }
 
         private bool m_disposed;
@@ -106,25 +104,21 @@ namespace lornevia.imaging
         }
         private Bitplane bitplane()
         {
-            Bitplane BITPLANE = (Bitplane)this.@get(0x400D1108);
-            return BITPLANE;
+            return (Bitplane)this.@get(0x400D1108);
         }
         private EncodedBulk bulk()
         {
-            EncodedBulk BULK = (EncodedBulk)this.host().getAt(0x60003000, 0, null);
-            return BULK;
+            return (EncodedBulk)this.host().getAt(0x60003000, 0, null);
         }
         private BulkMappingAsync async()
         {
-            BulkMappingAsync ASYNC = (BulkMappingAsync)this.@get(0x400D1001);
-            return ASYNC;
+            return (BulkMappingAsync)this.@get(0x400D1001);
         }
         public virtual bool isBulkReady()
         {
             OverlayPlane _this = this;
             // Ready needs both the flag and bulk data on the host.
-            bool ISBULKREADY = (this.bulkReady && (_this.bulk() != null));
-            return ISBULKREADY;
+            return (this.bulkReady && (_this.bulk() != null));
         }
         public virtual void setBulkReady(bool bulkReady)
         {
@@ -566,18 +560,15 @@ namespace lornevia.imaging
         public virtual DataSet match(string name, int id)
         {
             // Only the id of this plane's bitplane matches; the name is not checked.
-            DataSet match = (id != this.m_id.getId(0x60003000)) ? null : this.host();
-            return match;
+            return (id != this.m_id.getId(0x60003000)) ? null : this.host();
         }
         public virtual Geometry getGeometry()
         {
-            Geometry GEOMETRY = this.m_geom;
-            return GEOMETRY;
+            return this.m_geom;
         }
         public virtual Measure2.Filter getFilter()
         {
-            Measure2.Filter FILTER = null;
-            return FILTER;
+            return null;
         }
 
         #region Nested Type: Type
@@ -722,8 +713,7 @@ namespace lornevia.imaging
             {
                 int? m_tag = new int?(tag);
                 object[] _val = (object[])this.@get(m_tag);
-                int ID = ((int?)_val[0]).Value;
-                return ID;
+                return ((int?)_val[0]).Value;
             }
 
             #endregion
@@ -734,8 +724,7 @@ namespace lornevia.imaging
             {
                 int? m_tag = new int?(tag);
                 object[] _val = (object[])this.@get(m_tag);
-                Operation OP = (Operation)_val[1];
-                return OP;
+                return (Operation)_val[1];
             }
 
             #endregion
@@ -752,8 +741,7 @@ namespace lornevia.imaging
             private OverlayPlane _enclosing_instance;
             public virtual DataSet getPS()
             {
-                DataSet PS = ps;
-                return PS;
+                return ps;
             }
 
             public virtual void setPS(DataSet ps)
@@ -763,8 +751,7 @@ namespace lornevia.imaging
 
             public virtual DataSet getGL()
             {
-                DataSet GL = gl;
-                return GL;
+                return gl;
             }
 
             public virtual void setGL(DataSet gl)
@@ -896,8 +883,7 @@ namespace lornevia.imaging
 
             public virtual BulkStream getStream()
             {
-                BulkStream STREAM = this.stream;
-                return STREAM;
+                return this.stream;
             }
 
             #endregion
@@ -906,8 +892,7 @@ namespace lornevia.imaging
 
             public virtual string getFileName()
             {
-                string FILENAME = "";
-                return FILENAME;
+                return "";
             }
 
             #endregion
@@ -916,8 +901,7 @@ namespace lornevia.imaging
 
             public virtual string getTransferSyntax()
             {
-                string TRANSFERSYNTAX = stream.getTransferSyntax();
-                return TRANSFERSYNTAX;
+                return stream.getTransferSyntax();
             }
 
             #endregion
@@ -952,8 +936,7 @@ namespace lornevia.imaging
 
             public virtual bool canRead()
             {
-                bool READ = true;
-                return READ;
+                return true;
             }
 
             #endregion
@@ -962,8 +945,7 @@ namespace lornevia.imaging
 
             public virtual bool canWrite()
             {
-                bool WRITE = false;
-                return WRITE;
+                return false;
             }
 
             #endregion
@@ -972,8 +954,7 @@ namespace lornevia.imaging
 
             public virtual bool canSeek()
             {
-                bool SEEK = true;
-                return SEEK;
+                return true;
             }
 
             #endregion
@@ -982,8 +963,7 @@ namespace lornevia.imaging
 
             public virtual int getLength()
             {
-                int LENGTH = (this.data.Length);
-                return LENGTH;
+                return (this.data.Length);
             }
 
             #endregion
@@ -1000,8 +980,7 @@ namespace lornevia.imaging
 
             public virtual int getPosition()
             {
-                int POSITION = position;
-                return POSITION;
+                return position;
             }
 
             #endregion
@@ -1061,8 +1040,7 @@ namespace lornevia.imaging
 
             public virtual string getTransferSyntax()
             {
-                string TRANSFERSYNTAX = "1.2.840.10008.1.2";
-                return TRANSFERSYNTAX;
+                return "1.2.840.10008.1.2";
             }
 
             #endregion
@@ -1071,8 +1049,7 @@ namespace lornevia.imaging
 
             public virtual sbyte[] getData()
             {
-                sbyte[] DATA = this.data;
-                return DATA;
+                return this.data;
             }
 
             #endregion
@@ -1156,8 +1133,7 @@ namespace lornevia.imaging
 
             public virtual bool canRead()
             {
-                bool READ = true;
-                return READ;
+                return true;
             }
 
             #endregion
@@ -1166,8 +1142,7 @@ namespace lornevia.imaging
 
             public virtual bool canWrite()
             {
-                bool WRITE = true;
-                return WRITE;
+                return true;
             }
 
             #endregion

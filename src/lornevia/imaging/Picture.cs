@@ -307,8 +307,7 @@ namespace lornevia.imaging
         {
             // init() opens the window and starts confirmation; the Picture appears only when the
             // export reply arrives.
-            AsyncResult asyncResult = new CaptureResult(window, size).init();
-            return asyncResult;
+            return new CaptureResult(window, size).init();
         }
 
         public class CaptureResult : AbstractAsyncResult

@@ -67,8 +67,7 @@ namespace lornevia.imaging
         /// <summary> Return the class of the toolkit filter proxy driven by this trafo. </summary>
         public override java.lang.Class transformer()
         {
-            java.lang.Class converted = java.lang.Class.FromType(typeof(Filter));
-            return converted;
+            return java.lang.Class.FromType(typeof(Filter));
         }
         
         /// <summary> Return the array of attribute tags the aspect reacts to. </summary>
@@ -83,20 +82,17 @@ namespace lornevia.imaging
         /// <returns> The initialised <c> DataSentry </c> instance. </returns>
         public override DataSentry initSentry()
         {
-            DataSentry sentry = new DataDomainSentry(this.host(), new PreprocessingTrafo.DomainQualifier(this));
-            return sentry;
+            return new DataDomainSentry(this.host(), new PreprocessingTrafo.DomainQualifier(this));
         }
         
         private string exPath(int type)
         {
-            string result = "Filter2." + type + ".Path";
-            return result;
+            return "Filter2." + type + ".Path";
         }
         
         private string exName(int type)
         {
-            string result = "Filter2." + type + ".Name";
-            return result;
+            return "Filter2." + type + ".Name";
         }
         
         private Filter.Operation operation()
@@ -164,8 +160,7 @@ namespace lornevia.imaging
         private Filter.HalfSize kernel()
         {
             // Both half sizes default to 1 when the attribute is absent.
-            Filter.HalfSize half = new Filter.HalfSize(this.host().getIntAt(PREPROCESSING_X, 0, 1), this.host().getIntAt(PREPROCESSING_Y, 0, 1));
-            return half;
+            return new Filter.HalfSize(this.host().getIntAt(PREPROCESSING_X, 0, 1), this.host().getIntAt(PREPROCESSING_Y, 0, 1));
         }
         
         private Filter[] filters(ImagingAspect[] pss)
@@ -182,8 +177,7 @@ namespace lornevia.imaging
             
             // Binding happens before updateAll sets the parameters. A dataset parameter with index
             // 0 or 1 is set later and so replaces the subscription or filter handle written here.
-            Filter[] bound = this.bind(result);
-            return bound;
+            return this.bind(result);
         }
         
         /// <summary> Reset the filters of the given images to the identity operation. </summary>
@@ -364,26 +358,22 @@ namespace lornevia.imaging
         
         public virtual lornevia.data.model.Context context()
         {
-            lornevia.data.model.Context result = this.factory();
-            return result;
+            return this.factory();
         }
         
         public virtual bool canRead()
         {
-            bool result = true;
-            return result;
+            return true;
         }
         
         public virtual bool canWrite()
         {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public virtual bool canImport()
         {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public virtual void unload()
@@ -428,8 +418,7 @@ namespace lornevia.imaging
             }
             
             Filter f = (Filter)getParents()[0].get(this.self());
-            AsyncResult perform = new BulkAsyncResult(this, this, f, null);
-            return perform;
+            return new BulkAsyncResult(this, this, f, null);
         }
         
         public virtual void setSupplier(lornevia.data.MemoryBulk.Supplier s)
@@ -505,8 +494,7 @@ namespace lornevia.imaging
                 
             }
             
-            Filter[] res = fs;
-            return res;
+            return fs;
         }
         
         private int subscribe(Filter filter)
@@ -517,8 +505,7 @@ namespace lornevia.imaging
             // The subscription is one per connection. The binder factory creates the relay
             // transformer on first access, and its handle is returned.
             Proxy subscription = (Proxy)filter.connection.getAssociation().get(SUBSCRIPTION, _binder, filter.connection);
-            int result = subscription.handle;
-            return result;
+            return subscription.handle;
         }
         
         private void relay(Filter f, long peer)
@@ -561,8 +548,7 @@ namespace lornevia.imaging
         {
             public virtual object newInstance(string key, object arg)
             {
-                object result = arg;
-                return result;
+                return arg;
             }
         }
         
@@ -669,8 +655,7 @@ namespace lornevia.imaging
                     a = 1;
                 }
                 
-                bool result = a != 0;
-                return result;
+                return a != 0;
             }
         }
         
@@ -689,8 +674,7 @@ namespace lornevia.imaging
             {
                 Cleaner task = new Cleaner(this, output);
                 new Thread(task).start();
-                AsyncResult result = task;
-                return result;
+                return task;
             }
             
             public class Cleaner : AbstractAsyncResult, Runnable
@@ -706,14 +690,12 @@ namespace lornevia.imaging
                 
                 public override object state()
                 {
-                    object state = null;
-                    return state;
+                    return null;
                 }
                 
                 public override object identity()
                 {
-                    object id = null;
-                    return id;
+                    return null;
                 }
                 
                 public virtual void run()
@@ -810,14 +792,12 @@ namespace lornevia.imaging
             
             public override object identity()
             {
-                object identity = ident;
-                return identity;
+                return ident;
             }
             
             public override object state()
             {
-                object state = result;
-                return state;
+                return result;
             }
             
             public virtual void occurred(Proxy.Message m)

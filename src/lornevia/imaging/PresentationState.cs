@@ -46,8 +46,7 @@ namespace lornevia.imaging
 
 		public override int[] getCandidateTags()
 		{
-			int[] array = PresentationState.tags;
-			return array;
+			return PresentationState.tags;
 		}
 
 		public virtual void setImage(DataNode _image)
@@ -91,16 +90,14 @@ namespace lornevia.imaging
 
 		public virtual DataNode getImage()
 		{
-			DataNode dataNode = this.image;
-			return dataNode;
+			return this.image;
 		}
 
 		public virtual Viewport attach(Proxy cookie)
 		{
 			if (this.hub.containsViewport(cookie))
 			{
-				Viewport result = this.hub.viewport(cookie);
-				return result;
+				return this.hub.viewport(cookie);
 			}
 			Viewport viewport = this.hub.viewport(cookie);
 			DataSet.ContextAspects aspects = this.host().aspects(this.factory());
@@ -127,8 +124,7 @@ namespace lornevia.imaging
 
 		public virtual bool attached(Proxy cookie)
 		{
-			bool result = this.hub.containsViewport(cookie);
-			return result;
+			return this.hub.containsViewport(cookie);
 		}
 
 		public virtual Proxy get(Proxy cookie, int tag)
@@ -139,8 +135,7 @@ namespace lornevia.imaging
 				// orientation listener.
 				this.attach(cookie);
 			}
-			Proxy result = this.hub.get(cookie, tag);
-			return result;
+			return this.hub.get(cookie, tag);
 		}
 
 		public override void set(int tag, object value)

@@ -12,8 +12,7 @@ namespace lornevia.imaging
 		{
 			public virtual lornevia.toolkit.Proxy newInstance(lornevia.toolkit.Connection connection)
 			{
-				lornevia.toolkit.Proxy t = lornevia.toolkit.imaging.GeometricTransformer.newInstance((lornevia.toolkit.imaging.ImagingConnection) connection);
-				return t;
+				return lornevia.toolkit.imaging.GeometricTransformer.newInstance((lornevia.toolkit.imaging.ImagingConnection) connection);
 			}
 			public GeometricTransformerFactory()
 			{
@@ -38,8 +37,7 @@ namespace lornevia.imaging
 		{
 			public virtual lornevia.toolkit.Proxy newInstance(lornevia.toolkit.Connection connection)
 			{
-				lornevia.toolkit.Proxy t = lornevia.toolkit.imaging.GreyLevelTransformer.newInstance((lornevia.toolkit.imaging.ImagingConnection) connection);
-				return t;
+				return lornevia.toolkit.imaging.GreyLevelTransformer.newInstance((lornevia.toolkit.imaging.ImagingConnection) connection);
 			}
 			public GreyLevelTransformerFactory()
 			{
@@ -160,8 +158,7 @@ namespace lornevia.imaging
 				}
 				sb.Append("\n");
 				
-				System.String t = sb.ToString();
-				return t;
+				return sb.ToString();
 			}
 			private System.Int32 hashValue;
 			private lornevia.data.model.Context owningContext;
@@ -198,8 +195,7 @@ namespace lornevia.imaging
 						result = 37 * result + (specifics[i] is System.String?com.ms.vjsharp.lang.StringImpl.hashCode((System.String) specifics[i]):com.ms.vjsharp.lang.ObjectImpl.hashCode(specifics[i]));
 					}
 				}
-				int t = result;
-				return t;
+				return result;
 			}
 			/// <summary>
 			/// Collects the items of the presentation state that drive a transformer of the given
@@ -244,13 +240,11 @@ namespace lornevia.imaging
 			}
 			public virtual java.lang.Class klass()
 			{
-				java.lang.Class t = transformerClass;
-				return t;
+				return transformerClass;
 			}
 			public virtual lornevia.data.model.Context context()
 			{
-				lornevia.data.model.Context t = owningContext;
-				return t;
+				return owningContext;
 			}
 			/// <summary>
 			/// Sets the proxy only once; later calls return without change. The invert flag is

@@ -36,8 +36,7 @@ public class PropertyTrafo : ContextAspect {
   
   
   public virtual ContextAspectFactory factory(){
-    ContextAspectFactory PropertyTrafo_factory_rv = aspectFactory;
-    return PropertyTrafo_factory_rv;
+    return aspectFactory;
   }
   
   [com.ms.vjsharp.cor.JavaFlags(17)]
@@ -209,8 +208,7 @@ public class PropertyTrafo : ContextAspect {
     
     public virtual PropertySet newInstance(Connection connection, String type)
     {
-      PropertySet PropertyTrafo_newInstance_rv = new PropertySet(connection, type);
-      return PropertyTrafo_newInstance_rv;
+      return new PropertySet(connection, type);
     }
     
     [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -21,8 +21,7 @@ namespace lornevia.imaging
 		}
 		public override Set entrySet()
 		{
-			Set entries = base.entrySet();
-			return entries;
+			return base.entrySet();
 		}
 		/// <summary>
 		/// A key not yet in the map gets a new proxy from the factory, on the map's connection.

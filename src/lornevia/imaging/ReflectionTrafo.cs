@@ -46,8 +46,7 @@ namespace lornevia.imaging
 		[JavaFlags(0x4)]
 		public virtual Proxy toolkit(ImagingAspect ps)
 		{
-			Proxy px = (Proxy) ps.get(self());
-			return px;
+			return (Proxy) ps.get(self());
 		}
 		
 		[JavaFlags(0x4)]
@@ -127,8 +126,7 @@ namespace lornevia.imaging
 		[JavaFlags(0x4)]
 		public virtual Iterator getIterator(ImagingAspect ps)
 		{
-			Iterator pi = ((List) ps.get(self())).iterator();
-			return pi;
+			return ((List) ps.get(self())).iterator();
 		}
 		[JavaFlags(0x4)]
 		public virtual void  addProxy(Proxy p)

@@ -53,14 +53,12 @@ namespace lornevia.imaging
 		
 		public override bool canWrite()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 		
 		public override bool canImport()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 		
 		public override AsyncResult importMapping(BulkMapping mapping, DataSet options, bool @readonly)
@@ -90,8 +88,7 @@ namespace lornevia.imaging
 			}
 			// The result polls until the snapshot completes, so a caller may obtain before the
 			// source has been captured.
-			AsyncResult result = new CapturedAsyncResult(this, @params, @readonly).init();
-			return result;
+			return new CapturedAsyncResult(this, @params, @readonly).init();
 		}
 		
 		/// <summary> Sets input as a combination of image and presentation states.
@@ -146,8 +143,7 @@ namespace lornevia.imaging
 		public virtual AsyncResult setSource(DataSet image)
 		{
 			ImageFrame img = (ImageFrame) factory().bind(image);
-			AsyncResult result = setSource(img.raster());
-			return result;
+			return setSource(img.raster());
 		}
 		
 		public virtual AsyncResult setSource(RasterExporter source)
@@ -244,14 +240,12 @@ namespace lornevia.imaging
 			
 			public override System.Object state()
 			{
-				System.Object result = null;
-				return result;
+				return null;
 			}
 			
 			public override System.Object identity()
 			{
-				System.Object result = null;
-				return result;
+				return null;
 			}
 			[JavaFlags(0)]
 			public Snapshot(SecondaryCapture a)
@@ -369,15 +363,13 @@ namespace lornevia.imaging
 			[JavaFlags(0x0)]
 			public override int total(lornevia.data.EncodedBulk bulk)
 			{
-				int result = 0;
-				return result;
+				return 0;
 			}
 			
 			[JavaFlags(0x0)]
 			public override lornevia.data.EncodedBulk ebulk()
 			{
-				lornevia.data.EncodedBulk result = null;
-				return result;
+				return null;
 			}
 		}
 		
@@ -391,22 +383,19 @@ namespace lornevia.imaging
 			
 			public virtual AsyncResult provide()
 			{
-				AsyncResult result = owner.obtain(null, true);
-				return result;
+				return owner.obtain(null, true);
 			}
 			
 			public virtual System.String getFileName()
 			{
-				System.String result = null;
-				return result;
+				return null;
 			}
 			
 			public virtual System.String getTransferSyntax()
 			{
 				// These are the DICOM implicit VR little endian and explicit VR big endian
 				// transfer syntaxes, chosen to match the platform's byte order.
-				System.String result = lornevia.util.Platform.isLittleEndian() ? "1.2.840.10008.1.2" : "1.2.840.10008.1.2.2";
-				return result;
+				return lornevia.util.Platform.isLittleEndian() ? "1.2.840.10008.1.2" : "1.2.840.10008.1.2.2";
 			}
 			public CaptureBulk(SecondaryCapture a)
 			{

@@ -24,8 +24,7 @@ namespace lornevia.imaging
 		
 		public virtual DataSet getModel()
 		{
-			DataSet result = null;
-			return result;
+			return null;
 		}
 		
 		/// <summary> Called to apply secondary capture model.

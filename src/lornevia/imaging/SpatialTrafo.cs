@@ -21,8 +21,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override int[] attributeTags()
         {
-            int[] tags = m_tags;
-            return tags;
+            return m_tags;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]

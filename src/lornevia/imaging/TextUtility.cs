@@ -388,8 +388,7 @@ namespace lornevia.imaging
 				height = br.x - tl.x;
 				width = tl.y - br.y;
 			}
-			bool result = width >= height?true:false;
-			return result;
+			return width >= height?true:false;
 		}
 		
 		static TextUtility()

@@ -573,19 +573,16 @@ namespace lornevia.imaging {
 		/// </summary>
 		private lornevia.imaging.ToolkitHub.Socket socket(lornevia.toolkit.Proxy cookie) {
 			 lornevia.imaging.ToolkitHub b = this;
-			lornevia.imaging.ToolkitHub.Socket a = b.socket(cookie, false);
-			return a;
+			return b.socket(cookie, false);
 		}
 		
 		public virtual lornevia.toolkit.imaging.Viewport viewport(lornevia.toolkit.Proxy cookie) {
 			 lornevia.imaging.ToolkitHub b = this;
-			lornevia.toolkit.imaging.Viewport a = b.socket(cookie, true).view;
-			return a;
+			return b.socket(cookie, true).view;
 		}
 		
 		public virtual lornevia.toolkit.imaging.GeometricTransformer transformer() {
-			lornevia.toolkit.imaging.GeometricTransformer a = ((lornevia.toolkit.imaging.GeometricTransformer) this.@get(ToolkitAttribute.GeometricTransformation));
-			return a;
+			return ((lornevia.toolkit.imaging.GeometricTransformer) this.@get(ToolkitAttribute.GeometricTransformation));
 		}
 		
 		/// <summary>
@@ -612,8 +609,7 @@ namespace lornevia.imaging {
 		
 		public virtual java.awt.Dimension getWindowSize(lornevia.toolkit.Proxy cookie) {
 			 lornevia.imaging.ToolkitHub b = this;
-			java.awt.Dimension a = b.socket(cookie).getWindowSize();
-			return a;
+			return b.socket(cookie).getWindowSize();
 		}
 		
 		private void connect(int type) {
@@ -702,8 +698,7 @@ namespace lornevia.imaging {
 		}
 		
 		public virtual lornevia.toolkit.imaging.Topology.RasterExporter getRasterInput() {
-			lornevia.toolkit.imaging.Topology.RasterExporter a = ((lornevia.toolkit.imaging.Topology.RasterExporter) this.connection.getProxyInstance(this.ras));
-			return a;
+			return ((lornevia.toolkit.imaging.Topology.RasterExporter) this.connection.getProxyInstance(this.ras));
 		}
 		
 		public virtual void onViewportSize(lornevia.toolkit.Proxy cookie, java.awt.Dimension dim) {
@@ -743,8 +738,7 @@ namespace lornevia.imaging {
 		/// and 1.0 are close.
 		/// </summary>
 		private static bool close(double x, double y) {
-			bool a = ((java.lang.Math.abs(x - y) <= 9.999999974752427E-07)?1:0) != 0;
-			return a;
+			return ((java.lang.Math.abs(x - y) <= 9.999999974752427E-07)?1:0) != 0;
 		}
 		
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

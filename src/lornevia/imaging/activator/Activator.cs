@@ -82,8 +82,7 @@ namespace lornevia.imaging.activator
 		/// </seealso>
 		public virtual DataSet getModel()
 		{
-			DataSet dataset = model.getDataSet();
-			return dataset;
+			return model.getDataSet();
 		}
 		
 		/// <summary> {@inheritDoc}
@@ -176,20 +175,17 @@ namespace lornevia.imaging.activator
 		
 		public virtual java.util.Set portals()
 		{
-			java.util.Set portals = java.util.Collections.unmodifiableSet(vwr2pool.keySet());
-			return portals;
+			return java.util.Collections.unmodifiableSet(vwr2pool.keySet());
 		}
 		
 		public virtual java.util.Set pins()
 		{
-			java.util.Set pins = java.util.Collections.unmodifiableSet(modelPins);
-			return pins;
+			return java.util.Collections.unmodifiableSet(modelPins);
 		}
 		
 		private java.util.HashMap insets(Viewer viewer)
 		{
-			java.util.HashMap insets = (java.util.HashMap) vwr2pool.get(viewer);
-			return insets;
+			return (java.util.HashMap) vwr2pool.get(viewer);
 		}
 
 		/// <summary> The inset applied for the activation in any attached viewer, or null.
@@ -394,24 +390,21 @@ namespace lornevia.imaging.activator
 		public virtual java.util.Collection getVisible(Viewer viewer)
 		{
 			java.util.ArrayList list = (java.util.ArrayList) vwr2VisibleInsets.get(viewer);
-			java.util.Collection visible = java.util.Collections.unmodifiableList(list != null ? list : new java.util.ArrayList(0));
-			return visible;
+			return java.util.Collections.unmodifiableList(list != null ? list : new java.util.ArrayList(0));
 		}
 		
 		/// <summary> {@inheritDoc}*
 		/// </summary>
 		public virtual DataDomainSentry.Qualifier imageQualifier()
 		{
-			DataDomainSentry.Qualifier imageQualifier = null;
-			return imageQualifier;
+			return null;
 		}
 		
 		/// <summary> {@inheritDoc}*
 		/// </summary>
 		public virtual DataDomainSentry.Qualifier presentationQualifier()
 		{
-			DataDomainSentry.Qualifier presentationQualifier = null;
-			return presentationQualifier;
+			return null;
 		}
 		
 		private Inset addInset(Viewer.Activation activation)
@@ -554,8 +547,7 @@ namespace lornevia.imaging.activator
 
 		public static DataSet seek(DataSet root, System.String module, int tag, System.String name)
 		{
-			DataSet dataset = (DataSet) root.traverse(seeker, new Target(module, tag, name));
-			return dataset;
+			return (DataSet) root.traverse(seeker, new Target(module, tag, name));
 		}
 
 		/// <summary> Replays an activation event that arrived while another one was being handled.
@@ -613,8 +605,7 @@ namespace lornevia.imaging.activator
 
 			public virtual java.util.Iterator iterator()
 			{
-				java.util.Iterator iterator = insets.iterator();
-				return iterator;
+				return insets.iterator();
 			}
 		}
 
@@ -793,58 +784,49 @@ namespace lornevia.imaging.activator
 
 			public Viewer viewer()
 			{
-				Viewer viewer = (Viewer) pin().port().actor;
-				return viewer;
+				return (Viewer) pin().port().actor;
 			}
 
 			public ContextAspectFactory context()
 			{
-				ContextAspectFactory context = (ContextAspectFactory) this.viewer().context();
-				return context;
+				return (ContextAspectFactory) this.viewer().context();
 			}
 
 			public Pin pin()
 			{
-				Pin pin = activation.pin();
-				return pin;
+				return activation.pin();
 			}
 
 			public DataPoint point()
 			{
-				DataPoint point = activation.point();
-				return point;
+				return activation.point();
 			}
 
 			public DataView dataView()
 			{
-				DataView dataView = (DataView) activation.pin().wire();
-				return dataView;
+				return (DataView) activation.pin().wire();
 			}
 
 			public sealed override DataNode image()
 			{
 				DataView view = dataView();
-				DataNode image = view != null ? view.image(point()) : null;
-				return image;
+				return view != null ? view.image(point()) : null;
 			}
 
 			public sealed override DataNode presentation()
 			{
 				DataView view = dataView();
-				DataNode presentation = view != null ? view.presentation(point()) : null;
-				return presentation;
+				return view != null ? view.presentation(point()) : null;
 			}
 
 			public java.awt.geom.Dimension2D getVirtualSize()
 			{
-				java.awt.geom.Dimension2D size = activation.getVirtualSize();
-				return size;
+				return activation.getVirtualSize();
 			}
 
 			public java.awt.Dimension getSize()
 			{
-				java.awt.Dimension size = activation.cell().getSize();
-				return size;
+				return activation.cell().getSize();
 			}
 			
 			/// <summary> Encapsulates the context passed to the presentation changed callback.
@@ -938,8 +920,7 @@ namespace lornevia.imaging.activator
                 // empty entry behind.
                 if (!vwr2Annotations.containsKey(viewer))
                     vwr2Annotations.put(viewer, new java.util.HashMap());
-                java.util.HashMap annotations = (java.util.HashMap)vwr2Annotations.get(viewer);
-                return annotations;
+                return (java.util.HashMap)vwr2Annotations.get(viewer);
             }
 
             /// <summary> Gets an instance of a cached annotation.
@@ -1071,8 +1052,7 @@ namespace lornevia.imaging.activator
 
 			public static int tag(System.String name)
 			{
-				int tag = instance.getAttributeDefinition(name).getTag();
-				return tag;
+				return instance.getAttributeDefinition(name).getTag();
 			}
 		}
 	

@@ -26,8 +26,7 @@ namespace lornevia.imaging.activator {
         
         public override DataSet template() {
             
-            DataSet data = Model.template();
-            return data;
+            return Model.template();
         }
         
         public virtual DataSet complete(DataSet model) {
@@ -64,8 +63,7 @@ namespace lornevia.imaging.activator {
         
         public override bool onModelChange(object source, AspectStateChange asc) {
             
-            bool eat = false;
-            return eat;
+            return false;
         }
         
         public override DataDomainSentry.Qualifier

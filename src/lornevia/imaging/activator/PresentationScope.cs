@@ -56,8 +56,7 @@ namespace lornevia.imaging.activator
             public static lornevia.data.model.DataSet template()
             {
                 // A copy is returned so callers cannot alter the shared template.
-                lornevia.data.model.DataSet tpl = (lornevia.data.model.DataSet)_template.copy();
-                return tpl;
+                return (lornevia.data.model.DataSet)_template.copy();
             }
 
             public Model()
@@ -157,8 +156,7 @@ namespace lornevia.imaging.activator
         
         public override lornevia.data.model.DataSet template()
         {
-            lornevia.data.model.DataSet dataSetTemplate = _template;
-            return dataSetTemplate;
+            return _template;
         }
 
         /// <summary> Invoked when a dataset aspect changes either be having new aspect or a clear or update.
@@ -263,8 +261,7 @@ namespace lornevia.imaging.activator
 
         public override Inset newInset(lornevia.imaging.viewer.Viewer.Activation activation)
         {
-            Inset inset = null;
-            return inset;
+            return null;
         }
 
         public override void updateVisible(lornevia.imaging.viewer.Viewer viewer)

@@ -545,8 +545,7 @@ namespace lornevia.imaging.activator
 
         public override DataSet template()
         {
-            DataSet t = Model.template();
-            return t;
+            return Model.template();
         }
 
         public override bool onModelSet()
@@ -585,26 +584,22 @@ namespace lornevia.imaging.activator
 
         public override bool onModelChange(object source, AspectStateChange asc)
         {
-            bool processed = false;
-            return processed;
+            return false;
         }
 
         public override Activator.Inset newInset(Viewer.Activation activation)
         {
-            Activator.Inset inset = new RulerInset(this, activation);
-            return inset;
+            return new RulerInset(this, activation);
         }
 
         public override DataDomainSentry.Qualifier presentationQualifier()
         {
-            DataDomainSentry.Qualifier q = presentationQualifierInstance;
-            return q;
+            return presentationQualifierInstance;
         }
 
         public override DataDomainSentry.Qualifier imageQualifier()
         {
-            DataDomainSentry.Qualifier q = imageQualifierInstance;
-            return q;
+            return imageQualifierInstance;
         }
 
         /// <summary>
@@ -679,8 +674,7 @@ namespace lornevia.imaging.activator
 
             public virtual bool belongs(DataSet dataset, DataSet parent)
             {
-                bool foo = false;
-                return foo;
+                return false;
             }
         }
 

@@ -32,16 +32,14 @@ namespace lornevia.imaging.data
         {
             // Explicit VR Little Endian, the DICOM transfer syntax the pixel bytes are labeled
             // with.
-            System.String ts = "1.2.840.10008.1.2.1";
-            return ts;
+            return "1.2.840.10008.1.2.1";
         }
 
         public virtual System.String getFileName()
         {
             // The name comes from the runtime type, so every instance of a class reports the same
             // name.
-            System.String name = GetType().ToString();
-            return name;
+            return GetType().ToString();
         }
 
         public virtual BulkStream getStream()
@@ -83,20 +81,17 @@ namespace lornevia.imaging.data
 
             public virtual bool canRead()
             {
-                bool really = true;
-                return really;
+                return true;
             }
 
             public virtual bool canWrite()
             {
-                bool really = false;
-                return really;
+                return false;
             }
 
             public virtual bool canSeek()
             {
-                bool really = false;
-                return really;
+                return false;
             }
 
             public virtual int getLength()

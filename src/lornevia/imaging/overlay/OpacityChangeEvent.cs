@@ -19,8 +19,7 @@ namespace lornevia.imaging.overlay
 		/// <summary>Returns the new opacity map </summary>
 		public virtual OverlayOpacity.OpacityMap.PwlVector getMap()
 		{
-			OverlayOpacity.OpacityMap.PwlVector r = map;
-			return r;
+			return map;
 		}
 	}
 }

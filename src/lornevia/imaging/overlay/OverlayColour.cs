@@ -202,8 +202,7 @@ namespace lornevia.imaging.overlay
 			
 			public lornevia.data.model.DataSet getDataSet()
 			{
-				lornevia.data.model.DataSet r = this.dataSet;
-				return r;
+				return this.dataSet;
 			}
 			
 			public Parameter(int index):this(index, 0, 0)
@@ -235,8 +234,7 @@ namespace lornevia.imaging.overlay
 			
 			public string getName()
 			{
-				string r = (string) this.dataSet.getAt(1074221056, 0);
-				return r;
+				return (string) this.dataSet.getAt(1074221056, 0);
 			}
 			
 			public void  setValue(int value)
@@ -254,8 +252,7 @@ namespace lornevia.imaging.overlay
 			
 			public int getValue()
 			{
-				int r = (int) System.Double.Parse((string) this.dataSet.getAt(1074221060, 0), System.Globalization.CultureInfo.InvariantCulture);
-				return r;
+				return (int) System.Double.Parse((string) this.dataSet.getAt(1074221060, 0), System.Globalization.CultureInfo.InvariantCulture);
 			}
 			
 			public void  setDefault(int _default)
@@ -270,14 +267,12 @@ namespace lornevia.imaging.overlay
 			
 			public int getDefault()
 			{
-				int r = (int) System.Double.Parse((string) this.dataSet.getAt(1074221080, 0), System.Globalization.CultureInfo.InvariantCulture);
-				return r;
+				return (int) System.Double.Parse((string) this.dataSet.getAt(1074221080, 0), System.Globalization.CultureInfo.InvariantCulture);
 			}
 			
 			public int getIndex()
 			{
-				int r = ((java.lang.Integer) this.dataSet.getAt(1074221057, 0)).intValue();
-				return r;
+				return ((java.lang.Integer) this.dataSet.getAt(1074221057, 0)).intValue();
 			}
 		}
 	}

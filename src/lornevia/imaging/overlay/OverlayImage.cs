@@ -63,8 +63,7 @@ namespace lornevia.imaging.overlay
 		
 		public virtual lornevia.data.model.DataNode getDataNode()
 		{
-			lornevia.data.model.DataNode r = this.dataNode;
-			return r;
+			return this.dataNode;
 		}
 		
 		/// <summary> sets the new opacity function for the immediate OverlayImage</summary>

@@ -446,20 +446,17 @@ namespace lornevia.imaging.overlay
 
 			public static float getMaxOpacityAt(PwlVector map, float x)
 			{
-				float y = getOpacityAt(map, x, MAX);
-				return y;
+				return getOpacityAt(map, x, MAX);
 			}
 
 			private static float getRightOpacityAt(PwlVector map, float x)
 			{
-                float y = getOpacityAt(map, x, RIGHT);
-				return y;
+                return getOpacityAt(map, x, RIGHT);
 			}
 
 			private static float getLeftOpacityAt(PwlVector map, float x)
 			{
-                float y = getOpacityAt(map, x, LEFT);
-				return y;
+                return getOpacityAt(map, x, LEFT);
 			}
 
 			/// <summary>
@@ -823,8 +820,7 @@ namespace lornevia.imaging.overlay
 		/// </summary>
 		public virtual OpacityMap.PwlVector getOpacityMap()
 		{
-			OpacityMap.PwlVector map = this.refreshOpacityMap();
-			return map;
+			return this.refreshOpacityMap();
 		}
 
     

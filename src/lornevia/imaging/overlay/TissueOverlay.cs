@@ -85,8 +85,7 @@ namespace lornevia.imaging.overlay
         {
             public static DataSet template()
             {
-                DataSet e = (DataSet)_template.copy();
-                return e;
+                return (DataSet)_template.copy();
             }
             public const String Name = "overlay:Overlay";
             public const int colourMode = 1074222640;
@@ -316,8 +315,7 @@ namespace lornevia.imaging.overlay
 
         public static ContextAspect.Factory factory()
         {
-            ContextAspect.Factory e = TissueOverlay.aspectFactory;
-            return e;
+            return TissueOverlay.aspectFactory;
         }
         /// <summary>
         /// Only planar reformats (MPR) are overlaid: the render type is "REFORMAT" and the image

@@ -154,8 +154,7 @@ namespace lornevia.imaging.planner
 		
 		public virtual bool isMarker()
 		{
-			bool result = graphic.contains(536940624);
-			return result;
+			return graphic.contains(536940624);
 		}
 		
 		public static double getAngle(lornevia.toolkit.utility.Vector V1, lornevia.toolkit.utility.Vector V2)
@@ -181,14 +180,12 @@ namespace lornevia.imaging.planner
 			lornevia.toolkit.utility.Vector axis = V1.vectorproduct(V2);
 			if (axis.isZero())
 				return lornevia.toolkit.utility.Matrix.identity();
-			lornevia.toolkit.utility.Matrix result = new lornevia.toolkit.utility.Matrix(axis, getAngle(V1, V2));
-			return result;
+			return new lornevia.toolkit.utility.Matrix(axis, getAngle(V1, V2));
 		}
 		
 		public virtual double[] getPixelSpacing(lornevia.data.model.DataSet image)
 		{
-			double[] result = lornevia.imaging.ImagingUtility.getPixelSpacing(image, null);
-			return result;
+			return lornevia.imaging.ImagingUtility.getPixelSpacing(image, null);
 		}
 		
 		new public virtual System.Object MemberwiseClone()

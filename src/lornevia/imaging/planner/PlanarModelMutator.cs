@@ -83,8 +83,7 @@ namespace lornevia.imaging.planner
 		
 		public virtual bool sliceSeparationAffectedByRotation()
 		{
-			bool retVal = false;
-			return retVal;
+			return false;
 		}
 		
 		private void  translateStack()

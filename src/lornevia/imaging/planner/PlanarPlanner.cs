@@ -166,8 +166,7 @@ namespace lornevia.imaging.planner
 		
 		public virtual bool rotateAutoCentre()
 		{
-			bool retVal = autoCentre;
-			return retVal;
+			return autoCentre;
 		}
 		
 		private Plane getStandardPlane(Plane plane)

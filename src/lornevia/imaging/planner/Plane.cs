@@ -38,8 +38,7 @@ namespace lornevia.imaging.planner
 		public virtual double distance(Vector point)
 		{
 			// Signed distance: positive on the side the normal points to.
-			double result = normal.scalarproduct(point.subtract(centre));
-			return result;
+			return normal.scalarproduct(point.subtract(centre));
 		}
 		
 		public virtual double[] distance(Vector[] points)
@@ -78,14 +77,12 @@ namespace lornevia.imaging.planner
 		{
 			Vector upvect = this.upvect;
 			Vector sidevect = upvect.vectorproduct(normal);
-			Vector result = sidevect.scale(x).add(upvect.scale(y));
-			return result;
+			return sidevect.scale(x).add(upvect.scale(y));
 		}
 		
 		public virtual Vector pointToSpace(double x, double y)
 		{
-			Vector result = centre.add(vectorToSpace(x, y));
-			return result;
+			return centre.add(vectorToSpace(x, y));
 		}
 		
 		public virtual bool pointInPlane(Vector point, Vector inPlane)
@@ -133,8 +130,7 @@ namespace lornevia.imaging.planner
 			Vector oppRsV = Vector.multiply(matrix, oppPtV);
 			Vector resCentreVec = oppRsV.add(ptV);
 			
-			Plane resPlane = new Plane(resCentreVec, resNormal, resUpvect);
-			return resPlane;
+			return new Plane(resCentreVec, resNormal, resUpvect);
 		}
 		
 		public virtual Vector[] intersectPlane(Plane plane)
@@ -234,8 +230,7 @@ namespace lornevia.imaging.planner
 			
 			// The normal is rebuilt from the adjusted vectors so the three stay a right-handed
 			// set.
-			Plane normalized = new Plane(plane.centre, sidevect.vectorproduct(upvect), upvect);
-			return normalized;
+			return new Plane(plane.centre, sidevect.vectorproduct(upvect), upvect);
 		}
 	}
 }

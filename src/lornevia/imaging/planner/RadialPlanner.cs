@@ -28,8 +28,7 @@ namespace lornevia.imaging.planner
 			if (result.Length == prefix.Length)
 				result.Append(".regular");
 			
-			System.String retVal = result.ToString();
-			return retVal;
+			return result.ToString();
 		}
 		
 		public override Plane getImagePlane(int index)
@@ -54,8 +53,7 @@ namespace lornevia.imaging.planner
 		
 		public override Vector getImageCentre(int index)
 		{
-			Vector result = getBasePlane().centre;
-			return result;
+			return getBasePlane().centre;
 		}
 	}
 }

@@ -169,8 +169,7 @@ namespace lornevia.imaging.protocol
 		}
 		public override lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet m = engine.getModel();
-			return m;
+			return engine.getModel();
 		}
 		/// <summary>
 		/// The engine builds the composition of the model's description, whose composites are

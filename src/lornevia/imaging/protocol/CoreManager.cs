@@ -174,14 +174,12 @@ namespace lornevia.imaging.protocol
 		
 		public virtual Object getParent(String name)
 		{
-			Object obj = !members.contains(name) && !contentToCellMap.containsKey(name) ? null : site;
-			return obj;
+			return !members.contains(name) && !contentToCellMap.containsKey(name) ? null : site;
 		}
 		
 		public virtual DataSet getModel()
 		{
-			DataSet dataSet = model;
-			return dataSet;
+			return model;
 		}
 		
 		public virtual void setModel(DataSet model)
@@ -249,8 +247,7 @@ namespace lornevia.imaging.protocol
 				width = surface.getIntAt(Composite.Surface.size, 0);
 				height = surface.getIntAt(Composite.Surface.size, 1);
 			}
-			Rectangle rect = new Rectangle(width, height);
-			return rect;
+			return new Rectangle(width, height);
 		}
 		
 		private Point getSurfaceLocation(DataSet surface, Rectangle surfaceSize)
@@ -271,8 +268,7 @@ namespace lornevia.imaging.protocol
 				x = surface.getIntAt(Composite.Surface.location, 0);
 				y = surface.getIntAt(Composite.Surface.location, 1);
 			}
-			Point point = new Point(x, y);
-			return point;
+			return new Point(x, y);
 		}
 		
 		[JavaFlags(4)]

@@ -23,8 +23,7 @@ namespace lornevia.imaging.protocol
 		}
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet m = this.inner.getModel();
-			return m;
+			return this.inner.getModel();
 		}
 		public virtual void  setModel(lornevia.data.model.DataSet model)
 		{
@@ -42,13 +41,11 @@ namespace lornevia.imaging.protocol
 		}
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator p = this.inner.ports();
-			return p;
+			return this.inner.ports();
 		}
 		public virtual lornevia.core.Port port(System.String name)
 		{
-			lornevia.core.Port p = this.inner.port(name);
-			return p;
+			return this.inner.port(name);
 		}
 		public virtual void  addPort(lornevia.core.Port.Definition defn)
 		{
@@ -56,8 +53,7 @@ namespace lornevia.imaging.protocol
 		}
 		public virtual bool containsPort(System.String role)
 		{
-			bool b = this.inner.containsPort(role);
-			return b;
+			return this.inner.containsPort(role);
 		}
 		public virtual void  clear()
 		{
@@ -73,8 +69,7 @@ namespace lornevia.imaging.protocol
 		}
 		public virtual System.Object component(System.String name)
 		{
-			System.Object c = this.inner.component(name);
-			return c;
+			return this.inner.component(name);
 		}
 		private void  InitializeComponent()
 		{

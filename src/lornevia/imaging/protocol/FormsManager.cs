@@ -47,8 +47,7 @@ namespace lornevia.imaging.protocol
         {
             // Working area leaves out taskbars, so windows sized by fraction do not cover them.
             System.Drawing.Rectangle rectangle = screen.WorkingArea;
-            Rectangle awtBased = new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
-            return awtBased;
+            return new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
         }
 
         
@@ -84,8 +83,7 @@ namespace lornevia.imaging.protocol
             Point point = ((Control)c).Location;
             // Client size is used so cells are laid out inside the borders and title bar.
             System.Drawing.Size size = ((Control)c).ClientSize;
-            Rectangle rectangle = new Rectangle(point.X, point.Y, size.Width, size.Height);
-            return rectangle;
+            return new Rectangle(point.X, point.Y, size.Width, size.Height);
         }
 
         private void controlResized(object sender, EventArgs e)

@@ -35,8 +35,7 @@ namespace lornevia.imaging.protocol
 		}
 		public lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet s = this.sentry.getDataSet();
-			return s;
+			return this.sentry.getDataSet();
 		}
 		public void  setModel(lornevia.data.model.DataSet model)
 		{

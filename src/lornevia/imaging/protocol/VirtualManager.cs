@@ -22,8 +22,7 @@ namespace lornevia.imaging.protocol
 		}
 
 		virtual public VirtualWindow canvas() {
-			VirtualWindow virtualWindow = this.virtualWindow;
-			return virtualWindow;
+			return this.virtualWindow;
 		}
 
 		override public void removeControl(object child) {
@@ -41,8 +40,7 @@ namespace lornevia.imaging.protocol
 		}
 
 		override public Rectangle getPosition(object site) {
-			Rectangle pos = (Rectangle)site;
-			return pos;
+			return (Rectangle)site;
 		}
 
 		override public void setComposite(object site, object[] args) {
@@ -99,8 +97,7 @@ namespace lornevia.imaging.protocol
 		}
 
 		override public Rectangle[] getSurfaces() {
-			Rectangle[] bounds = this.surfaces;
-			return bounds;
+			return this.surfaces;
 		}
 
 		private VirtualWindow virtualWindow;
@@ -108,8 +105,7 @@ namespace lornevia.imaging.protocol
 		private Rectangle[] surfaces = new Rectangle[1]{new Rectangle()};
 
 		public virtual AsyncResult export() {
-			AsyncResult ar = Picture.capture(this.virtualWindow, this.surfaces[0].getSize());
-			return ar;
+			return Picture.capture(this.virtualWindow, this.surfaces[0].getSize());
 		}
 
 		public virtual void sendMouseEvent(int type, int button, double rx, double ry, int modifiers) {

@@ -54,24 +54,20 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 	public abstract void setSelectedNode(DataSet image, DataSet tissue);
 	
 	static public Logger logger() {
-		Logger logger = Logger.getLogger("lornevia.imaging.Protocol3D");
-		return logger;
+		return Logger.getLogger("lornevia.imaging.Protocol3D");
 	}
 	
 	public virtual java.util.Iterator ports() {
-		java.util.Iterator enumerator = portal.ports();
-		return enumerator;
+		return portal.ports();
 	}
 	public virtual lornevia.core.Port port(System.String name) {
-		lornevia.core.Port port = portal.port(name);
-		return port;
+		return portal.port(name);
 	}
 	public virtual void addPort(Port.Definition defn) {
 		portal.addPort(defn);
 	}
 	public virtual bool containsPort(System.String role) {
-		bool answer = portal.containsPort(role);
-		return answer;
+		return portal.containsPort(role);
 	}
 	public virtual void clear() {
 		portal.clear();
@@ -107,8 +103,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 	}
 
 	public virtual DataSet getModel(){
-		DataSet inputModel = (model == null) ? null : model.getDataSet();
-		return inputModel;
+		return (model == null) ? null : model.getDataSet();
 	}
 
 	public virtual void setModel(DataSet inputModel){
@@ -215,8 +210,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 
 
 	public virtual DataEntity getDataSource(){
-		DataEntity source = this.topNodeSource;
-		return source;
+		return this.topNodeSource;
 	}
 
 	public virtual void setTreeLocation(int x,int y) {
@@ -347,8 +341,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 	}	
 
 	public virtual System.Object getControl(){
-		Object answer = this;
-		return answer;
+		return this;
 	}
 
 	private bool isTreeBuilt() {
@@ -358,8 +351,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 		} else { 
 			c = 1; 
 		}
-		bool isValid = c != 0;
-		return isValid;
+		return c != 0;
 	}
 
 	private void buildTree() {
@@ -481,8 +473,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 			text = node.localName();			
 		}
 		java.lang.StringBuffer buf = new java.lang.StringBuffer(text);
-		String str = buf.ToString();
-		return str;
+		return buf.ToString();
 	}
 
 	/// <summary>

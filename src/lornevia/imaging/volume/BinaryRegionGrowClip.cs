@@ -255,8 +255,7 @@ namespace lornevia.imaging.volume
 		private int getHostmmValue(int tag, double defaultValue)
 		{
 			StackTransform xform = new StackTransform(this.factory(), (this.clipping().series() == null)?null:this.clipping().series().host());
-			int rval = com.ms.vjsharp.util.Utilities.doubleToInt(this.host().getDoubleAt(tag, 0, defaultValue) / xform.stackPixelSize()[0]);
-			return rval;
+			return com.ms.vjsharp.util.Utilities.doubleToInt(this.host().getDoubleAt(tag, 0, defaultValue) / xform.stackPixelSize()[0]);
 		}
 		
 		private int getLinkSize()
@@ -264,8 +263,7 @@ namespace lornevia.imaging.volume
 			BinaryRegionGrowClip tmp = this;
 			// The bridge thickness is read from the same tag that updateBridgeThickness listens
 			// to, with a default of 1.0 mm.
-			int linkSize = tmp.getHostmmValue(537350884, 1.0);
-			return linkSize;
+			return tmp.getHostmmValue(537350884, 1.0);
 		}
 		
 		private int getTolerance()
@@ -273,8 +271,7 @@ namespace lornevia.imaging.volume
 			BinaryRegionGrowClip tmp = this;
 			// The tolerance is read from the same tag that updateTolerance listens to, with a
 			// default of 1.0 mm.
-			int tolerance = tmp.getHostmmValue(537350881, 1.0);
-			return tolerance;
+			return tmp.getHostmmValue(537350881, 1.0);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		public virtual lornevia.toolkit.utility.Vector[] translateArray(double[] points)

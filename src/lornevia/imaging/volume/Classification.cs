@@ -276,8 +276,7 @@ namespace lornevia.imaging.volume {
 		/// Returns the message dispatcher.
 		/// </summary>
 		public virtual Dispatcher dispatcher() {
-			Dispatcher result = eventDispatcher;
-			return result;
+			return eventDispatcher;
 		}
 
 		/// <summary>
@@ -369,8 +368,7 @@ namespace lornevia.imaging.volume {
 		/// Returns the series that references this classification.
 		/// </summary>
 		public override Series series() {
-			Series result = _series;
-			return result;
+			return _series;
 		}
 
 		/// <summary>
@@ -421,8 +419,7 @@ namespace lornevia.imaging.volume {
 		/// 
 		/// <seealso cref="lornevia.toolkit.imaging.Classifier"/>
 		public virtual Classifier agility() {
-			Classifier result = agilityCl;
-			return result;
+			return agilityCl;
 		}
 
 		/// <summary>
@@ -432,8 +429,7 @@ namespace lornevia.imaging.volume {
 		/// 
 		/// <seealso cref="lornevia.toolkit.imaging.Classifier"/>
 		public virtual Classifier quality() {
-			Classifier result = qualityCl;
-			return result;
+			return qualityCl;
 		}
 		#region ENUMS
 		private class Lut : lornevia.toolkit.utility.Ordinal {

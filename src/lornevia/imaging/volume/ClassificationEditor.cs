@@ -133,16 +133,14 @@ namespace lornevia.imaging.volume
 		//--------------------------------------------------------------------------------------------------------
 		public virtual lornevia.data.model.DataSet getVolumeModel()
 		{
-			lornevia.data.model.DataSet result = controller.getVolumeModel();
-			return result;
+			return controller.getVolumeModel();
 		}
 		//--------------------------------------------------------------------------------------------------------
 		public virtual Object getConfigProperty(String name, int configType)
 		{
 			// The argument order differs from the controller's static method: name and type are
 			// swapped. Properties are stored on the current model.
-			Object result = ClassificationEditorController.getConfigProperty(this.getModel(), configType, name);
-			return result;
+			return ClassificationEditorController.getConfigProperty(this.getModel(), configType, name);
 		}
 		//--------------------------------------------------------------------------------------------------------
 		public virtual void setConfigProperty(int configType, String name, Object value)
@@ -176,8 +174,7 @@ namespace lornevia.imaging.volume
 			{
 				tip = new Tooltip(this, this);
 			}
-			Tooltip result = tip;
-			return result;
+			return tip;
 		}
 		//--------------------------------------------------------------------------------------------------------
 		protected override void OnPaintBackground(PaintEventArgs pevent)
@@ -335,14 +332,12 @@ namespace lornevia.imaging.volume
 			{
 				// Alpha is not carried across these conversions. Both directions build opaque
 				// colours from R, G and B only.
-				java.awt.Color result = gdiToAwt((System.Drawing.Color) this.colors.get(property));
-				return result;
+				return gdiToAwt((System.Drawing.Color) this.colors.get(property));
 			}
 
 			public virtual Color getGdiColor(String property)
 			{
-				Color result = (System.Drawing.Color) this.colors.get(property);
-				return result;
+				return (System.Drawing.Color) this.colors.get(property);
 			}
 		}
 		//--------------------------------------------------------------------------------------------------------
@@ -476,20 +471,17 @@ namespace lornevia.imaging.volume
 		//--------------------------------------------------------------------------------------------------------
 		public virtual lornevia.data.model.DataSet addClassification(double r, double g, double b, double[] opacityMap)
 		{
-			lornevia.data.model.DataSet result = controller.addClassification(opacityMap, r, g, b);
-			return result;
+			return controller.addClassification(opacityMap, r, g, b);
 		}
 		//--------------------------------------------------------------------------------------------------------
 		public virtual bool removeClassification(lornevia.data.model.DataSet cl)
 		{
-			bool result = controller.removeClassification(cl);
-			return result;
+			return controller.removeClassification(cl);
 		}
 		//--------------------------------------------------------------------------------------------------------
 		public virtual lornevia.data.model.DataSet getClassification(int i)
 		{
-			lornevia.data.model.DataSet result = controller.getClassification(i);
-			return result;
+			return controller.getClassification(i);
 		}
 		//--------------------------------------------------------------------------------------------------------
 		public virtual void changeClassificationColor(lornevia.data.model.DataSet cl)
@@ -538,8 +530,7 @@ namespace lornevia.imaging.volume
 		//--------------------------------------------------------------------------------------------------------
 		public virtual java.awt.Color[] getClassificationColor(lornevia.data.model.DataSet cl)
 		{
-			java.awt.Color[] result = controller.getClassificationColor(cl);
-			return result;
+			return controller.getClassificationColor(cl);
 		}
 		//--------------------------------------------------------------------------------------------------------
 		private void determineOptimalTickInterval()
@@ -702,8 +693,7 @@ namespace lornevia.imaging.volume
 		//--------------------------------------------------------------------------------------------------------
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result = controller.getModel();
-			return result;
+			return controller.getModel();
 		}
 		//--------------------------------------------------------------------------------------------------------
 		public virtual void setModel(lornevia.data.model.DataSet model)
@@ -753,8 +743,7 @@ namespace lornevia.imaging.volume
 		//----------------------------------------------------------------------
 		public virtual Object getControl()
 		{
-			Object result = this;
-			return result;
+			return this;
 		}
 		//-----------------------------------------------------------------------------------------
 		bool disposed;

@@ -442,8 +442,7 @@ namespace lornevia.imaging.volume
 
             public static DataSet template()
             {
-                DataSet copy = (DataSet) _template.copy();
-                return copy;
+                return (DataSet) _template.copy();
             }
         }
 
@@ -1273,14 +1272,12 @@ namespace lornevia.imaging.volume
 
         private int[] getScale()
         {
-            int[] scale = (int[]) widget.getConfigProperty(Model.Property.SCALE, CONFIG_INT_VALUE);
-            return scale;
+            return (int[]) widget.getConfigProperty(Model.Property.SCALE, CONFIG_INT_VALUE);
         }
 
         private int[] getZoom()
         {
-            int[] zoom = (int[]) widget.getConfigProperty(Model.Property.ZOOM, CONFIG_INT_VALUE);
-            return zoom;
+            return (int[]) widget.getConfigProperty(Model.Property.ZOOM, CONFIG_INT_VALUE);
         }
 
         private void setZoom(int lower, int upper)
@@ -1617,22 +1614,19 @@ namespace lornevia.imaging.volume
         /// @return The position of the scaled coordinate
         public virtual Point scaledToClassifArea(Vector scaled)
         {
-            Point classifArea = uiManager.scaledToClassifArea(scaled);
-            return classifArea;
+            return uiManager.scaledToClassifArea(scaled);
         }
 
         /// Converts from widget coordinates to scaled coordinates
         /// @return The position of the widget coordinate
         public virtual Vector classifAreaToScaled(Point pt)
         {
-            Vector scaled = uiManager.classifAreaToScaled(pt);
-            return scaled;
+            return uiManager.classifAreaToScaled(pt);
         }
 
         public virtual Vector classifAreaToNormalized(Point pt)
         {
-            Vector scaled = uiManager.classifAreaToNormalized(pt);
-            return scaled;
+            return uiManager.classifAreaToNormalized(pt);
         }
 
         /**
@@ -1674,8 +1668,7 @@ namespace lornevia.imaging.volume
             arr[2] = Math.max(0, arr[2]);
             arr[2] = Math.min(255, arr[2]);
 
-            Color clr = new Color(arr[0], arr[1], arr[2]);
-            return clr;
+            return new Color(arr[0], arr[1], arr[2]);
         }
 
         /// <summary>
@@ -1697,8 +1690,7 @@ namespace lornevia.imaging.volume
 
         public virtual Rectangle calcClassificationHandle(DataSet cl)
         {
-            Rectangle rect = uiManager.calcClassificationHandle(cl);
-            return rect;
+            return uiManager.calcClassificationHandle(cl);
         }
 
         private bool ptInRect(Point pt, Rectangle rect)
@@ -1746,8 +1738,7 @@ namespace lornevia.imaging.volume
         public static int signedToUnsigned(sbyte b)
         {
             // For example, -1 becomes 255 and -128 becomes 128.
-            int i = (b < 0) ? 256 + b : (int) b;
-            return i;
+            return (b < 0) ? 256 + b : (int) b;
         }
 
         // Prepare the histogram data for display

@@ -28,8 +28,7 @@ namespace lornevia.imaging.volume
 	{
 		public virtual lornevia.data.model.DataSet getClassification()
 		{
-			lornevia.data.model.DataSet classification_ = classification;
-			return classification_;
+			return classification;
 		}
 		
 		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ClassificationProxy)));
@@ -378,8 +377,7 @@ namespace lornevia.imaging.volume
 			
 			// Components are scaled back to 0..255 and rounded, so 0.5 becomes 128 ("#80").
 			System.String buffer = colourToString((int) Math.round(colour[0] * COLOR_RANGE), (int) Math.round(colour[1] * COLOR_RANGE), (int) Math.round(colour[2] * COLOR_RANGE));
-			System.String result = (new StringBuffer(buffer)).append(" ").append(density).append(" ").append(opacity).ToString();
-			return result;
+			return (new StringBuffer(buffer)).append(" ").append(density).append(" ").append(opacity).ToString();
 		}
 		
 		public static System.String createNode(Color colour, double density, double opacity)
@@ -389,15 +387,13 @@ namespace lornevia.imaging.volume
 				throw new IllegalArgumentException("Invalid color or opacity.");
 			}
 			
-			System.String result = (new StringBuffer(colourToString(colour))).append(" ").append(density).append(" ").append(opacity).ToString();
-			return result;
+			return (new StringBuffer(colourToString(colour))).append(" ").append(density).append(" ").append(opacity).ToString();
 		}
 		
 		public static System.String createNode(double red, double green, double blue, double density, double opacity)
 		{
 			double[] clr = new double[]{red, green, blue};
-			System.String result = createNode(clr, density, opacity);
-			return result;
+			return createNode(clr, density, opacity);
 		}
 		
 		public virtual void  setNode(int node, System.String newValue)
@@ -434,8 +430,7 @@ namespace lornevia.imaging.volume
 		
 		public static System.String colourToString(Color clr)
 		{
-			System.String result = colourToString(clr.getRed(), clr.getGreen(), clr.getBlue());
-			return result;
+			return colourToString(clr.getRed(), clr.getGreen(), clr.getBlue());
 		}
 		
 		public virtual void  replaceNodeColour(int node, Color colour)
@@ -477,22 +472,19 @@ namespace lornevia.imaging.volume
 		public static double[] getDoubleArrayNodeColor(System.String node)
 		{
 			Color clr = getNodeColor(node);
-			double[] result = new double[]{(((double) clr.getRed()) / COLOR_RANGE), (((double) clr.getGreen()) / COLOR_RANGE), (((double) clr.getBlue()) / COLOR_RANGE)};
-			return result;
+			return new double[]{(((double) clr.getRed()) / COLOR_RANGE), (((double) clr.getGreen()) / COLOR_RANGE), (((double) clr.getBlue()) / COLOR_RANGE)};
 		}
 		
 		public static Color getNodeColor(System.String node)
 		{
 			StringTokenizer tokenizer = new StringTokenizer(node, SEPARATOR);
-			Color result = lornevia.imaging.ImagingUtility.toColor(tokenizer.nextToken());
-			return result;
+			return lornevia.imaging.ImagingUtility.toColor(tokenizer.nextToken());
 		}
 		
 		public virtual Color getNodeColor(int node)
 		{
 			this.updateProxy();
-			Color result = getNodeColor(nodes[node]);
-			return result;
+			return getNodeColor(nodes[node]);
 		}
 		
 		public static double getNodeDensity(System.String node)
@@ -500,8 +492,7 @@ namespace lornevia.imaging.volume
 			StringTokenizer tokenizer = new StringTokenizer(node, SEPARATOR);
 			tokenizer.nextToken();
 			
-			double result = Double.parseDouble(tokenizer.nextToken());
-			return result;
+			return Double.parseDouble(tokenizer.nextToken());
 		}
 		
 		public virtual double getNodeDensity(int node)
@@ -509,8 +500,7 @@ namespace lornevia.imaging.volume
 			this.updateProxy();
 			// These read the maps rather than the node strings, so they work for both the vertex
 			// and the map representations.
-			double result = opacityMap[2 * node];
-			return result;
+			return opacityMap[2 * node];
 		}
 		
 		public static double getNodeOpacity(System.String node)
@@ -518,15 +508,13 @@ namespace lornevia.imaging.volume
 			StringTokenizer tokenizer = new StringTokenizer(node, SEPARATOR);
 			tokenizer.nextToken();
 			tokenizer.nextToken();
-			double result = Double.parseDouble(tokenizer.nextToken());
-			return result;
+			return Double.parseDouble(tokenizer.nextToken());
 		}
 		
 		public virtual double getNodeOpacity(int node)
 		{
 			this.updateProxy();
-			double result = opacityMap[2 * node + 1];
-			return result;
+			return opacityMap[2 * node + 1];
 		}
 		
 		public virtual void  reset()

@@ -90,26 +90,22 @@ public class ComputedDataPipe : DataPipe
 
     public virtual bool isAgile()
     {
-        bool var_isAgile = agile;
-        return var_isAgile;
+        return agile;
     }
 
     public override lornevia.toolkit.imaging.Volume vol()
     {
-        lornevia.toolkit.imaging.Volume var_vol = volumeData;
-        return var_vol;
+        return volumeData;
     }
 
     public virtual StackInterpolator sinterp()
     {
-        StackInterpolator var_sinterp = interpolator;
-        return var_sinterp;
+        return interpolator;
     }
 
     public override Multiclassifier mclvol()
     {
-        Multiclassifier var_mclvol = classifier;
-        return var_mclvol;
+        return classifier;
     }
 
     /// <summary>
@@ -118,8 +114,7 @@ public class ComputedDataPipe : DataPipe
     /// </summary>
     public override VolumeExporter output()
     {
-        VolumeExporter var_output = classifier;
-        return var_output;
+        return classifier;
     }
 }
 }

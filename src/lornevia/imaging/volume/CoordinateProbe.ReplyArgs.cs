@@ -344,8 +344,7 @@ namespace lornevia.imaging.volume
                     (lornevia.data.model.Context)ContextBroker.bindToObject(
                                             "#VolumeContext");
 
-				StackTransform rtn = (StackTransform)image().aspects(factory).get(21);
-				return rtn;
+				return (StackTransform)image().aspects(factory).get(21);
 			}
 			/// <summary>
 			/// Converts the chosen sample to a patient coordinate. The density goes from lookup
@@ -407,8 +406,7 @@ namespace lornevia.imaging.volume
 					pointCached = true;
 					discover();
 				}
-				Vector tmp = probePoint;
-				return tmp;
+				return probePoint;
 			}
 
 			public virtual Vector ProbedPoint
@@ -427,8 +425,7 @@ namespace lornevia.imaging.volume
 					pointCached = true;
 					discover();
 				}
-				double tmp = probeDensity;
-				return tmp;
+				return probeDensity;
 			}
 
 			public virtual double ProbedDensity

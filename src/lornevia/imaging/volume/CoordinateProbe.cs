@@ -96,8 +96,7 @@ public partial class CoordinateProbe
         }
         public virtual DataSet image()
         {
-            DataSet var_image = data.image;
-            return var_image;
+            return data.image;
         }
 
         public virtual Vector Point
@@ -106,8 +105,7 @@ public partial class CoordinateProbe
         }
         public virtual Vector point()
         {
-            Vector var_point = data.point;
-            return var_point;
+            return data.point;
         }
 
         public virtual CoordinateProbe.FallbackPolicy Policy
@@ -116,8 +114,7 @@ public partial class CoordinateProbe
         }
         public virtual CoordinateProbe.FallbackPolicy policy()
         {
-            CoordinateProbe.FallbackPolicy var_policy = data.policy;
-            return var_policy;
+            return data.policy;
         }
     }
 
@@ -135,15 +132,13 @@ public partial class CoordinateProbe
     /// </summary>
     public static AsyncResult discover(DataSet image, Vector point, object calldata)
     {
-        AsyncResult var_discover = discover(image, point, FallbackPolicy.ImageTransform, calldata);
-        return var_discover;
+        return discover(image, point, FallbackPolicy.ImageTransform, calldata);
     }
 
     public static AsyncResult discover(DataSet image, Vector point, FallbackPolicy policy, object calldata)
     {
         // Each call gets a new probe, so concurrent discoveries do not share listeners.
-        AsyncResult var_discover = new CoordinateProbe.AsyncDiscovery(image, point, policy, calldata).init();
-        return var_discover;
+        return new CoordinateProbe.AsyncDiscovery(image, point, policy, calldata).init();
     }
 
     public virtual void discover(DataSet image, Vector point)
@@ -419,20 +414,17 @@ public partial class CoordinateProbe
             probe.addErrorListener(this.listener);
             probe.addFinishListener(this.listener);
             probe.discover(this.image, this.point, this.fallback);
-            AsyncResult var_init = this;
-            return var_init;
+            return this;
         }
 
         public override object state()
         {
-            object var_state = this.args;
-            return var_state;
+            return this.args;
         }
 
         public override object identity()
         {
-            object var_identity = this.token;
-            return var_identity;
+            return this.token;
         }
 
         public AsyncDiscovery(DataSet image, Vector point, FallbackPolicy fallback, object token)

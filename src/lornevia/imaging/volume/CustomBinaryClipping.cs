@@ -26,20 +26,17 @@ public class CustomBinaryClipping : BinaryClipping
     /// </summary>
     public override int[] getAspectSensors()
     {
-        int[] var_getAspectSensors = BinaryClipping.aspectSensors;
-        return var_getAspectSensors;
+        return BinaryClipping.aspectSensors;
     }
 
     public override int[] getAttributeSensors()
     {
-        int[] var_getAttributeSensors = attributeSensors;
-        return var_getAttributeSensors;
+        return attributeSensors;
     }
 
     public override String getHostName()
     {
-        String var_getHostName = hostName;
-        return var_getHostName;
+        return hostName;
     }
 }
 }

@@ -59,8 +59,7 @@ namespace lornevia.imaging.volume
 
 	 public virtual int size()
 	{
-		int i = stack.size();
-		return i;
+		return stack.size();
 	}
 
 	 [JavaFlags(4227077)]

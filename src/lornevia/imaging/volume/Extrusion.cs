@@ -54,15 +54,13 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 	    public override  DataSentry initSentry()
 	    {
-			DataSentry ds = new DataDomainSentry(host(), new Extrusion.ExtrusionQualifier(this));
-			return ds;
+			return new DataDomainSentry(host(), new Extrusion.ExtrusionQualifier(this));
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public virtual  Dispatcher dispatcher()
 	    {
-			Dispatcher result = this.eventDispatcher;
-	        return result;
+			return this.eventDispatcher;
 	    }
 		
 		private  void initializeDispatcher()

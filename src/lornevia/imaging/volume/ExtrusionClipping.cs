@@ -24,22 +24,19 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  int[] getAspectSensors()
 	    {
-			int[] ism = BinaryClipping.aspectSensors;
-	        return ism;
+			return BinaryClipping.aspectSensors;
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  int[] getAttributeSensors()
 	    {
-			int[] ism = attributeSensors;
-	        return ism;
+			return attributeSensors;
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  string getHostName()
 	    {
-			string str = hostName;
-	        return str;
+			return hostName;
 	    }
 	}
 }

@@ -599,8 +599,7 @@ namespace lornevia.imaging.volume {
             if (!this.connection().getAssociation().containsKey(COMPUTE_TICKET_BOOTH)) {
                 this.connection().getAssociation().put(COMPUTE_TICKET_BOOTH, new lornevia.util.TicketBooth());
             }
-            lornevia.util.TicketVendor ticketBooth = (lornevia.util.TicketVendor)this.connection().getAssociation().get(COMPUTE_TICKET_BOOTH);
-            return ticketBooth;
+            return (lornevia.util.TicketVendor)this.connection().getAssociation().get(COMPUTE_TICKET_BOOTH);
         }
         
         /// <summary>
@@ -720,13 +719,11 @@ namespace lornevia.imaging.volume {
         private class ErrorDetailImpl : lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail {
             
             public static lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail newNoValidSeedsError() {
-                lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail error = new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS);
-                return error;
+                return new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS);
             }
             
             public static lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail newOutOfMemoryError() {
-                lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail error = new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY);
-                return error;
+                return new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY);
             }
             
             private ErrorDetailImpl(int type) {
@@ -748,13 +745,11 @@ namespace lornevia.imaging.volume {
             }
 
             public virtual bool isNoValidSeeds() {
-                bool match = this.type == FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS;
-                return match;
+                return this.type == FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS;
             }
             
             public virtual bool isOutOfMemory() {
-                bool match = this.type == FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY;
-                return match;
+                return this.type == FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY;
             }
             
             private int type;
@@ -1387,8 +1382,7 @@ namespace lornevia.imaging.volume {
             }
             
             public virtual bool handled(lornevia.toolkit.Proxy.Error error) {
-                bool result = this.clip.segmentErrorOccurred(error);
-                return result;
+                return this.clip.segmentErrorOccurred(error);
             }
 
             [JavaFlags(4227077)]
@@ -1490,8 +1484,7 @@ namespace lornevia.imaging.volume {
             }
             
             public virtual bool handled(lornevia.toolkit.Proxy.Error error) {
-                bool result = this.clip.segmentErrorOccurred(error);
-                return result;
+                return this.clip.segmentErrorOccurred(error);
             }
 
             [JavaFlags(4227077)]

@@ -27,29 +27,25 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  int[] getAspectSensors()
 	    {
-			int[] ism = BinaryClipping.aspectSensors;
-	        return ism;
+			return BinaryClipping.aspectSensors;
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  int[] getAttributeSensors()
 	    {
-			int[] ism = attributeSensors;
-	        return ism;
+			return attributeSensors;
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  string getHostName()
 	    {
-			string str = hostName;
-	        return str;
+			return hostName;
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 	    public override  Series series()
 	    {
-			Series s = base.series();
-	        return s;
+			return base.series();
 	    }
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]

@@ -94,8 +94,7 @@ namespace lornevia.imaging.volume
         [JavaFlags(0)]
         public virtual Dispatcher dispatcher()
         {
-            Dispatcher dispatcher = this.eventDispatcher;
-            return dispatcher;
+            return this.eventDispatcher;
         }
 
         private void initializeDispatcher()
@@ -118,8 +117,7 @@ namespace lornevia.imaging.volume
         [JavaFlags(0)]
         public override Series series()
         {
-            Series result = null;
-            return result;
+            return null;
         }
 
         [JavaFlags(32)]

@@ -387,8 +387,7 @@ namespace lornevia.imaging.volume
 
         public virtual DataSet render3D()
         {
-            DataSet image = host().getDataSetAt(537350401, 0, null);
-            return image;
+            return host().getDataSetAt(537350401, 0, null);
         }
 
         public virtual AspectList seriesList()

@@ -155,8 +155,7 @@ namespace lornevia.imaging.volume
 				// newly activated data.
 				enclosingInstance.setDataSource(site.image);
 				enclosingInstance.sentry.setDataSet(site.image);
-                Object cookie = null;
-				return cookie;
+                return null;
 			}
             override public void deactivate(Site site, object cookie)
             {

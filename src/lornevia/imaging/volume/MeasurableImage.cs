@@ -71,8 +71,7 @@ namespace lornevia.imaging.volume
         /// </summary>
         public override lornevia.data.model.DataSentry initSentry()
         {
-            lornevia.data.model.DataSentry sentry = new lornevia.data.model.DataDomainSentry(host(), new ImageQualifier(this));
-            return sentry;
+            return new lornevia.data.model.DataDomainSentry(host(), new ImageQualifier(this));
         }
 
         public virtual Dispatcher dispatcher()

@@ -213,8 +213,7 @@ namespace lornevia.imaging.volume
 
 		public virtual Dispatcher dispatcher()
 		{
-			Dispatcher result = eventDispatcher;
-			return result;
+			return eventDispatcher;
 		}
 		
 		private void initializeDispatcher()
@@ -233,8 +232,7 @@ namespace lornevia.imaging.volume
 		
 		public override BinaryVolumeExporter getBinaryVolume()
 		{
-			BinaryVolumeExporter result = bv;
-			return result;
+			return bv;
 		}
 	}
 }

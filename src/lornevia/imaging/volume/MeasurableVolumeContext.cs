@@ -218,8 +218,7 @@ namespace lornevia.imaging.volume
 
 		public static Logger logger()
 		{
-			Logger result = Logger.getLogger("lornevia.imaging.volume.binary");
-			return result;
+			return Logger.getLogger("lornevia.imaging.volume.binary");
 		}
 		
 		public static void init()

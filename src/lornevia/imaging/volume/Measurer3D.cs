@@ -671,8 +671,7 @@ namespace lornevia.imaging.volume
     public object getQueryToken (AsyncResult result)
     {
       Measure3.Reply reply = (Measure3.Reply) result.state();
-      object token = reply.token;
-      return token;
+      return reply.token;
     }
     
     public Reply.Statistics statistic (AsyncResult result)

@@ -250,8 +250,7 @@ namespace lornevia.imaging.volume {
         
         public virtual java.awt.Color[] getPredefinedColors() {
             // Returns null when there are no predefined boxes.
-            java.awt.Color[] c = this.getPredefinedColorsFromCLRbox(this.predefinedColors);
-            return c;
+            return this.getPredefinedColorsFromCLRbox(this.predefinedColors);
         }
         
         public virtual void setPredefinedColors(int num) {
@@ -297,8 +296,7 @@ namespace lornevia.imaging.volume {
         
         public virtual java.awt.Color[] getNodeColors() {
             // Returns null when there are no node boxes.
-            java.awt.Color[] c = this.getNodeColorsFromPictureBoxList(this.nodeColors);
-            return c;
+            return this.getNodeColorsFromPictureBoxList(this.nodeColors);
         }
         
         public virtual void setNodeColors(int num) {
@@ -364,8 +362,7 @@ namespace lornevia.imaging.volume {
         }
         
         public virtual object getParent() {
-            object o = this.parent;
-            return o;
+            return this.parent;
         }
         
         public virtual bool activate() {
@@ -689,15 +686,13 @@ namespace lornevia.imaging.volume {
         
         private static System.Drawing.Color awtToClrColour(java.awt.Color awtColour) {
             // Alpha is dropped here and the colour is made fully opaque.
-            System.Drawing.Color clrcol = System.Drawing.Color.FromArgb(awtColour.getRed(), awtColour.getGreen(), awtColour.getBlue());
-            return clrcol;
+            return System.Drawing.Color.FromArgb(awtColour.getRed(), awtColour.getGreen(), awtColour.getBlue());
         }
         
         private static java.awt.Color clrToAwtColour(System.Drawing.Color clrColour) {
             // Only RGB is carried across. The alpha 0 that shared mode gives hidden boxes never
             // reaches the caller.
-            java.awt.Color awtcol = new java.awt.Color(clrColour.R, clrColour.G, clrColour.B);
-            return awtcol;
+            return new java.awt.Color(clrColour.R, clrColour.G, clrColour.B);
         }
     }
 }

@@ -253,8 +253,7 @@ namespace lornevia.imaging.volume
 
 	private static Logger logger()
 	{
-		Logger localLogger = Logger.getLogger("lornevia.imaging.Protocol3D");
-		return localLogger;
+		return Logger.getLogger("lornevia.imaging.Protocol3D");
 	}
 	#region Nested Classes
 	

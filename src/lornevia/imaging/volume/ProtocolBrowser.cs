@@ -560,8 +560,7 @@ namespace lornevia.imaging.volume
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
             }
             
             public TransactionSentryQualifier(ProtocolBrowser enclosingInstance)
@@ -611,8 +610,7 @@ namespace lornevia.imaging.volume
             
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
             }
             
             public ModelQualifier(ProtocolBrowser enclosingInstance)

@@ -25,12 +25,10 @@ namespace lornevia.imaging.volume
 				this.range = newRange;
 			}
 			public virtual double[] getRange() {
-				double[] range = this.range;
-				return range;
+				return this.range;
 			}
 			private double[] getOpacityMap(int type) {
-				double[] opacityMap = ProtocolContext.TissueType.getOpacityMap(type, this.getRange());
-				return opacityMap;
+				return ProtocolContext.TissueType.getOpacityMap(type, this.getRange());
 			}
 			public static string[] getNodes(int type, double[] range) {
 				double[] opacityMap = ProtocolContext.TissueType.getOpacityMap(type, range);
@@ -110,8 +108,7 @@ namespace lornevia.imaging.volume
 					}
 					}
 				}
-				double[] result = value;
-				return result;
+				return value;
 			}
 			public static bool validRange(double[] range) {
 				int i;
@@ -122,8 +119,7 @@ namespace lornevia.imaging.volume
 				} else {
 					i = 0;
 				}
-				bool isValid = i != 0;
-				return isValid;
+				return i != 0;
 			}
 			public const int STEP_UP_TISSUE = 0;
 			public const int STEP_DOWN_TISSUE = 1;
@@ -136,8 +132,7 @@ namespace lornevia.imaging.volume
 			private double[] range;
 		}
 		private static Logger logger() {
-			Logger log = Logger.getLogger("lornevia.imaging.Protocol3D");
-			return log;
+			return Logger.getLogger("lornevia.imaging.Protocol3D");
 		}
 		private string[] defaultClassificationNodes;
 		private int[] defaultDRC;
@@ -153,8 +148,7 @@ namespace lornevia.imaging.volume
 					}
 				}
 			}
-			LocaleResourceManager result = ProtocolContext.lrm[0];
-			return result;
+			return ProtocolContext.lrm[0];
 		}
 		private void updateProtocol(string path) {
 			ProtocolContext self = this;
@@ -218,8 +212,7 @@ namespace lornevia.imaging.volume
 		}
 		private DataSet complete(DataSet model) {
 			model.complete(ProtocolContext._template);
-			DataSet result = model;
-			return result;
+			return model;
 		}
 		public virtual void attached(Pin pin) {
 		}
@@ -299,8 +292,7 @@ namespace lornevia.imaging.volume
 				}
 				this.viewMap.put(modality, result);
 			}
-			DataSet view = result;
-			return view;
+			return result;
 		}
 		private static readonly string viewNodeType = Config.Element;
 		private void reconfigure(DataNode image, bool add) {
@@ -324,16 +316,13 @@ namespace lornevia.imaging.volume
 			}
 		}
 		public virtual DataCluster cluster() {
-			DataCluster result = ProtocolContext.protocolCluster;
-			return result;
+			return ProtocolContext.protocolCluster;
 		}
 		public virtual TissueType tissueType() {
-			TissueType result = ProtocolContext.defaultTissueType;
-			return result;
+			return ProtocolContext.defaultTissueType;
 		}
 		public virtual bool saveProtocol() {
-			bool result = saveProtocol(this.protocolPath);
-			return result;
+			return saveProtocol(this.protocolPath);
 		}
 		public virtual DataNode createImage(string strModality, bool createTissue) {
 			ProtocolContext self = this;
@@ -366,20 +355,17 @@ namespace lornevia.imaging.volume
 				self.createClassification(result, ProtocolContext.TissueType.getNodes(2, null));
 			}
 			self.reconfigure(result, true);
-			DataNode res = result;
-			return res;
+			return result;
 		}
 		public virtual DataNode captureImage(DataNode image, DataNode presentation, string modality) {
 			if(image == null || presentation == null) {
-				DataNode dataNode = null;
-				return dataNode;
+				return null;
 			}
 			DataNode protocol = this.createImage(modality, false);
 			// Copies window settings, DRC and tissues from the viewed image into the new protocol.
 			// The new protocol is returned to the caller.
 			ProtocolContext.save(image, presentation, null, protocol);
-			DataNode dataNode2 = protocol;
-			return dataNode2;
+			return protocol;
 		}
 		public static void save(DataSet image, DataSet presentation, string volName, DataSet protocol) {
 			if(image == null || presentation == null || protocol == null) {
@@ -494,8 +480,7 @@ namespace lornevia.imaging.volume
 		public class AcceptAllQualifier : DataDomainSentry.Qualifier {
 			private ProtocolContext owner;
 			public virtual bool belongs(DataSet candidate, DataSet parent) {
-				bool accepted = true;
-				return accepted;
+				return true;
 			}
 			public AcceptAllQualifier(ProtocolContext context) {
 				this.owner = context;
@@ -510,8 +495,7 @@ namespace lornevia.imaging.volume
 				} else {
 					val = false;
 				}
-				bool result = (bool)val;
-				return result;
+				return (bool)val;
 			}
 			public ProtocolViewQualifier(ProtocolContext context) {
 				this.owner = context;

@@ -262,8 +262,7 @@ public class ReformatRender : RenderEngine
     private int getCurveOrder(DataSet curve)
     {
         // The order defaults to 1 when the geometry does not store one.
-        int intAt = curve.getIntAt(537350690, 0, ((int) 1));
-        return intAt;
+        return curve.getIntAt(537350690, 0, ((int) 1));
     }
 
     private Coordinate[] getCurvePoints(DataSet curve)
@@ -285,8 +284,7 @@ public class ReformatRender : RenderEngine
             // assumed to share that spacing.
             coordinateArray[i] = new Coordinate(this.tx3, new Vector(values[i * 3], values[(i * 3) + 1], values[(i * 3) + 2]).divide(this.stackTransform().stackPixelSize()[0]));
         }
-        Coordinate[] coordinateArray2 = coordinateArray;
-        return coordinateArray2;
+        return coordinateArray;
     }
 
     [JavaFlags(0)]
@@ -337,8 +335,7 @@ public class ReformatRender : RenderEngine
     [JavaFlags(8)]
     public static Logger logger()
     {
-        Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ReformatRender)));
-        return logger;
+        return Logger.getLogger(java.lang.Class.FromType(typeof(ReformatRender)));
     }
 
     private void onError(java.lang.Exception exception)

@@ -30,8 +30,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(8)]
 		public static Logger logger()
 		{
-			Logger result = Logger.getLogger("lornevia.imaging.volume");
-			return result;
+			return Logger.getLogger("lornevia.imaging.volume");
 		}// logger
 		/// <summary>
 		/// The template model is built once. Model.template() hands out copies of it, so this
@@ -91,8 +90,7 @@ namespace lornevia.imaging.volume
 		
 		public virtual Context context()
 		{
-			Context result = contextFactory;
-			return result;
+			return contextFactory;
 		}
 		
 		/// <summary>
@@ -135,8 +133,7 @@ namespace lornevia.imaging.volume
 		
 		public static DataSet series(DataSet dataSet)
 		{
-			DataSet result = series(dataSet, (ContextAspectFactory) ContextBroker.bindToObject("#VolumeContext"));
-			return result;
+			return series(dataSet, (ContextAspectFactory) ContextBroker.bindToObject("#VolumeContext"));
 		}
 		
 		/// <summary>
@@ -741,8 +738,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			public static DataSet template()
 			{
-				DataSet result = (DataSet) Renderer3D._templateModel.copy();
-				return result;
+				return (DataSet) Renderer3D._templateModel.copy();
 			}
 			public Model()
 			{
@@ -1467,8 +1463,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			public static string prefix()
 			{
-				System.String prefix = "volume";
-				return prefix;
+				return "volume";
 			}
 			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 			public static void  init()
@@ -1477,8 +1472,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(8)]
 			public static java.lang.Class klass()
 			{
-				java.lang.Class _class = java.lang.Class.FromType(typeof(Renderer3D.Infoset));
-				return _class;
+				return java.lang.Class.FromType(typeof(Renderer3D.Infoset));
 			}
 			public Infoset()
 			{

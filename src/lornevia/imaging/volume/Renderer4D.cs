@@ -11,8 +11,7 @@ namespace lornevia.imaging.volume{
 		[com.ms.vjsharp.cor.JavaFlags(12)]
 		public static lornevia.util.Logger logger()
 		{
-			lornevia.util.Logger _logger_ = lornevia.util.Logger.getLogger("lornevia.imaging.volume.Renderer4D");
-			return _logger_;
+			return lornevia.util.Logger.getLogger("lornevia.imaging.volume.Renderer4D");
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]

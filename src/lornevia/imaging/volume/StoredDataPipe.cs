@@ -55,8 +55,7 @@ namespace lornevia.imaging.volume
 
         public override lornevia.toolkit.imaging.Volume vol()
         {
-            lornevia.toolkit.imaging.Volume output = null;
-            return output;
+            return null;
         }
 
         public override Multiclassifier mclvol()

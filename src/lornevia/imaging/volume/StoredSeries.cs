@@ -35,8 +35,7 @@ namespace lornevia.imaging.volume
 
         public override lornevia.toolkit.imaging.Stack stack()
         {
-            lornevia.toolkit.imaging.Stack stack = null;
-            return stack;
+            return null;
         }
 
 
@@ -166,8 +165,7 @@ namespace lornevia.imaging.volume
 
         public override DataSet getModality()
         {
-            DataSet dataSet = null;
-            return dataSet;
+            return null;
         }
 
         /// <summary>

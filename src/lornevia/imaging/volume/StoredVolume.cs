@@ -19,20 +19,17 @@ namespace lornevia.imaging.volume
 
         public override Series series()
         {
-            Series storedSeries = this.storedSeries;
-            return storedSeries;
+            return this.storedSeries;
         }
 
         public override DataPipe quality()
         {
-            DataPipe storedDataPipe = qualityPipe;
-            return storedDataPipe;
+            return qualityPipe;
         }
 
         public override DataPipe agility()
         {
-            DataPipe storedDataPipe = agilityPipe;
-            return storedDataPipe;
+            return agilityPipe;
         }
 
         public StoredVolume(DataSet host, VolumeContext factory)

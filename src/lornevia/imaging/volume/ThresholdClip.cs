@@ -157,8 +157,7 @@ namespace lornevia.imaging.volume
 		{
 			// Integer division first, then an extra one on the upper side: size 8 gives -4 to 5,
 			// so the structuring box spans ten units per axis.
-			Extents e = new Extents(new Vector((double)(-size / 2), (double)(-size / 2), (double)(-size / 2)), new Vector((double)(size / 2 + 1), (double)(size / 2 + 1), (double)(size / 2 + 1)));
-			return e;
+			return new Extents(new Vector((double)(-size / 2), (double)(-size / 2), (double)(-size / 2)), new Vector((double)(size / 2 + 1), (double)(size / 2 + 1), (double)(size / 2 + 1)));
 		}
 
 		public class DensityRangeListener : StateChangeListener

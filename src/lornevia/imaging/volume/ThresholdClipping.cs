@@ -27,27 +27,23 @@ namespace lornevia.imaging.volume
 
         public override int[] getAspectSensors()
         {
-            int[] aspectSensors = BinaryClipping.aspectSensors;
-            return aspectSensors;
+            return BinaryClipping.aspectSensors;
         }
 
         public override int[] getAttributeSensors()
         {
-            int[] attributeSensors = ThresholdClipping.attributeSensors;
-            return attributeSensors;
+            return ThresholdClipping.attributeSensors;
         }
 
         public override String getHostName()
         {
-            String str = ThresholdClipping.hostName;
-            return str;
+            return ThresholdClipping.hostName;
         }
 
         public override Series series()
         {
            
-            Series series0 = base.series();
-            return series0;
+            return base.series();
         }
 
         /// <summary>

@@ -106,32 +106,27 @@ namespace lornevia.imaging.volume
 			{
 				quality *= 2;
 			}
-			double tmp = quality;
-			return tmp;
+			return quality;
 		}
 
 		public virtual bool isAgile()
 		{
-			bool tmp = agile;
-			return tmp;
+			return agile;
 		}
 
 		public virtual lornevia.toolkit.imaging.CompositeProjector cproj()
 		{
-			lornevia.toolkit.imaging.CompositeProjector tmp = compositeProjector;
-			return tmp;
+			return compositeProjector;
 		}
 
 		public virtual lornevia.toolkit.imaging.PerspectiveProjector pproj()
 		{
-			lornevia.toolkit.imaging.PerspectiveProjector tmp = perspectiveProjector;
-			return tmp;
+			return perspectiveProjector;
 		}
 
 		public virtual lornevia.toolkit.imaging.Transformer3D tx3()
 		{
-			lornevia.toolkit.imaging.Transformer3D tmp = transformer3D;
-			return tmp;
+			return transformer3D;
 		}
 
 		/// <summary>

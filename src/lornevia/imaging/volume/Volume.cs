@@ -42,8 +42,7 @@ namespace lornevia.imaging.volume
 		
 		public virtual String seriesInstance()
 		{
-			String seriesInstanceUID = host().getStringAt(537350471, 0, "0");
-			return seriesInstanceUID;
+			return host().getStringAt(537350471, 0, "0");
 		}
 		
 		public Volume(DataSet host, VolumeContext factory) : base(host, factory)
@@ -84,8 +83,7 @@ namespace lornevia.imaging.volume
 		
 		public virtual Dispatcher dispatcher()
 		{
-			Dispatcher dispatcher = this.eventDispatcher;
-			return dispatcher;
+			return this.eventDispatcher;
 		}
 		
 		public virtual void initializeDispatcher()
@@ -101,8 +99,7 @@ namespace lornevia.imaging.volume
 		
 		public virtual bool isVolumeRender()
 		{
-			bool volumeRender = this.volRenderConnections > 0;
-			return volumeRender;
+			return this.volRenderConnections > 0;
 		}
 		
 		public virtual void incrementVolRenderConnections()
@@ -155,8 +152,7 @@ namespace lornevia.imaging.volume
 		
 		public virtual bool isInteractive()
 		{
-			bool interactive = this.interactiveConnections > 0;
-			return interactive;
+			return this.interactiveConnections > 0;
 		}
 		
 		public virtual void incrementInteractiveConnections()

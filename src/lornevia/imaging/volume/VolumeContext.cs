@@ -24,8 +24,7 @@ namespace lornevia.imaging.volume
 		}
 		public virtual ContextAspect.Factory factory()
 		{
-			ContextAspect.Factory result = defaultFactory;
-			return result;
+			return defaultFactory;
 		}
 		/** factory registration */
 		public virtual void add(ContextAspect.Factory factory)

@@ -372,8 +372,7 @@ public partial class VolumeMeasurerUtility : Context {
         if (series != null && !series.name ().Equals ("volume:Series")) {
             throw new InvalidOperationException ("DataSet is not a series");
         }
-        double[] size = StackTransform.stackPixelSize (series, volumeContext);
-        return size;
+        return StackTransform.stackPixelSize (series, volumeContext);
     }
 
     /**
@@ -713,8 +712,7 @@ public partial class VolumeMeasurerUtility : Context {
 
             public virtual QueryToken copy () {
                 // The copy shares the same shape, range array and opacity map instances.
-                QueryToken copy = new QueryToken (sourceMeasurer, shape, drc, opacityMap, equalSpaced);
-                return copy;
+                return new QueryToken (sourceMeasurer, shape, drc, opacityMap, equalSpaced);
             }
         }
 

@@ -21,20 +21,17 @@ namespace lornevia.imaging.volume
 
 		public override int[] getAspectSensors()
 		{
-			int[] tmp = aspectSensors;
-			return tmp;
+			return aspectSensors;
 		}
 
 		public override int[] getAttributeSensors()
 		{
-			int[] tmp = attributeSensors;
-			return tmp;
+			return attributeSensors;
 		}
 
 		public override string getHostName()
 		{
-			string tmp = hostName;
-			return tmp;
+			return hostName;
 		}
 
 		public const string hostName = "volume:WedgeClip";
