@@ -43,8 +43,7 @@ namespace lornevia.data
 					_source = ((BulkStreaming) _source).getStream();
 				}
 			}
-			lornevia.data.model.Bulk val = _source;
-			return val;
+			return _source;
 		}
 		private readonly AsyncResult.Listener onImport;
 		private readonly AsyncResult.Listener onExport;
@@ -111,8 +110,7 @@ namespace lornevia.data
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		virtual public bool shouldImport() {
-			bool val = target.canImport();
-			return val;
+			return target.canImport();
 		}
 		private void  export() {
 			target.obtain(opts, false).notify(onExport);

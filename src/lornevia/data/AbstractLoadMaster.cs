@@ -165,8 +165,7 @@ namespace lornevia.data
 		
 		public virtual Order order()
 		{
-			Order _refVal = de;
-			return _refVal;
+			return de;
 		}
 		
 		public virtual void  queue(ImageSequence sequence)

@@ -59,8 +59,7 @@ namespace lornevia.data
 			if (bulk is Policy) {
 				policy = (Policy) bulk;
 			}
-			bool val = policy.free(host, options);
-			return val;
+			return policy.free(host, options);
 		}
 		/// <summary>
 		/// Cached on first read in DefaultPolicy, so later changes to the "BulkSupplier.free"
@@ -97,8 +96,7 @@ namespace lornevia.data
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			virtual public bool policy(lornevia.data.model.DataSet host, BulkMapping b) {
-				bool val = lornevia.imaging.ImageMarshaller.isReloadable(host, b.getTransferSyntax());
-				return val;
+				return lornevia.imaging.ImageMarshaller.isReloadable(host, b.getTransferSyntax());
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			virtual public bool policy(lornevia.data.model.DataSet host, BulkStreaming b) {

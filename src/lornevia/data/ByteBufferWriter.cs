@@ -53,15 +53,13 @@ namespace lornevia.data
 		virtual public int size()
 		{
 			// The position equals the number of bytes written since the last clear().
-			int bytes = bp.position();
-			return bytes;
+			return bp.position();
 		}
 
 		[JavaFlags(4)]
 		virtual public ByteBuffer inner()
 		{
-			ByteBuffer section = bp;
-			return section;
+			return bp;
 		}
 
 		virtual public ByteBuffer toByteBuffer()

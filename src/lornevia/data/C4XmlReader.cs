@@ -375,8 +375,7 @@ namespace lornevia.data
 				// The branch is the SOP class, a backslash, then the value taken from the nearest
 				// Series ancestor, or "OT" when there is none. For example, class "X" with no
 				// Series gives "X\OT", and a missing class gives "\OT".
-				System.String sopBranch = new System.Text.StringBuilder().Append(sopClass).Append("\\").Append(series == null ? "OT" : series).ToString();
-				return sopBranch;
+				return new System.Text.StringBuilder().Append(sopClass).Append("\\").Append(series == null ? "OT" : series).ToString();
 			}
 
 			private void  addAttributeToCluster(int tag, System.Object value)

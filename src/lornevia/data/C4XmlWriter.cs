@@ -101,8 +101,7 @@ namespace lornevia.data
         public virtual String translateTag(int tag)
         {
             String t = StringImpl.toUpperCase(Integer.toHexString(tag));
-            String name = new StringBuffer().append(StringImpl.substring("T00000000", 0, 9 - StringImpl.length(t))).append(t).ToString();
-            return name;
+            return new StringBuffer().append(StringImpl.substring("T00000000", 0, 9 - StringImpl.length(t))).append(t).ToString();
         }
 
         /// <summary> Write a data model starting from specified node, in XML C4 format.</summary>
@@ -517,8 +516,7 @@ namespace lornevia.data
             String fl = (reference) ? "R" : "T";
 
             String t = StringImpl.toUpperCase(Integer.toHexString(tag));
-            String name = new StringBuffer().append(fl).append(StringImpl.substring("00000000", 0, 8 - StringImpl.length(t))).append(t).ToString();
-            return name;
+            return new StringBuffer().append(fl).append(StringImpl.substring("00000000", 0, 8 - StringImpl.length(t))).append(t).ToString();
         }
 
         [JavaFlags(4)]
@@ -531,8 +529,7 @@ namespace lornevia.data
                 exp = 1;
             bool sequence_or_reference = exp != 0;
 
-            String name = translateTag(att.tag(), sequence_or_reference);
-            return name;
+            return translateTag(att.tag(), sequence_or_reference);
         }
         [JavaFlags(4227077)]
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

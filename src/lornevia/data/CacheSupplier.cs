@@ -154,38 +154,32 @@ public class CacheSupplier : BulkSupplier
 
       public virtual bool canRead()
       {
-         bool r = true;
-         return r;
+         return true;
       }
 
       public virtual bool canWrite()
       {
-         bool r = false;
-         return r;
+         return false;
       }
 
       public virtual string getFileName()
       {
-         string r = payload.file;
-         return r;
+         return payload.file;
       }
 
       public virtual int getOffset()
       {
-         int r = payload.offset;
-         return r;
+         return payload.offset;
       }
 
       public virtual int getLength()
       {
-         int r = payload.length;
-         return r;
+         return payload.length;
       }
 
       public virtual string getTransferSyntax()
       {
-         string r = "0.0.0.0.0.0.0";
-         return r;
+         return "0.0.0.0.0.0.0";
       }
 
       /// <summary>

@@ -441,8 +441,7 @@ namespace lornevia.data
 			// example, 0x00280008 becomes "T00280008". The padding assumes the hex form has at
 			// most eight digits, which holds for non-negative tags.
 			System.String hexStr = System.Convert.ToString(tag, 16).ToUpper();
-			System.String sTag = ("T00000000".Substring(0, 9 - StringImpl.length(hexStr))) + hexStr;
-			return sTag;
+			return ("T00000000".Substring(0, 9 - StringImpl.length(hexStr))) + hexStr;
 		}
 		
 		/// <summary>

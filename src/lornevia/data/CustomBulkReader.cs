@@ -71,8 +71,7 @@ public class CustomBulkReader : DataTransformer
       string src1 =
        channel.uri()
        ;
-      bool r = src1 != null && src1.Trim().Length > 0;
-      return r;
+      return src1 != null && src1.Trim().Length > 0;
    }
 
    public virtual void beginDataset(string type)

@@ -876,8 +876,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 	[com.ms.vjsharp.cor.JavaFlags(0x00000004)]
 	public virtual bool performValidation(DataNode node)
 	{
-		bool ok = validator == null ? true : validator.validate(node);
-		return ok;
+		return validator == null ? true : validator.validate(node);
 	}
 
 	/// <summary>
@@ -1557,8 +1556,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 	{
 		DataScope scope = new DataScope();
 		scope.port("#DataSourcePort").connect(this);
-		DataView view = new DataViewActor(scope);
-		return view;
+		return new DataViewActor(scope);
 	}
 
 	private Logger logger()

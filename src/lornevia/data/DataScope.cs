@@ -96,14 +96,12 @@ namespace lornevia.data
 		
 		public override lornevia.data.model.Infospace infospace()
 		{
-			lornevia.data.model.Infospace infospace = (source_ == null) ? null : source_.infospace();
-			return infospace;
+			return (source_ == null) ? null : source_.infospace();
 		}
 		
 		public override lornevia.data.model.DataNode sopInstance(SopReference sopref)
 		{
-			lornevia.data.model.DataNode instance = (source_ == null) ? null : source_.sopInstance(sopref);
-			return instance;
+			return (source_ == null) ? null : source_.sopInstance(sopref);
 		}
 		
 		/// <summary>
@@ -112,8 +110,7 @@ namespace lornevia.data
 		/// <returns>in-scope DICOM images</returns>
 		public override java.util.Collection content()
 		{
-			java.util.Collection collection = java.util.Collections.unmodifiableList(scopedImages_);
-			return collection;
+			return java.util.Collections.unmodifiableList(scopedImages_);
 		}
 		
 		/// <summary>
@@ -126,8 +123,7 @@ namespace lornevia.data
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
-			lornevia.data.model.DataNode pr = getCouple(image).presentation();
-			return pr;
+			return getCouple(image).presentation();
 		}
 		
 		/// <summary>
@@ -373,14 +369,12 @@ namespace lornevia.data
 		private java.util.Iterator getContent(lornevia.data.model.DataSet container)
 		{
 			lornevia.data.model.SequenceAttribute sequence = (lornevia.data.model.SequenceAttribute)container.get(0x0040A730);
-			java.util.Iterator contentItems = (sequence == null) ? null : sequence.iterator();
-			return contentItems;
+			return (sequence == null) ? null : sequence.iterator();
 		}
 		
 		private System.String getValueType(lornevia.data.model.DataSet item)
 		{
-			System.String valueType = item.getStringAt(0x0040A040, 0, null);
-			return valueType;
+			return item.getStringAt(0x0040A040, 0, null);
 		}
 		/// <summary>
 		/// UPDATE SCOPE of interest with existing data structures based on current model.
@@ -451,14 +445,12 @@ namespace lornevia.data
         
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator mapped_ = portal_.ports();
-            return mapped_;
+            return portal_.ports();
         }
         
         public virtual lornevia.core.Port port(System.String name)
         {
-            lornevia.core.Port mapped_ = portal_.port(name);
-            return mapped_;
+            return portal_.port(name);
         }
         
         public virtual void addPort(lornevia.core.Port.Definition defn)
@@ -468,8 +460,7 @@ namespace lornevia.data
         
         public virtual bool containsPort(System.String role)
         {
-            bool mapped_ = portal_.containsPort(role);
-            return mapped_;
+            return portal_.containsPort(role);
         }
         
         public virtual void clear()
@@ -488,8 +479,7 @@ namespace lornevia.data
         }
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet mapped_ = modelSentry.getDataSet();
-			return mapped_;
+			return modelSentry.getDataSet();
 		}
 		
 		/// <summary>
@@ -524,33 +514,28 @@ namespace lornevia.data
 		// True if node is a DICOM image.
 		private static bool isImage(lornevia.data.model.DataNode node)
 		{
-			bool mapped_ = isTypeOf(node, ImageDefinition);
-			return mapped_;
+			return isTypeOf(node, ImageDefinition);
 		}
 		
 		// True if node is a DICOM frame.
 		private static bool isFrame(lornevia.data.model.DataNode node)
 		{
-			bool mapped_ = isTypeOf(node, FrameDefinition);
-			return mapped_;
+			return isTypeOf(node, FrameDefinition);
 		}
 		
 		private static bool isPR(lornevia.data.model.DataNode node)
 		{
-			bool mapped_ = isTypeOf(node, StateDefinition);
-			return mapped_;
+			return isTypeOf(node, StateDefinition);
 		}
 		
 		private static bool isSR(lornevia.data.model.DataNode node)
 		{
-			bool mapped_ = isTypeOf(node, ReportDefinition);
-			return mapped_;
+			return isTypeOf(node, ReportDefinition);
 		}
 		
 		private static bool isTypeOf(lornevia.data.model.DataNode node, lornevia.data.model.DataSetDefinition definition)
 		{
-			bool mapped_ = (node != null && node.definition().isDerivedFrom(definition))?true:false;
-			return mapped_;
+			return (node != null && node.definition().isDerivedFrom(definition))?true:false;
 		}
 		
 		/// <summary>
@@ -586,14 +571,12 @@ namespace lornevia.data
 		
 		public static lornevia.data.model.DataSet extract(java.util.List refs)
 		{
-			lornevia.data.model.DataSet mapped_ = extract(null, refs);
-			return mapped_;
+			return extract(null, refs);
 		}
 		
 		public static lornevia.data.model.DataSet extract(lornevia.data.model.DataNode node)
 		{
-			lornevia.data.model.DataSet mapped_ = extract(null, node);
-			return mapped_;
+			return extract(null, node);
 		}
 		
 		public static lornevia.data.model.DataSet extract(lornevia.data.model.DataSet scope, java.util.List refs)
@@ -685,8 +668,7 @@ namespace lornevia.data
 						this_.corrector_.correct(image_, derived_);
 					}
 				}
-				lornevia.data.model.DataNode presentation_ = derived_;
-				return presentation_;
+				return derived_;
 			}
 			
 			public virtual void correct()
@@ -741,8 +723,7 @@ namespace lornevia.data
 			
 			public virtual bool boundTo(lornevia.data.model.DataNode state)
 			{
-				bool r = (source_.get(0) == (object)state) ? true : false;
-				return r;
+				return (source_.get(0) == (object)state) ? true : false;
 			}
 		}
 		
@@ -777,14 +758,12 @@ namespace lornevia.data
 			
 			public virtual lornevia.xml.xpath.XPathContext getContext()
 			{
-				lornevia.xml.xpath.XPathContext unknown_ = null;
-				return unknown_;
+				return null;
 			}
 			
 			public virtual System.String expression()
 			{
-				System.String unknown_ = null;
-				return unknown_;
+				return null;
 			}
 			
 			public MatchAllExpression()
@@ -1061,8 +1040,7 @@ namespace lornevia.data
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
 				// The DataScope model does not distinguish different data domains.
-				bool r = true;
-				return r;
+				return true;
 			}
 			
 			public AnyDomainQualifier(DataScope born)

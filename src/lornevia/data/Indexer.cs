@@ -538,8 +538,7 @@ namespace lornevia.data
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool verdict = true;
-                return verdict;
+                return true;
             }
             public ModelQualifier(Indexer b)
             {

@@ -13,8 +13,7 @@ namespace lornevia.data
 
 		protected virtual DeferredBulk newDeferredImpl(DataNode node)
 		{
-			DeferredBulk def = loadMaster.newBulk(node);
-			return def;
+			return loadMaster.newBulk(node);
 		}
 
 		public LoadingCluster()

@@ -20,8 +20,7 @@ namespace lornevia.data
         }
         public virtual DataNode presentation(DataNode image)
         {
-            DataNode local = ((PresentationMapHandler) this.handler).Invoke(image);
-            return local;
+            return ((PresentationMapHandler) this.handler).Invoke(image);
         }
         public override object MemberwiseClone()
         {

@@ -53,8 +53,7 @@ using Infospace = lornevia.data.model.Infospace ;
       }
 
       public virtual DataSet getModel() {
-        DataSet dataSet = activator.getModel();
-        return dataSet;
+        return activator.getModel();
       }
 
       public virtual void setModel(DataSet model) {
@@ -62,13 +61,11 @@ using Infospace = lornevia.data.model.Infospace ;
       }
 
       public virtual java.util.Iterator ports() {
-        java.util.Iterator iterator = ((Portal)this.portal).ports();
-        return iterator;
+        return ((Portal)this.portal).ports();
       }
 
       public virtual Port port(String name) {
-        Port port = ((Portal)this.portal).port(name);
-        return port;
+        return ((Portal)this.portal).port(name);
       }
 
       public virtual void addPort(Port.Definition defn) {
@@ -76,8 +73,7 @@ using Infospace = lornevia.data.model.Infospace ;
       }
 
       public virtual bool containsPort(String role) {
-        bool bl = ((Portal)this.portal).containsPort(role);
-        return bl;
+        return ((Portal)this.portal).containsPort(role);
       }
 
       public virtual void clear() {
@@ -111,8 +107,7 @@ using Infospace = lornevia.data.model.Infospace ;
 
       public override DataNode image(DataPoint dataPoint)
       {
-        DataNode dataNode = this.inner.image(dataPoint);
-        return dataNode;
+        return this.inner.image(dataPoint);
       }
 
       public override DataNode image(String sopInstance)
@@ -122,8 +117,7 @@ using Infospace = lornevia.data.model.Infospace ;
       }
       public override DataNode presentation(DataPoint dataPoint)
       {
-        DataNode dataNode = this.inner.presentation(dataPoint);
-        return dataNode;
+        return this.inner.presentation(dataPoint);
       }
 
       public override DataNode presentation(DataNode dataNode)
@@ -133,8 +127,7 @@ using Infospace = lornevia.data.model.Infospace ;
       
       public override bool contains(DataNode dataNode)
       {
-        bool bl = this.inner.contains(dataNode);
-        return bl;
+        return this.inner.contains(dataNode);
       }
 
       public override Infospace infospace()
@@ -200,8 +193,7 @@ using Infospace = lornevia.data.model.Infospace ;
       }
       
       private ImagingContext context() {
-        ImagingContext icx = (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
-        return icx;
+        return (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
       }
       
       public virtual bool render(DataNode host, ProgressiveBulk bulk)

@@ -36,8 +36,7 @@ namespace lornevia.data.dbs
 
         public virtual DicomContext getDicomContext()
         {
-            DicomContext c = context;
-            return c;
+            return context;
         }
 
         private File ensure(string path)

@@ -16,14 +16,12 @@ namespace lornevia.data.dicom
         public override int getResponsePrimitive()
         {
             // The response primitive number 38 differs from the indication's 37.
-            int primitive = 38;
-            return primitive;
+            return 38;
         }
 
         public override string getDataSetName()
         {
-            string name = "dicom:NActionResult";
-            return name;
+            return "dicom:NActionResult";
         }
 
         public override void setCommandElements()

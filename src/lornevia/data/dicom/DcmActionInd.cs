@@ -14,20 +14,17 @@ namespace lornevia.data.dicom
 
         public override string getDatasetName()
         {
-            string name = "dicom:NActionInformation";
-            return name;
+            return "dicom:NActionInformation";
         }
 
         public override int getResponsePrimitive()
         {
-            int primitive = 37;
-            return primitive;
+            return 37;
         }
 
         public virtual int getActionID()
         {
-            int id = this.actionID;
-            return id;
+            return this.actionID;
         }
 
         public override int[] getCommandElements()
@@ -35,8 +32,7 @@ namespace lornevia.data.dicom
             // Stores the value that element 5 holds, so getActionID returns
             // that action ID after this call.
             this.actionID = DcmDicomTk.msgGetCommandElementInt(this.peer, 5);
-            int[] elements = new int[] { 0, 1 };
-            return elements;
+            return new int[] { 0, 1 };
         }
     }
 }

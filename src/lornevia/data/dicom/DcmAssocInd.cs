@@ -407,8 +407,7 @@ namespace lornevia.data.dicom
 		[JavaFlags(4)]
 		public override int getResponsePrimitive()
 		{
-			int primitives = 0;
-			return primitives;
+			return 0;
 		}
 		
 		public virtual void  reject(int reason, bool permanent)
@@ -456,8 +455,7 @@ namespace lornevia.data.dicom
 			
 			public virtual DicomContext.ServiceInfo.PresentationContext matchAbstractSyntax(DcmAssocInd ind, DicomContext.ServiceInfo.PresentationContext[] supported, System.String abstractSyntax)
 			{
-				DicomContext.ServiceInfo.PresentationContext candidate = new PresentationContextIterator(abstractSyntax, supported);
-				return candidate;
+				return new PresentationContextIterator(abstractSyntax, supported);
 			}
 			
 			public virtual System.String matchTransferSyntax(DcmAssocInd ind, System.String abstractSyntax, System.String[] ppc, System.String[] suppc)

@@ -28,8 +28,7 @@ namespace lornevia.data.dicom
 		public override System.Object state()
 		{
 			// The state is the exception when one was recorded, otherwise the message result.
-			System.Object val_ = exception == null?(System.Object) msgResult:exception;
-			return val_;
+			return exception == null?(System.Object) msgResult:exception;
 		}
 		
 		public abstract bool isWarning();

@@ -10,8 +10,7 @@ namespace lornevia.data.dicom {
 		[JavaFlags(17)]
 		public int group()
 		{
-			int group = element.getGroup();
-			return group;
+			return element.getGroup();
 		}
 
 		/// <summary>

@@ -53,13 +53,11 @@ namespace lornevia.data.dicom {
 		{
 			virtual public int read(ByteBuffer dst)
 			{
-				int length = - 1;
-				return length;
+				return - 1;
 			}
 			virtual public bool isOpen()
 			{
-				bool isOpen = true;
-				return isOpen;
+				return true;
 			}
 			virtual public void  close()
 			{
@@ -82,14 +80,12 @@ namespace lornevia.data.dicom {
 		{
 			public virtual int lookupVR(int tag)
 			{
-				int vr = 0;
-				return vr;
+				return 0;
 			}
 
 			public virtual int lookupVR(int tag, System.String implClassUid)
 			{
-				int vr = 0;
-				return vr;
+				return 0;
 			}
 		}
 
@@ -224,8 +220,7 @@ namespace lornevia.data.dicom {
 		[JavaFlags(17)]
 		public System.String transferSyntax()
 		{
-			System.String transferSyntaxUid = inner.getTransferSyntaxUid();
-			return transferSyntaxUid;
+			return inner.getTransferSyntaxUid();
 		}
 
 		/// <summary>  Checks if the reader stayed on set item terminator tag.
@@ -234,72 +229,62 @@ namespace lornevia.data.dicom {
 		[JavaFlags(17)]
 		public bool isEndOfSet()
 		{
-			bool endOfset = state == stateEndOfSet;
-			return endOfset;
+			return state == stateEndOfSet;
 		}
 
 		[JavaFlags(17)]
 		public bool isMetainfo()
 		{
-			bool isMetainfo = state == stateMetainfo;
-			return isMetainfo;
+			return state == stateMetainfo;
 		}
 
 		[JavaFlags(17)]
 		public bool isSequence()
 		{
-			bool isSQ = element.isSequence();
-			return isSQ;
+			return element.isSequence();
 		}
 
 		[JavaFlags(17)]
 		public bool isSequenceEnd() 
 		{
-			bool isSequenceEnd = element.getTag() == sequenceEnd;
-			return isSequenceEnd;
+			return element.getTag() == sequenceEnd;
 		}
 
 		[JavaFlags(17)]
 		public bool isSequenceItem()
 		{
-			bool isSequenceItem = element.getTag() == itemStart;
-			return isSequenceItem;
+			return element.getTag() == itemStart;
 		}
 
 		[JavaFlags(17)]
 		public bool isSequenceItemEnd()
 		{
-			bool isItemEnd = element.getTag() == itemEnd;
-			return isItemEnd;
+			return element.getTag() == itemEnd;
 		}
 
 		[JavaFlags(17)]
 		public bool isPixelData()
 		{
 			// Pixel data is recognised only at the top level, not inside a sequence item.
-			bool isPixelData = nesting() == 0 && tag() == pixelDataTag;
-			return isPixelData;
+			return nesting() == 0 && tag() == pixelDataTag;
 		}
 
 		[JavaFlags(17)]
 		public int nesting()
 		{
-			int nesting = inner.getNestingLevel();
-			return nesting;
+			return inner.getNestingLevel();
 		}
 
 		[JavaFlags(17)]
 		public bool isPixelGroup()
 		{
-			bool isPixelGroup = nesting() == 0 && group() == pixelGroup;
-			return isPixelGroup;
+			return nesting() == 0 && group() == pixelGroup;
 		}
 
 		[JavaFlags(17)]
 		public bool isEof()
 		{
-			bool eof = this.eof;
-			return eof;
+			return this.eof;
 		}
 
 		[JavaFlags(17)]
@@ -307,30 +292,26 @@ namespace lornevia.data.dicom {
 		{
 			int vridx = IntTuple.indexOf(vr2VR, element.getVr());
 			// A code with no entry in the table maps to None.
-			ValueRepresentation vr = vridx >= 0?vr2VR[vridx].vr:ValueRepresentation.None;
-			return vr;
+			return vridx >= 0?vr2VR[vridx].vr:ValueRepresentation.None;
 		}
 		
 
 		[JavaFlags(17)]
 		public int vrcode()
 		{
-			int vr = element.getVr();
-			return vr;
+			return element.getVr();
 		}
 
 		[JavaFlags(17)]
 		public int tag()
 		{
-			int tag = element.getTag();
-			return tag;
+			return element.getTag();
 		}
 
 		[JavaFlags(17)]
 		public int length()
 		{
-			int length = (int) element.getLength();
-			return length;
+			return (int) element.getLength();
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -358,8 +339,7 @@ namespace lornevia.data.dicom {
 		{
 			// value() is called first so the string is decoded from a loaded value.
 			value(); // make element's value loaded
-			System.String s = element.getStringValue();
-			return s;
+			return element.getStringValue();
 		}
 
 		// methods to access payloads //
@@ -377,8 +357,7 @@ namespace lornevia.data.dicom {
 				channel = (DcmInputChannel) bis.channel();
 				// The bulk reads directly from the channel, starting at its current position, for
 				// br bytes.
-				DcmEncodedBulk pixels = new DcmEncodedBulk(channel, inner.getTransferSyntaxUid(), count, frameSize, bis.channelPosition(), br);
-				return pixels;
+				return new DcmEncodedBulk(channel, inner.getTransferSyntaxUid(), count, frameSize, bis.channelPosition(), br);
 			}
 			// Returns null when the buffered input does not sit on a DcmInputChannel.
 			return null;
@@ -763,8 +742,7 @@ namespace lornevia.data.dicom {
 		{
 			int vridx = IntTuple.indexOf(VR2vr, vr.intValue());
 			// A VR missing from the table is written with code 0.
-			int vrcode = vridx >= 0?VR2vr[vridx].vrcode:0;
-			return vrcode;
+			return vridx >= 0?VR2vr[vridx].vrcode:0;
 		}
 
 
@@ -795,8 +773,7 @@ namespace lornevia.data.dicom {
 			{
 				// Compares by subtraction, which assumes the keys are far enough apart not to
 				// overflow.
-				int x = key - ((IntTuple) o).key;
-				return x;
+				return key - ((IntTuple) o).key;
 			}
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[JavaFlags(4227077)]

@@ -48,8 +48,7 @@ namespace lornevia.data.dicom {
 		/// </returns>
 		public virtual System.String accept(System.String sopClassUID, System.String sopInstanceUID, System.Object sender) {
 			// Proposes "<path>I<sopInstanceUID>"; the storage provider may not use this name.
-			System.String dcmfile = "" + this.path + 'I' + sopInstanceUID;
-			return dcmfile;
+			return "" + this.path + 'I' + sopInstanceUID;
 		}
 		
 		public virtual void  add(System.String file) {

@@ -135,8 +135,7 @@ namespace lornevia.data.dicom
 		/// <throws>  IOException if an IO error </throws>
 		public virtual long writePixels(long len, long buffer)
 		{
-			long bytecount = DcmDicomTk.dcmEncWritePixels(peer, len, buffer);
-			return bytecount;
+			return DcmDicomTk.dcmEncWritePixels(peer, len, buffer);
 		}
 		
 		/// <summary> Adds a new item to a sequence attribute.

@@ -74,8 +74,7 @@ namespace lornevia.data.dicom
 		
 		public override System.String getDataSetName()
 		{
-			System.String df = "dicom:CFindResult";
-			return df;
+			return "dicom:CFindResult";
 		}
 		private FindResult currentResult;
 		

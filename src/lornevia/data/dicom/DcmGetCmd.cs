@@ -65,8 +65,7 @@ namespace lornevia.data.dicom
 		
 		public override System.String getDataSetName()
 		{
-			System.String df = "dicom:DcmMsgResult";
-			return df;
+			return "dicom:DcmMsgResult";
 		}
 		public override void  onPrimitive(int prim)
 		{

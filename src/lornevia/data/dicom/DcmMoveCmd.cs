@@ -19,8 +19,7 @@ namespace lornevia.data.dicom
 		}
 		public override System.String getDataSetName()
 		{
-			System.String df = "dicom:CMoveResult";
-			return df;
+			return "dicom:CMoveResult";
 		}
 		public override void  onPrimitive(int prim)
 		{

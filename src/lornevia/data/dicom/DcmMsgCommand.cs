@@ -373,8 +373,7 @@ namespace lornevia.data.dicom
 		/// </summary>
 		public override bool isWarning()
 		{
-            bool isWarning = false;
-			return isWarning;
+            return false;
 		}
 		
 		public virtual void  onPrimitive(int prim)

@@ -40,8 +40,7 @@ namespace lornevia.data.dicom {
 	    this.dataSink = dataSink;
 	}
 	public virtual DcmReader.DcmReaderStatus getReader() {
-	    DcmReader.DcmReaderStatus _retval = this.reader;
-	    return _retval;
+	    return this.reader;
 	}
 	public virtual void setMessageListener(DcmSCP.MessageListener listener) {
 	    this.messageListener = listener;
@@ -50,8 +49,7 @@ namespace lornevia.data.dicom {
 	    this.postDataReadMessageListener = listener;
 	}
 	public virtual DicomAssociation getAssociation() {
-	    DicomAssociation _retval = this.assoc;
-	    return _retval;
+	    return this.assoc;
 	}
 	public virtual void setBulkProvider(DicomContext.BulkProvider provider) {
 	    this.bulkProvider = provider;
@@ -106,8 +104,7 @@ namespace lornevia.data.dicom {
 	    DcmReader dcmReader = new DcmReader();
 	    dcmReader.setDicomContext(this.assoc.getDicomContext());
 	    if (this.dataSink == null) {
-		DcmReader.DcmReaderStatus _retval = dcmReader.readDataSet(this.getIndicationData(), this.readStream, this.getInfo().transferSyntax);
-		return _retval;
+		return dcmReader.readDataSet(this.getIndicationData(), this.readStream, this.getInfo().transferSyntax);
 	    } else {
 		IndicationInfo info = this.getInfo();
 		this.dataSink.beginUpdate();
@@ -122,8 +119,7 @@ namespace lornevia.data.dicom {
 		    dcmReader.setBulkProvider(this.bulkProvider);
 		}
 		DcmReader.DcmReaderStatus status = dcmReader.readDataSet(this.dataSink, this.readStream, info.transferSyntax, info.sopClassUID);
-		DcmReader.DcmReaderStatus _retval = status;
-		return _retval;
+		return status;
 	    }
 	}
 	public virtual DataSet getIndicationData() {
@@ -142,8 +138,7 @@ namespace lornevia.data.dicom {
 		    throw new java.lang.IllegalStateException("The dataset '" + name + "' is not defined");
 		}
 	    }
-	    DataSet _retval = this.indicationData;
-	    return _retval;
+	    return this.indicationData;
 	}
 	/// <summary>
 	/// After a failure, state() yields the exception instead of the dataset.
@@ -152,16 +147,13 @@ namespace lornevia.data.dicom {
 	    if (this.exception != null) {
 		return this.exception;
 	    }
-	    Object _retval = this.getIndicationData();
-	    return _retval;
+	    return this.getIndicationData();
 	}
 	public override Object identity() {
-	    Object _retval = this.assoc;
-	    return _retval;
+	    return this.assoc;
 	}
 	public virtual String getDatasetName() {
-	    String _retval = "dicom:DcmMsgIndicationData";
-	    return _retval;
+	    return "dicom:DcmMsgIndicationData";
 	}
 	public virtual void processIndication() {
 	    if (this.handler != null) {
@@ -174,8 +166,7 @@ namespace lornevia.data.dicom {
 	    if (this.indicationInfo == null && this.peer != 0) {
 		this.indicationInfo = new IndicationInfo(this, this.peer);
 	    }
-	    IndicationInfo _retval = this.indicationInfo;
-	    return _retval;
+	    return this.indicationInfo;
 	}
 	public virtual void onRead() {
 	    // If the indication has not completed and there is no reader or it has finished,
@@ -222,8 +213,7 @@ namespace lornevia.data.dicom {
 		    next = (Result) this.resultQueue.remove(0);
 		}
 	    }
-	    Result _retval = next;
-	    return _retval;
+	    return next;
 	}
 	public virtual void onPrimitive(int primitive) {
 	    // Primitive 56 ends the indication as aborted. Any other primitive is only logged and
@@ -282,8 +272,7 @@ namespace lornevia.data.dicom {
 	    this.complete();
 	}
 	public virtual bool isActive() {
-	    bool _retval = (this.isCompleted() ^ true) == true;
-	    return _retval;
+	    return (this.isCompleted() ^ true) == true;
 	}
 	public virtual DcmIO getWriteStream() {
 	    // The write stream is opened lazily on the same peer's data stream and reused for every
@@ -291,12 +280,10 @@ namespace lornevia.data.dicom {
 	    if (this.writeStream == null) {
 		this.writeStream = new DcmIO(DcmDicomTk.msgGetDataStream(this.peer));
 	    }
-	    DcmIO _retval = this.writeStream;
-	    return _retval;
+	    return this.writeStream;
 	}
 	public virtual int[] getCommandElements() {
-	    int[] _retval = null;
-	    return _retval;
+	    return null;
 	}
 	public virtual void post(Result res) {
 	    // Posts after completion are ignored and do not wake the association.
@@ -346,8 +333,7 @@ namespace lornevia.data.dicom {
 		this.status = status;
 	    }
 	    public virtual bool isSent() {
-		bool _retval = this.sent;
-		return _retval;
+		return this.sent;
 	    }
 	    public virtual void send(DcmMsgIndication indication) {
 		if (this.sent) {

@@ -61,8 +61,7 @@ namespace lornevia.data.dicom
 
 		private DcmMsgNavigator.Relay relay()
 		{
-			DcmMsgNavigator.Relay relay = (DcmMsgNavigator.Relay) base.relay;
-			return relay;
+			return (DcmMsgNavigator.Relay) base.relay;
 		}
 
 		public override void readTo(DataCluster destination)
@@ -77,14 +76,12 @@ namespace lornevia.data.dicom
 
 		public override DataCluster cluster()
 		{
-			DataCluster cluster = relay().cluster;
-			return cluster;
+			return relay().cluster;
 		}
 
 		public override string source()
 		{
-			string source = relay().source;
-			return source;
+			return relay().source;
 		}
 
 		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base(cluster.getRoot(), new DcmMsgNavigator.Relay(cluster, errhan, dsn))
@@ -487,14 +484,12 @@ namespace lornevia.data.dicom
 
 				public override object state()
 				{
-					object exception = this.exception;
-					return exception;
+					return this.exception;
 				}
 
 				public override object identity()
 				{
-					object originator = this.originator;
-					return originator;
+					return this.originator;
 				}
 
 				public virtual void cancel(ActiveNavigator originator)

@@ -173,8 +173,7 @@ namespace lornevia.data.dicom
 		
 		public override System.Object MemberwiseClone()
 		{
-			System.Object clone = new DcmNavigator(this);
-			return clone;
+			return new DcmNavigator(this);
 		}
 		
 		/* --- DataNavigator specializations ---------------------- */

@@ -53,8 +53,7 @@ namespace lornevia.data.dicom
 		/// </returns>
 		public override System.String ToString()
 		{
-			System.String s = "Release";
-			return s;
+			return "Release";
 		}
 	}
 }

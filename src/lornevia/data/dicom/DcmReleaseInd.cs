@@ -44,8 +44,7 @@ namespace lornevia.data.dicom
 		{
 			// Returns zero because the response primitive has already been sent directly in
 			// processIndication.
-			int prim = 0;
-			return prim;
+			return 0;
 		}
 		
 		/// <summary> 
@@ -56,8 +55,7 @@ namespace lornevia.data.dicom
 		/// </returns>
 		public override System.String ToString()
 		{
-			System.String s = "Release Indication";
-			return s;
+			return "Release Indication";
 		}
 	}
 }

@@ -202,8 +202,7 @@ namespace lornevia.data.dicom
         /// </summary>
         public virtual DcmOperationResult echo()
         {
-            DcmOperationResult operationResult = echo(null, true);
-            return operationResult;
+            return echo(null, true);
         }
 
         public virtual DcmOperationResult echo(

@@ -20,8 +20,7 @@ namespace lornevia.data.dicom
         [JavaFlags(4)]
         public override string getDataSetName()
         {
-            string dataSetName = "dicom:DcmMsgResult";
-            return dataSetName;
+            return "dicom:DcmMsgResult";
         }
 
         public override void onPrimitive(

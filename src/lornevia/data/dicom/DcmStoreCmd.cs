@@ -441,8 +441,7 @@ namespace lornevia.data.dicom
 		/// </summary>
 		public override bool succeded()
 		{
-			bool succeed = (base.succeded() || isWarning()) ? true : false;
-			return succeed;
+			return (base.succeded() || isWarning()) ? true : false;
 		}
 
 		/// <summary>

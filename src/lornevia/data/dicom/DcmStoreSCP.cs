@@ -430,8 +430,7 @@ namespace lornevia.data.dicom
                     Object state = this.state();
                     // A comment is produced only when the state is an exception, and then it is
                     // that exception's message. Otherwise the comment is null.
-                    String s = state != null && state is java.lang.Exception ? ((java.lang.Exception) state).getMessage() : null;
-                    return s;
+                    return state != null && state is java.lang.Exception ? ((java.lang.Exception) state).getMessage() : null;
                 }
 
                 public override Object identity()

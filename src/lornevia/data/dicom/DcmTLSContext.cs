@@ -113,14 +113,12 @@ namespace lornevia.data.dicom
 
 		public virtual long getClientTLSContextHandle()
 		{
-			long tlsClientContextHandle = this.tlsClientContextHandle;
-			return tlsClientContextHandle;
+			return this.tlsClientContextHandle;
 		}
 
 		public virtual long getServerTLSContextHandle()
 		{
-			long tlsServerContextHandle = this.tlsServerContextHandle;
-			return tlsServerContextHandle;
+			return this.tlsServerContextHandle;
 		}
 
 		private long tlsClientContextHandle;

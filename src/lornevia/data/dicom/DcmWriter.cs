@@ -143,8 +143,7 @@ namespace lornevia.data.dicom
 					temp[i] = (data.model.Bulk) _bulkArray[i];
 				}
 				
-				data.model.Bulk[] theArray = temp;
-				return theArray;
+				return temp;
 			}
 			
 			/// <summary>
@@ -546,8 +545,7 @@ namespace lornevia.data.dicom
 				
 				public virtual long bytesRemaining()
 				{
-					long remaining = len - offset;
-					return remaining;
+					return len - offset;
 				}
 			}
 			
@@ -588,8 +586,7 @@ namespace lornevia.data.dicom
 				
 				public override System.String getTS()
 				{
-					System.String empty = "";
-					return empty;
+					return "";
 				}
 				
 				public override bool isAvailable()
@@ -639,8 +636,7 @@ namespace lornevia.data.dicom
 				
 				public override int getLength()
 				{
-					int length = len;
-					return length;
+					return len;
 				}
 				
 				public override System.String getTS()
@@ -1140,8 +1136,7 @@ namespace lornevia.data.dicom
 		
 		public virtual System.String getFile()
 		{
-			System.String file = fileName;
-			return file;
+			return fileName;
 		}
 		public virtual void  beginDataset(System.String type)
 		{
@@ -1520,8 +1515,7 @@ namespace lornevia.data.dicom
 		
         private DcmWriter me()
 		{
-			DcmWriter dw = this;
-			return dw;
+			return this;
 		}
 		[VJ.JavaFlags(0x4)]
 		public virtual long getData()

@@ -18,8 +18,7 @@ namespace lornevia.data.dicom
 
 		public virtual bool found(string fileName, DcmFileInfo fileInfo)
 		{
-			bool b = ((DicomFindFileHandler)handler).Invoke(fileName, fileInfo);
-			return b;
+			return ((DicomFindFileHandler)handler).Invoke(fileName, fileInfo);
 		}
 	}
 }

@@ -97,8 +97,7 @@ namespace lornevia.data.dicom
 				public virtual long beginWrite(int len)
 				{
 					this.@lock = true;
-					long a = this.address() + this.written;
-					return a;
+					return this.address() + this.written;
 				}
 				
 				public virtual bool endWrite(int len, bool last)
@@ -207,20 +206,17 @@ namespace lornevia.data.dicom
 				
 				public virtual string getFileName()
 				{
-					string name = this.getTarget().filename();
-					return name;
+					return this.getTarget().filename();
 				}
 				
 				public virtual int getOffset()
 				{
-					int offset = this.getTarget().offset();
-					return offset;
+					return this.getTarget().offset();
 				}
 				
 				public virtual int getLength()
 				{
-					int len = this.getTarget().length();
-					return len;
+					return this.getTarget().length();
 				}
 				
 				public virtual long obtainAddress()
@@ -228,8 +224,7 @@ namespace lornevia.data.dicom
 					// Each obtainAddress must be matched by one releaseAddress. The mapping is
 					// dropped when the count reaches zero.
 					this.refCount++;
-					long a = this.address();
-					return a;
+					return this.address();
 				}
 				
 				public virtual void  releaseAddress()
@@ -311,8 +306,7 @@ namespace lornevia.data.dicom
 						
 			public virtual DicomContext.BulkProvider getBulkProvider()
 			{
-				DicomContext.BulkProvider self = this;
-				return self;
+				return this;
 			}
 			
 			/// <summary>
@@ -375,8 +369,7 @@ namespace lornevia.data.dicom
 						this.image = (lornevia.data.model.DataNode) this.image.children().get(0);
 					}
 				}
-				lornevia.data.model.DataNode leaf = this.image;
-				return leaf;
+				return this.image;
 			}
 						
 			private void  transferToSink()
@@ -412,8 +405,7 @@ namespace lornevia.data.dicom
 						
 			public virtual int[] getOffendingElements()
 			{
-				int[] elements = null;
-				return elements;
+				return null;
 			}
 						
 			public virtual string getComment()
@@ -432,8 +424,7 @@ namespace lornevia.data.dicom
 						
 			private lornevia.toolkit.imaging.ImagingConnection connection()
 			{
-				lornevia.toolkit.imaging.ImagingConnection conn = (lornevia.toolkit.imaging.ImagingConnection) this.provider.factory.get("#Toolkit");
-				return conn;
+				return (lornevia.toolkit.imaging.ImagingConnection) this.provider.factory.get("#Toolkit");
 			}
 		}
 	}

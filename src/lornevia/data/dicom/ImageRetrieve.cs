@@ -68,8 +68,7 @@ namespace lornevia.data.dicom
 				
 		public virtual string getTransferSyntax()
 		{
-			string ts = this.relay.getTransferSyntax();
-			return ts;
+			return this.relay.getTransferSyntax();
 		}
 				
 		public override object state()
@@ -81,8 +80,7 @@ namespace lornevia.data.dicom
 				
 		public override object identity()
 		{
-			object ident = this.relay.host;
-			return ident;
+			return this.relay.host;
 		}
 				
 		public virtual string getReference()
@@ -211,14 +209,12 @@ namespace lornevia.data.dicom
 				// A trailing '@' is appended, so splitString yields an extra empty token after the
 				// remote address.
 				s.append(scuInfo.presAddress).append("@");
-				string r = s.ToString();
-				return r;
+				return s.ToString();
 			}
 						
 			private java.lang.Exception getException()
 			{
-				java.lang.Exception e = this.ex;
-				return e;
+				return this.ex;
 			}
 						
 			public virtual void retrieve()
@@ -455,8 +451,7 @@ namespace lornevia.data.dicom
 				// A frame number past the received frames returns null rather than throwing.
 				if (frameNo >= this.bulks.size())
 					return null;
-				lornevia.data.model.Bulk bulk = (lornevia.data.model.Bulk) this.bulks.get(frameNo);
-				return bulk;
+				return (lornevia.data.model.Bulk) this.bulks.get(frameNo);
 			}
 						
 			private void  transferDataSet(DataSet data, DataTransformer sink)
@@ -527,14 +522,12 @@ namespace lornevia.data.dicom
 								
 				public override object state()
 				{
-					object state = null;
-					return state;
+					return null;
 				}
 								
 				public override object identity()
 				{
-					object ident = null;
-					return ident;
+					return null;
 				}
 								
 				public virtual void  gotIt()

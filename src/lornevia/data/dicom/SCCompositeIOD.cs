@@ -60,8 +60,7 @@ namespace lornevia.data.dicom
 			{
 				doReturn = 1;
 			}
-			bool b = doReturn != 0;
-			return b;
+			return doReturn != 0;
 		}
 	}
 }

@@ -60,8 +60,7 @@ namespace lornevia.data.imageio
 
             public override Object MemberwiseClone()
             {
-                Object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
             public override String ToString()
             {

@@ -55,8 +55,7 @@ namespace lornevia.data.imageio
 
         public override String source()
         {
-            String source = "Image files";
-            return source;
+            return "Image files";
         }
 
         public ImageNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, String[] dsn) : base(cluster.getRoot(), new Relay(cluster, errhan, dsn))
@@ -72,8 +71,7 @@ namespace lornevia.data.imageio
         /// </summary>
         public override Object MemberwiseClone()
         {
-            Object clone = new ImageNavigator(this);
-            return clone;
+            return new ImageNavigator(this);
         }
 	}
 }

@@ -66,8 +66,7 @@ namespace lornevia.data.imageio
 
             public virtual String getSopClass()
             {
-                String sopClass = this.sopClass;
-                return sopClass;
+                return this.sopClass;
             }
             /// <summary>
             /// Each call draws four fresh UIDs from the shared static uidFactory, so every file
@@ -102,8 +101,7 @@ namespace lornevia.data.imageio
             }
             public virtual Object MemberwiseClone()
             {
-                Object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
             public override String ToString()
             {

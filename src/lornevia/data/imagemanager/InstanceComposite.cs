@@ -48,20 +48,17 @@ namespace lornevia.data.imagemanager
 
 		public virtual System.String getSopInstanceUID()
 		{
-			System.String getSopInstanceUID_ret = (System.String) getAt(lornevia.data.dicom.Dicom.sopInstanceUid, 0, null);
-			return getSopInstanceUID_ret;
+			return (System.String) getAt(lornevia.data.dicom.Dicom.sopInstanceUid, 0, null);
 		}
 
 		public virtual System.String getSeriesUID()
 		{
-			System.String getSeriesUID_ret = (System.String) getAt(lornevia.data.dicom.Dicom.seriesInstanceUid, 0, null);
-			return getSeriesUID_ret;
+			return (System.String) getAt(lornevia.data.dicom.Dicom.seriesInstanceUid, 0, null);
 		}
 
 		public virtual System.String getStudyUID()
 		{
-			System.String getStudyUID_ret = (System.String) getAt(lornevia.data.dicom.Dicom.studyInstanceUid, 0, null);
-			return getStudyUID_ret;
+			return (System.String) getAt(lornevia.data.dicom.Dicom.studyInstanceUid, 0, null);
 		}
 
 		/// <summary>
@@ -118,8 +115,7 @@ namespace lornevia.data.imagemanager
 
 		public virtual java.util.Iterator iterator()
 		{
-			java.util.Iterator iterator_ret = new InstanceComposite.CompositeIterator(this);
-			return iterator_ret;
+			return new InstanceComposite.CompositeIterator(this);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -127,15 +123,13 @@ namespace lornevia.data.imagemanager
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object MemberwiseClone_ret = base.MemberwiseClone();
-			return MemberwiseClone_ret;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String ToString_ret = ObjectImpl.jloToString(this);
-			return ToString_ret;
+			return ObjectImpl.jloToString(this);
 		}
 
 		[com.ms.vjsharp.cor.JavaInterfaces("1;java/util/Iterator;")]
@@ -208,8 +202,7 @@ namespace lornevia.data.imagemanager
 
 			public virtual System.Object next()
 			{
-				System.Object next_ret = inner.next();
-				return next_ret;
+				return inner.next();
 			}
 
 			public virtual void remove()
@@ -222,15 +215,13 @@ namespace lornevia.data.imagemanager
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object MemberwiseClone_ret = base.MemberwiseClone();
-				return MemberwiseClone_ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ToString_ret = ObjectImpl.jloToString(this);
-				return ToString_ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

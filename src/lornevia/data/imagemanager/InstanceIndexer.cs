@@ -152,8 +152,7 @@ namespace lornevia.data.imagemanager
 
 		public virtual InstanceIndexer.DicomSink addDicomStream(System.String sopInstanceUid, System.String transferSyntax, System.String sopClassUid)
 		{
-			InstanceIndexer.DicomSink addDicomStream_ret = new InstanceIndexer.FileDicomSink(this, sopInstanceUid, transferSyntax, sopClassUid);
-			return addDicomStream_ret;
+			return new InstanceIndexer.FileDicomSink(this, sopInstanceUid, transferSyntax, sopClassUid);
 		}
 
 		/// <summary>
@@ -201,15 +200,13 @@ namespace lornevia.data.imagemanager
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object MemberwiseClone_ret = base.MemberwiseClone();
-			return MemberwiseClone_ret;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String ToString_ret = ObjectImpl.jloToString(this);
-			return ToString_ret;
+			return ObjectImpl.jloToString(this);
 		}
 
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/imagemanager/IndexerSchema+FindListener;")]
@@ -254,15 +251,13 @@ namespace lornevia.data.imagemanager
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object MemberwiseClone_ret = base.MemberwiseClone();
-				return MemberwiseClone_ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ToString_ret = ObjectImpl.jloToString(this);
-				return ToString_ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -466,8 +461,7 @@ namespace lornevia.data.imagemanager
 				System.String fileUri = res.getStringAt(Dicom.referencedDataUri, 0);
 				instances.put(uid, fileUri);
 				series.put(res.getStringAt(Dicom.seriesInstanceUid, 0), res.getStringAt(Dicom.studyInstanceUid, 0));
-				bool processResult_ret = true;
-				return processResult_ret;
+				return true;
 			}
 
 			public virtual void delete()
@@ -592,15 +586,13 @@ namespace lornevia.data.imagemanager
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object MemberwiseClone_ret = base.MemberwiseClone();
-				return MemberwiseClone_ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ToString_ret = ObjectImpl.jloToString(this);
-				return ToString_ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 

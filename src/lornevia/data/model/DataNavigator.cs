@@ -82,8 +82,7 @@ namespace lornevia.data.model
 			public new object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -124,8 +123,7 @@ namespace lornevia.data.model
 			public virtual new object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -199,8 +197,7 @@ namespace lornevia.data.model
 			public virtual new object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -347,8 +344,7 @@ namespace lornevia.data.model
 			public virtual new object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -406,30 +402,26 @@ namespace lornevia.data.model
 
 		public override System.Object MemberwiseClone()
 		{
-			System.Object clone = new lornevia.data.model.DataNavigator(this);
-			return clone;
+			return new lornevia.data.model.DataNavigator(this);
 		}
 
 		[JavaFlags(4)]
 		public virtual DataNavigator.Node createNode(DataNavigator.Relay relay, DataNavigator.Node parent, DataEntity entity)
 		{
-			DataNavigator.Node node = new DataNavigator.Node(parent, entity);
-			return node;
+			return new DataNavigator.Node(parent, entity);
 		}
 
 		[JavaFlags(4)]
 		public virtual DataNavigator.Node createNode(DataNavigator.Node parent, DataNavigator.Node other)
 		{
-			DataNavigator.Node node = new DataNavigator.Node(parent, other);
-			return node;
+			return new DataNavigator.Node(parent, other);
 		}
 
 		public virtual DataEntity dataEntity()
 		{
 			// The infospace's null data set stands for "no entity" and is given back as null, the
 			// same as having no node.
-			DataEntity entity = this.node == null || this.node.dataEntity == this.relay.none() ? null : this.node.dataEntity;
-			return entity;
+			return this.node == null || this.node.dataEntity == this.relay.none() ? null : this.node.dataEntity;
 		}
 
 		public virtual bool getVerbose()

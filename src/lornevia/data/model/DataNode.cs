@@ -35,8 +35,7 @@ namespace lornevia.data.model
 		{
 			// Delegates to the copy constructor, so the clone starts with its own empty child
 			// list.
-			System.Object clone = new DataNode(this);
-			return clone;
+			return new DataNode(this);
 		}
 		
 		/// <summary> 

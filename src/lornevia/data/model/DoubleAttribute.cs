@@ -323,8 +323,7 @@ namespace lornevia.data.model {
 		public override int compareTo(object value) {
 			int baseResult = base.compareTo(value);
 			if (baseResult != 2147483647) {
-				int early = baseResult;
-				return early;
+				return baseResult;
 			}
 			var other = (DoubleAttribute) value;
 			int limit = _count;
@@ -336,8 +335,7 @@ namespace lornevia.data.model {
 				// equal prefixes the shorter list sorts first.
 				double diff = values[index] - other.values[index];
 				if (diff != 0d) {
-					int sign = (!(diff > 0d)) ? -1 : 1;
-					return sign;
+					return (!(diff > 0d)) ? -1 : 1;
 				}
 			}
 			int countOrder;

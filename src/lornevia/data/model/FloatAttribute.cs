@@ -275,8 +275,7 @@ namespace lornevia.data.model {
 		public override int compareTo(object value) {
 			int baseResult = base.compareTo(value);
 			if (baseResult != 2147483647) {
-				int early = baseResult;
-				return early;
+				return baseResult;
 			}
 			// The base comparison returns 2147483647 when undecided; then values are ordered
 			// element-wise, shorter list first on an equal prefix.
@@ -288,8 +287,7 @@ namespace lornevia.data.model {
 			for (int index = 0; index < limit; index++) {
 				float diff = values[index] - other.values[index];
 				if (diff != 0f) {
-					int sign = (!(diff > 0f)) ? -1 : 1;
-					return sign;
+					return (!(diff > 0f)) ? -1 : 1;
 				}
 			}
 			int countOrder;

@@ -124,8 +124,7 @@ namespace lornevia.data.model
 		* Technical users may need it, beware of their irresponsibility. */
 		public PrivateGroupManager getPrivateGroupDictionary()
 		{
-			PrivateGroupManager r = infospace.getPrivateGroupDictionary();
-			return r;
+			return infospace.getPrivateGroupDictionary();
 		}
 
 		/* Obtain a PrivateGroupDefinition that is essentially a mapping
@@ -139,13 +138,11 @@ namespace lornevia.data.model
 		public virtual PrivateGroupDefinition getPrivateGroupDefinition(int origTag, string creatorName, bool noMapping, bool dicom)
 		{
 			PrivateGroupManager manager = infospace.getPrivateGroupDictionary();
-			PrivateGroupDefinition r = manager.getDefinition(this, origTag, creatorName, noMapping, dicom);
-			return r;
+			return manager.getDefinition(this, origTag, creatorName, noMapping, dicom);
 		}
 		public virtual PrivateGroupDefinition getPrivateGroupDefinition(int origTag, string creatorName)
 		{
-			PrivateGroupDefinition r = this.getPrivateGroupDefinition(origTag, creatorName, false, true);
-			return r;
+			return this.getPrivateGroupDefinition(origTag, creatorName, false, true);
 		}
 
 		//////////////////////////////////////////////////////////
@@ -336,29 +333,24 @@ namespace lornevia.data.model
 		}
 		public virtual lornevia.xml.XmlNameTable getNameTable()
 		{
-			lornevia.xml.XmlNameTable r = nameTable;
-			return r;
+			return nameTable;
 		}
 		public virtual string getBaseURI()
 		{
-			string r = baseUri;
-			return r;
+			return baseUri;
 		}
 		public virtual string getNamespace()
 		{
-			string r = nameSpace;
-			return r;
+			return nameSpace;
 		}
 		public virtual string @namespace()
 		{
-			string r = nameSpace;
-			return r;
+			return nameSpace;
 		}
 
 		public virtual Infospace getInfospace()
 		{
-			Infospace r = infospace;
-			return r;
+			return infospace;
 		}
 		public virtual void  setNamespace(string uri)
 		{
@@ -439,8 +431,7 @@ namespace lornevia.data.model
 		/// are updated to the actual state. </summary>
 		public virtual bool isConfigured()
 		{
-			bool r = configured;
-			return r;
+			return configured;
 		}
 
 		/// <summary>Invalidate internal datachains, next reconfigure will force full update. </summary>
@@ -537,8 +528,7 @@ namespace lornevia.data.model
 		}
 		public virtual AttributeDefinition getAttributeDefinition(int tag)
 		{
-			AttributeDefinition r = (AttributeDefinition) attributes.get(new java.lang.Integer(tag));
-			return r;
+			return (AttributeDefinition) attributes.get(new java.lang.Integer(tag));
 		}
 		public virtual ModuleDefinition getModuleDefinition(string name)
 		{
@@ -570,23 +560,20 @@ namespace lornevia.data.model
 		{
 			lock (@lock)
 			{
-				ModalityDefinition r = modalities == null?null:(ModalityDefinition) modalities.get(sopClass);
-				return r;
+				return modalities == null?null:(ModalityDefinition) modalities.get(sopClass);
 			}
 		}
 		public virtual SchemaDefinition getSchemaDefinition(string name)
 		{
 			lock (@lock)
 			{
-				SchemaDefinition r = _schemas == null?null:(SchemaDefinition) _schemas.get(name);
-				return r;
+				return _schemas == null?null:(SchemaDefinition) _schemas.get(name);
 			}
 		}
 		public virtual java.util.Collection getAttributeDefinitions()
 		{
 			// Read-only view over the live map; later adds show through it.
-			java.util.Collection r = java.util.Collections.unmodifiableCollection(attributes.values());
-			return r;
+			return java.util.Collections.unmodifiableCollection(attributes.values());
 		}
 		public virtual AttributeDefinitionAccessor AttributeDefinitions
 		{
@@ -605,8 +592,7 @@ namespace lornevia.data.model
 		/* Access point to dataset definitions */
 		public virtual java.util.Collection getDataSetDefinitions()
 		{
-			java.util.Collection r = java.util.Collections.unmodifiableCollection(datasets.values());
-			return r;
+			return java.util.Collections.unmodifiableCollection(datasets.values());
 		}
 		public virtual DataSetDefinitionAccessor DataSetDefinitions
 		{
@@ -623,8 +609,7 @@ namespace lornevia.data.model
 		/* Access point to module definitions */
 		public virtual java.util.Collection getModuleDefinitions()
 		{
-			java.util.Collection r = java.util.Collections.unmodifiableCollection(modules.values());
-			return r;
+			return java.util.Collections.unmodifiableCollection(modules.values());
 		}
 		public virtual ModuleDefinitionAccessor ModuleDefinitions
 		{
@@ -716,8 +701,7 @@ namespace lornevia.data.model
 		* will be unassociated with any parent dataset, and entity XML name will be null. */
 		public virtual DataAttribute createDataAttribute(string name)
 		{
-			DataAttribute r = this.createDataAttribute(name, 0);
-			return r;
+			return this.createDataAttribute(name, 0);
 		}
 
 		/* Create a DataAttribute instance for the given attribute name. The created instance
@@ -728,16 +712,14 @@ namespace lornevia.data.model
 			AttributeDefinition definition = this.getAttributeDefinition(name);
 			if (definition == null)
 				throw new NoSuchElementException("Unresolved attribute definition.");
-			DataAttribute r = createDataAttribute(definition, typeCode);
-			return r;
+			return createDataAttribute(definition, typeCode);
 		}
 
 		/* Create a DataAttribute instance for the given tag number. The created instance
 		* will be unassociated with any parent dataset, and entity XML name will be null. */
 		public virtual DataAttribute createDataAttribute(int tag)
 		{
-			DataAttribute r = this.createDataAttribute(tag, 0);
-			return r;
+			return this.createDataAttribute(tag, 0);
 		}
 
 		/* Create a DataAttribute instance for the given tag number. The created instance
@@ -748,8 +730,7 @@ namespace lornevia.data.model
 			AttributeDefinition definition = this.getAttributeDefinition(tag);
 			if (definition == null)
 				throw new NoSuchElementException("Unknown attribute definition.");
-			DataAttribute r = createDataAttribute(definition, typeCode);
-			return r;
+			return createDataAttribute(definition, typeCode);
 		}
 
 		/* Create a DataAttribute instance for the given AttributeDefinition. The created instance
@@ -823,8 +804,7 @@ namespace lornevia.data.model
 			DataSetDefinition definition = this.getDataSetDefinition(name);
 			if (definition == null)
 				throw new NoSuchElementException("Unresolved dataset definition name.");
-			DataSet r = createDataSet(definition);
-			return r;
+			return createDataSet(definition);
 		}
 
 		/* Create a DataSet instance for the given DataSetDefinition. */
@@ -861,14 +841,12 @@ namespace lornevia.data.model
 			if (!dad.validate())
 				throw new java.lang.IllegalArgumentException("Invalid attribute definition.");
 			this.add(dad);
-			AttributeDefinition r = dad;
-			return r;
+			return dad;
 		}
 
 		public virtual AttributeDefinition addAttributeDefinition(int tag, int typeCode, int minOccurs, int maxOccurs)
 		{
-			AttributeDefinition r = this.addAttributeDefinition(null, tag, typeCode, minOccurs, maxOccurs);
-			return r;
+			return this.addAttributeDefinition(null, tag, typeCode, minOccurs, maxOccurs);
 		}
 
 		/* Convenience method to make a new dataset definition from its typical attributes.
@@ -885,8 +863,7 @@ namespace lornevia.data.model
 			dsd.setBase(@base);
 			dsd.setParent(null);
 			this.add(dsd);
-			DataSetDefinition r = dsd;
-			return r;
+			return dsd;
 		}
 
 		public virtual DataSetDefinition addDataNodeDefinition(string name, DataSetDefinition @base, DataSetDefinition parent)
@@ -903,8 +880,7 @@ namespace lornevia.data.model
 			dsd.setBase(@base);
 			dsd.setParent(parent);
 			this.add(dsd);
-			DataSetDefinition r = dsd;
-			return r;
+			return dsd;
 		}
 
 		/* Convenience method to return (creating if necessary) a module definition object. */
@@ -927,15 +903,13 @@ namespace lornevia.data.model
 		/* Generate default attribute name. */
 		private static string generateAttributeName()
 		{
-			string r = generateName("*");
-			return r;
+			return generateName("*");
 		}
 
 		/* Generate default dataset name. */
 		private static string generateDataSetName()
 		{
-			string r = generateName("#");
-			return r;
+			return generateName("#");
 		}
 
 		/* ----- DCM-AOM-DAM-DSM auxiliaries ------ */
@@ -956,8 +930,7 @@ namespace lornevia.data.model
 			// Left-pads the hex counter to eight digits after the prefix; for example the counter
 			// 26 is "1a", so the name becomes "*0000001a". A counter past eight hex digits would
 			// make Substring throw, because hex.Length would exceed the pad length.
-			string r = new java.lang.StringBuffer(pfx).append("00000000".Substring(hex.Length)).append(hex).ToString();
-			return r;
+			return new java.lang.StringBuffer(pfx).append("00000000".Substring(hex.Length)).append(hex).ToString();
 		}
 
 		/// <summary>Prohibit transient properties for this dictionary. This may be used by
@@ -1051,8 +1024,7 @@ namespace lornevia.data.model
 			// makes it foreachable.
 			public virtual System.Collections.IEnumerator GetEnumerator()
 			{
-				System.Collections.IEnumerator r = new lornevia.util.Enumerator(parent.getAttributeDefinitions());
-				return r;
+				return new lornevia.util.Enumerator(parent.getAttributeDefinitions());
 			}
 			/// <summary>
 			/// Both indexers share the name "at" and differ only by key type, name or tag.
@@ -1094,8 +1066,7 @@ namespace lornevia.data.model
 			// makes it foreachable.
 			public virtual System.Collections.IEnumerator GetEnumerator()
 			{
-				System.Collections.IEnumerator r = new lornevia.util.Enumerator(parent.getDataSetDefinitions());
-				return r;
+				return new lornevia.util.Enumerator(parent.getDataSetDefinitions());
 			}
 			[IndexerName("at")]
 			public virtual DataSetDefinition this[string name]
@@ -1124,8 +1095,7 @@ namespace lornevia.data.model
 			// makes it foreachable.
 			public virtual System.Collections.IEnumerator GetEnumerator()
 			{
-				System.Collections.IEnumerator r = new lornevia.util.Enumerator(parent.getModuleDefinitions());
-				return r;
+				return new lornevia.util.Enumerator(parent.getModuleDefinitions());
 			}
 			[IndexerName("at")]
 			public virtual ModuleDefinition this[string name]
@@ -1154,8 +1124,7 @@ namespace lornevia.data.model
 			// makes it foreachable.
 			public virtual System.Collections.IEnumerator GetEnumerator()
 			{
-				System.Collections.IEnumerator r = new lornevia.util.Enumerator(parent.getModalityDefinitions());
-				return r;
+				return new lornevia.util.Enumerator(parent.getModalityDefinitions());
 			}
 			[IndexerName("at")]
 			public virtual ModalityDefinition this[string name]
@@ -1184,8 +1153,7 @@ namespace lornevia.data.model
 			// makes it foreachable.
 			public virtual System.Collections.IEnumerator GetEnumerator()
 			{
-				System.Collections.IEnumerator r = new lornevia.util.Enumerator(parent.getSchemas());
-				return r;
+				return new lornevia.util.Enumerator(parent.getSchemas());
 			}
 			[IndexerName("at")]
 			public virtual SchemaDefinition this[string name]

@@ -227,8 +227,7 @@ namespace lornevia.data.model
 		static string qname(Infoset infoset, EntityDefinition ent)
 		{
 			Infoset dInputSet = ent.getInfoset();
-			string qName = infoset != dInputSet ? dInputSet.getInfospace().getPrefix(dInputSet) + ":" + ent.getName() : ent.getName();
-			return qName;
+			return infoset != dInputSet ? dInputSet.getInfospace().getPrefix(dInputSet) + ":" + ent.getName() : ent.getName();
 		}
 
 		/// <summary>

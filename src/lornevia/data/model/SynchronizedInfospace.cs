@@ -68,8 +68,7 @@ namespace lornevia.data.model {
         /// registry state.
         /// </summary>
         public override Infoset newInfoset(String urn) {
-            Infoset infoset = new SynchronizedInfoset(this, urn);
-            return infoset;
+            return new SynchronizedInfoset(this, urn);
         }
 
         public override Infoset createInfoset(String prefix, String urn) {

@@ -27,8 +27,7 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public static DcmInputByteBufferChannel wrap(ByteBuffer inner) {
-			DcmInputByteBufferChannel dcmInputByteBufferChannel = DcmInputByteBufferChannel.wrap(inner, null);
-			return dcmInputByteBufferChannel;
+			return DcmInputByteBufferChannel.wrap(inner, null);
 		}
 		
 		public static DcmInputByteBufferChannel wrap(ByteBuffer inner, string uri) {
@@ -45,8 +44,7 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long position() {
-			long position = this.inner.position();
-			return position;
+			return this.inner.position();
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -57,8 +55,7 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long size() {
-			long limit = this.inner.limit();
-			return limit;
+			return this.inner.limit();
 		}
 		
 		public override string uri() {
@@ -79,8 +76,7 @@ namespace lornevia.data.dicom.channels {
 			// passes through and moves backwards.
 			int num = (int)((this.inner.remaining() >= count) ? count : this.inner.remaining());
 			this.inner.position(this.inner.position() + num);
-			long skipped = num;
-			return skipped;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

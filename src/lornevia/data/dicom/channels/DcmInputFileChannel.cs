@@ -53,8 +53,7 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public virtual FileChannel channel() {
-			FileChannel fileChannel = this.fchannel;
-			return fileChannel;
+			return this.fchannel;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -90,8 +89,7 @@ namespace lornevia.data.dicom.channels {
 			// Seeking past the end is allowed by FileChannel, so the result reports the requested
 			// distance even beyond end of file.
 			this.fchannel.position(num + n);
-			long skipped = this.fchannel.position() - num;
-			return skipped;
+			return this.fchannel.position() - num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -16,14 +16,12 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public virtual DcmIO dcmIO() {
-			DcmIO dcmIO = this.source;
-			return dcmIO;
+			return this.source;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long position() {
-			long position = this.source.getPosition();
-			return position;
+			return this.source.getPosition();
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -33,13 +31,11 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long size() {
-			long length = this.source.getLength();
-			return length;
+			return this.source.getLength();
 		}
 		
 		public override string uri() {
-			string name = this.source.getName();
-			return name;
+			return this.source.getName();
 		}
 		
 		public override bool canSeek() {

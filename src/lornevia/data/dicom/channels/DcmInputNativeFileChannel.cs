@@ -182,8 +182,7 @@ namespace lornevia.data.dicom.channels {
 			// Skips by seeking, so the result is whatever distance the native seek actually moved.
 			long num = this.position();
 			this.position(num + n);
-			long skipped = this.position() - num;
-			return skipped;
+			return this.position() - num;
 		}
 	}
 }

@@ -25,8 +25,7 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public virtual InputStream stream() {
-			InputStream inputStream = this.input;
-			return inputStream;
+			return this.input;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -37,8 +37,7 @@ namespace lornevia.data.dicom.codec {
 		}
 		
 		public static DcmByteBufferBulk wrap(ByteBuffer source) {
-			DcmByteBufferBulk dcmByteBufferBulk = DcmByteBufferBulk.wrap(source, (source.order() != java.nio.ByteOrder.LITTLE_ENDIAN ? "1.2.840.10008.1.2.2" : "1.2.840.10008.1.2.1"));
-			return dcmByteBufferBulk;
+			return DcmByteBufferBulk.wrap(source, (source.order() != java.nio.ByteOrder.LITTLE_ENDIAN ? "1.2.840.10008.1.2.2" : "1.2.840.10008.1.2.1"));
 		}
 		
 		public static DcmByteBufferBulk wrap(ByteBuffer source, string syntax) {
@@ -74,8 +73,7 @@ namespace lornevia.data.dicom.codec {
 		public virtual ByteBuffer getByteBuffer() {
 			// Each caller gets an independent position and limit; duplicate loses byte order, so
 			// it is set again.
-			ByteBuffer byteBuffer = this.buffer.duplicate().order(this.buffer.order());
-			return byteBuffer;
+			return this.buffer.duplicate().order(this.buffer.order());
 		}
 		
 		public virtual void Dispose() {
@@ -132,8 +130,7 @@ namespace lornevia.data.dicom.codec {
 			
 			public virtual int getLength() {
 				// Length is the limit, which counts only the bytes that can be read.
-				int limit = this.inner.limit();
-				return limit;
+				return this.inner.limit();
 			}
 			
 			public virtual void setLength(int length) {
@@ -141,8 +138,7 @@ namespace lornevia.data.dicom.codec {
 			}
 			
 			public virtual int getPosition() {
-				int position = this.inner.position();
-				return position;
+				return this.inner.position();
 			}
 			
 			public virtual void setPosition(int pos) {
@@ -173,8 +169,7 @@ namespace lornevia.data.dicom.codec {
 			}
 			
 			public virtual string getTransferSyntax() {
-				string transferSyntax = this.outer.syntax;
-				return transferSyntax;
+				return this.outer.syntax;
 			}
 			
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -25,8 +25,7 @@ namespace lornevia.data.dicom.codec
             private ReadState(string name, int value): base(name, value) { }
             public int getState()
             {
-                int state = this.intValue();
-                return state;
+                return this.intValue();
             }
             public sealed class Code
             {
@@ -265,8 +264,7 @@ namespace lornevia.data.dicom.codec
         }
         public DcmBufferedInputChannel getBufferedInput()
         {
-            DcmBufferedInputChannel channel = input;
-            return channel;
+            return input;
         }
         public virtual DcmChannelDecoder.ReadState getReadState()
         {
@@ -293,8 +291,7 @@ namespace lornevia.data.dicom.codec
         }
         public string getTransferSyntaxUid()
         {
-            string uid = this.transferSyntaxUid;
-            return uid;
+            return this.transferSyntaxUid;
         }
         public virtual DcmChannelDecoder.ReadState readNext()
         {
@@ -381,13 +378,11 @@ namespace lornevia.data.dicom.codec
         }
         public DcmChannelDecoder.PixelDataInfo getPixelDataInfo()
         {
-            DcmChannelDecoder.PixelDataInfo pixelDataInfo = pixelData;
-            return pixelDataInfo;
+            return pixelData;
         }
         public int getNestingLevel()
         {
-            int nestingLevel = level;
-            return nestingLevel;
+            return level;
         }
         public DataElement getLastSequence()
         {

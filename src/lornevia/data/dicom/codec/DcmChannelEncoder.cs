@@ -1031,8 +1031,7 @@ namespace lornevia.data.dicom.codec
                }
             }
             length += _this.getChildrenSize();
-            int len = length;
-            return len;
+            return length;
          }
 
          private int getChildrenSize()
@@ -1052,8 +1051,7 @@ namespace lornevia.data.dicom.codec
                }
                length += l;
             }
-            int len = length;
-            return len;
+            return length;
          }
 
          private bool updatePadding()
@@ -1184,8 +1182,7 @@ namespace lornevia.data.dicom.codec
                   }
                }
             }
-            int l = length;
-            return l;
+            return length;
          }
 
          [JavaFlags(32770)]

@@ -681,8 +681,7 @@ namespace lornevia.data.dicom.codec
 			/// </summary>
 			public override object state()
 			{
-				object state = exception;
-				return state;
+				return exception;
 			}
 
 			public override object identity()
@@ -825,8 +824,7 @@ namespace lornevia.data.dicom.codec
 		{
 		    if (sequenceStack.isEmpty())
 			{
-				DataContext dataContext = rootDataContext;
-				return dataContext;
+				return rootDataContext;
 			}
 			SequenceState dataContext_2 = (SequenceState)sequenceStack.getLast();
 			return dataContext_2.getDataContext();
@@ -1116,8 +1114,7 @@ namespace lornevia.data.dicom.codec
 
         public virtual int translatePrivateTag(PrivateGroupDefinition pgd, int tag)
 		{
-		    int patchedTag = pgd.translateToOriginalTag(tag);
-			return patchedTag;
+		    return pgd.translateToOriginalTag(tag);
 		}
 
 		/// <summary>

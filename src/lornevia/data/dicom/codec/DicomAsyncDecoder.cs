@@ -42,8 +42,7 @@ namespace lornevia.data.dicom.codec
 		[JavaFlags(17)]
 		public string getTransferSyntUid()
 		{
-			string uid = decoder.getTransferSyntaxUid();
-			return uid;
+			return decoder.getTransferSyntaxUid();
 		}
 
 		public virtual void setEncoding(string transferSyntaxUid)
@@ -91,8 +90,7 @@ namespace lornevia.data.dicom.codec
 		[JavaThrownExceptions("1;java/io/IOException;")]
 		public virtual Bulk[] getPixelData(string fileName)
 		{
-			Bulk[] bulks = getPixelData(new DcmInputNativeFileChannel(fileName));
-			return bulks;
+			return getPixelData(new DcmInputNativeFileChannel(fileName));
 		}
 
 		/// <summary>
@@ -104,8 +102,7 @@ namespace lornevia.data.dicom.codec
 		{
 			decoder.read(input);
 			DcmChannelBulk pixelBulk = decoder.skipToPixel();
-			Bulk[] bulks = pixelBulk.expand();
-			return bulks;
+			return pixelBulk.expand();
 		}
 
 		/// <summary>
@@ -140,8 +137,7 @@ namespace lornevia.data.dicom.codec
 
 		public virtual long decodeChunk(long bytesAvalable, bool last)
 		{
-			long expended = 0L;
-			return expended;
+			return 0L;
 		}
 
 		private static Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(DicomAsyncDecoder)));

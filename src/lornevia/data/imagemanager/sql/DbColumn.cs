@@ -36,26 +36,22 @@ namespace lornevia.data.imagemanager.sql
 
 		public virtual int getLevel()
 		{
-			int getLevel_ret = level;
-			return getLevel_ret;
+			return level;
 		}
 
 		public virtual System.String getName()
 		{
-			System.String getName_ret = name;
-			return getName_ret;
+			return name;
 		}
 
 		public virtual int getSize()
 		{
-			int getSize_ret = size;
-			return getSize_ret;
+			return size;
 		}
 
 		public virtual bool isUnicode()
 		{
-			bool isUnicode_ret = dataType == TYPE_NVARCHAR;
-			return isUnicode_ret;
+			return dataType == TYPE_NVARCHAR;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -63,15 +59,13 @@ namespace lornevia.data.imagemanager.sql
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object MemberwiseClone_ret = base.MemberwiseClone();
-			return MemberwiseClone_ret;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String ToString_ret = ObjectImpl.jloToString(this);
-			return ToString_ret;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -22,8 +22,7 @@ namespace lornevia.data.imagemanager.sql
         /// </summary>
         private SqlConnection connection()
 		{
-            SqlConnection conn = new SqlConnection(dsn);
-			return conn;
+            return new SqlConnection(dsn);
 		}
 
 		/// <summary>

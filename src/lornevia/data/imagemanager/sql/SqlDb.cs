@@ -424,8 +424,7 @@ namespace lornevia.data.imagemanager.sql
 		
 		public virtual System.String createDataReference(System.String instanceID)
 		{
-			System.String uri = currentVolume.getVolumeRefUri(instanceID);
-			return uri;
+			return currentVolume.getVolumeRefUri(instanceID);
 		}
 		
 		private Table getTable(int level)
@@ -517,8 +516,7 @@ namespace lornevia.data.imagemanager.sql
 		/// </summary>
 		public virtual DbColumn getUniqueKey(int level)
 		{
-			DbColumn col = getColumns(level)[0];
-			return col;
+			return getColumns(level)[0];
 		}
 
 		private java.util.ArrayList getTableAttributes(System.String tableName, int level)

@@ -24,8 +24,7 @@ namespace lornevia.data.imagemanager.sql
 
 		public override DbConnection createConnection(object dsn)
 		{
-			DbConnection db = new SqlDb(dsn);
-			return db;
+			return new SqlDb(dsn);
 		}
 
 		/// <summary>
@@ -92,8 +91,7 @@ namespace lornevia.data.imagemanager.sql
 		/** Creates query keys. */
 		public override ValueSet wrapQuery(Composite set, int level, DbConnection db)
 		{
-			ValueSet vs = new QueryValueSet(this, set, level, (SqlDb)db);
-			return vs;
+			return new QueryValueSet(this, set, level, (SqlDb)db);
 		}
 
 		public override DataSet read(ValueSet values, DbConnection db, DataSet destination)
@@ -543,8 +541,7 @@ namespace lornevia.data.imagemanager.sql
 
 		public override string createDataReference(Composite data, DbConnection db)
 		{
-			string reference = ((SqlDb)db).createDataReference(ToText(data.getAt(0x00080018, 0, null)));
-			return reference;
+			return ((SqlDb)db).createDataReference(ToText(data.getAt(0x00080018, 0, null)));
 		}
 	}
 }

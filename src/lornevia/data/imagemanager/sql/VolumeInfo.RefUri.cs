@@ -7,8 +7,7 @@ namespace lornevia.data.imagemanager.sql
 		/// </summary>
 		public virtual string getVolumeRefUri(string instanceID)
 		{
-			string uri = "file://" + uriPath + "/" + instanceID + ".dcm";
-			return uri;
+			return "file://" + uriPath + "/" + instanceID + ".dcm";
 		}
 	}
 }
