@@ -41,8 +41,7 @@ namespace lornevia.toolkit
 			public  virtual  object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object __object = base.MemberwiseClone();
-				return __object;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -455,8 +454,7 @@ namespace lornevia.toolkit
 		public  virtual  object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object __object = base.MemberwiseClone();
-			return __object;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]

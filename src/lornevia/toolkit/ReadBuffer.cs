@@ -137,23 +137,19 @@ namespace lornevia.toolkit
 		}
 		public float peekFloat(int ofs)
 		{
-			float v = peer.getFloat(ofs);
-			return v;
+			return peer.getFloat(ofs);
 		}
 		public float getFloat()
 		{
-			float v = peer.getFloat();
-			return v;
+			return peer.getFloat();
 		}
 		public double peekDouble(int ofs)
 		{
-			double v = peer.getDouble(ofs);
-			return v;
+			return peer.getDouble(ofs);
 		}
 		public double getDouble()
 		{
-			double v = peer.getDouble();
-			return v;
+			return peer.getDouble();
 		}
 		public sbyte getByte()
 		{

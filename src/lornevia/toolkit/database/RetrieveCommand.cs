@@ -39,14 +39,12 @@ namespace lornevia.toolkit.database
 
 		public virtual RetrieveCommand add(int tag)
 		{
-			RetrieveCommand retriveCommand = add(ContextBroker.infospace().getAttributeDefinition(tag));
-			return retriveCommand;
+			return add(ContextBroker.infospace().getAttributeDefinition(tag));
 		}
 
 		public virtual RetrieveCommand add(Schema.Column column)
 		{
-			RetrieveCommand retrieveCommand = add(column.definition);
-			return retrieveCommand;
+			return add(column.definition);
 		}
 
 		public virtual RetrieveCommand add(AttributeDefinition dad)
@@ -307,8 +305,7 @@ namespace lornevia.toolkit.database
 
             public DataAttribute get(AttributeDefinition dad)
             {
-                DataAttribute dataAttribute = !isCompleted() ? null : !(outcome is java.lang.Exception) ? (DataAttribute)entries.get(dad) : null;
-                return dataAttribute;
+                return !isCompleted() ? null : !(outcome is java.lang.Exception) ? (DataAttribute)entries.get(dad) : null;
             }
 
             private Record.Specific pack(Record.Specific inner, Schema.Column column)
@@ -694,8 +691,7 @@ namespace lornevia.toolkit.database
 
             public virtual int getLength()
             {
-                int length = store.length();
-                return length;
+                return store.length();
             }
 
             /// <summary>
@@ -778,8 +774,7 @@ namespace lornevia.toolkit.database
 
                 public virtual int length()
                 {
-                    int length = owner.store.length();
-                    return length;
+                    return owner.store.length();
                 }
 
                 public Writer(BulkBuffer owner)
@@ -828,14 +823,12 @@ namespace lornevia.toolkit.database
 
                 public virtual float getFloat()
                 {
-                    float num = inner.getFloat();
-                    return num;
+                    return inner.getFloat();
                 }
 
                 public virtual double getDouble()
                 {
-                    double num = inner.getDouble();
-                    return num;
+                    return inner.getDouble();
                 }
 
                 public virtual int position()
@@ -850,8 +843,7 @@ namespace lornevia.toolkit.database
 
                 public virtual int length()
                 {
-                    int length = inner.length;
-                    return length;
+                    return inner.length;
                 }
 
                 public virtual void position(int newpos)

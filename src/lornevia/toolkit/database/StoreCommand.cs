@@ -116,8 +116,7 @@ namespace lornevia.toolkit.database
 
 		public DataAttribute get(AttributeDefinition dad)
 		{
-			DataAttribute result = this.get(dad.getTag());
-			return result;
+			return this.get(dad.getTag());
 		}
 
 		public void @override(bool @override)

@@ -35,14 +35,12 @@ namespace lornevia.toolkit.imaging
 
 		public static double getMinimumQuality()
 		{
-			double result = 0.0;
-			return result;
+			return 0.0;
 		}
 
 		public static double getMaximumQuality()
 		{
-			double result = 2.0;
-			return result;
+			return 2.0;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(0)]

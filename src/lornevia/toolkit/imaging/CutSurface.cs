@@ -130,8 +130,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual double getThickness()
 		{
-			double thickness = this.thickness;
-			return thickness;
+			return this.thickness;
 		}
 		
 		public virtual void  setZoom(double zoom)
@@ -143,8 +142,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual double getZoom()
 		{
-			double zoom = this.zoom;
-			return zoom;
+			return this.zoom;
 		}
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(34)]

@@ -53,8 +53,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual int getDeltaPriority()
 		{
-			int delta = this.delta;
-			return delta;
+			return this.delta;
 		}
 		
 		public virtual void  setDeltaPriority(int delta)
@@ -66,8 +65,7 @@ namespace lornevia.toolkit.imaging
 		public virtual bool hasInput(Topology.BinaryExporter input)
 		{
 			// hasInput returns false until the first addInput creates the list.
-			bool contains = ((System.Object) inputs != null)?inputs.contains(input):false;
-			return contains;
+			return ((System.Object) inputs != null)?inputs.contains(input):false;
 		}
 		
 		public virtual void  addInput(Topology.BinaryExporter input, Matrix orientation, Vector translation, double zoomFactor)

@@ -565,8 +565,7 @@ namespace lornevia.toolkit.imaging
 
 		private static double distance(Coordinate a, Coordinate b)
 		{
-			double d = java.lang.Math.sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
-			return d;
+			return java.lang.Math.sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
 		}
 
 		/// <summary>

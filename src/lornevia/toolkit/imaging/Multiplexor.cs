@@ -109,8 +109,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public int getTotalStates()
 		{
-			int total = this.total;
-			return total;
+			return this.total;
 		}
 		/// <summary>
 		/// Unlike setTotalStates, this always sends the command, even when the policy is unchanged.
@@ -139,8 +138,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public int getTime()
 		{
-			int period = this.period;
-			return period;
+			return this.period;
 		}
 		/// <summary>
 		/// Payload layout is short add flag (1), short enable flag, then the name. Removal below
@@ -253,8 +251,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public CineDirection getCineDirection()
 		{
-			CineDirection direction = this.direction;
-			return direction;
+			return this.direction;
 		}
 		#endregion // ... Messages
 		#endregion // Message construction methods
@@ -658,13 +655,11 @@ namespace lornevia.toolkit.imaging
 			}
 			public virtual Iterator iterator()
 			{
-				Iterator iterator = cns.iterator();
-				return iterator;
+				return cns.iterator();
 			}
 			public virtual int size()
 			{
-				int size = cns.size();
-				return size;
+				return cns.size();
 			}
 			#endregion // Methods
 		}

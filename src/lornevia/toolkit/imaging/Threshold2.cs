@@ -60,8 +60,7 @@ namespace lornevia.toolkit.imaging
 
 		public Topology.RasterExporter getInput()
 		{
-			Topology.RasterExporter input = (Topology.RasterExporter) fromHandle(this.input);
-			return input;
+			return (Topology.RasterExporter) fromHandle(this.input);
 		}
 
 		public void setProfile(Topology.PixelTableExporter input)
@@ -86,8 +85,7 @@ namespace lornevia.toolkit.imaging
 
 		public int getDeltaPriority()
 		{
-			int delta = this.delta;
-			return delta;
+			return this.delta;
 		}
 
 		public override Proxy.Error constructError(int major, int minor, ReadBuffer message)

@@ -371,8 +371,7 @@ namespace lornevia.toolkit.imaging
 			public bool isComplete()
 			{
 				// A nonzero last field marks the final progress event of a computation.
-				bool b = this.last != 0?true:false;
-				return b;
+				return this.last != 0?true:false;
 			}
 		}
 		private sealed class AsyncError
@@ -415,8 +414,7 @@ namespace lornevia.toolkit.imaging
 			
 			public override String ToString()
 			{
-				System.String str = "Bad slices error";
-				return str;
+				return "Bad slices error";
 			}
 		}
 		public sealed class BadStackError:Proxy.Error
@@ -431,8 +429,7 @@ namespace lornevia.toolkit.imaging
 			
 			public override String ToString()
 			{
-				System.String str = "Bad stack error";
-				return str;
+				return "Bad stack error";
 			}
 		}
 		public sealed class BadFormatError:Proxy.Error
@@ -447,8 +444,7 @@ namespace lornevia.toolkit.imaging
 			
 			public override String ToString()
 			{
-				System.String str = "Bad format error";
-				return str;
+				return "Bad format error";
 			}
 		}
 	}

@@ -96,8 +96,7 @@ namespace lornevia.toolkit.imaging
 
 		public lornevia.toolkit.utility.Orientation getOrientation()
 		{
-			lornevia.toolkit.utility.Orientation orientation = this.orientation;
-			return orientation;
+			return this.orientation;
 		}
 
 		public void setZoom(double zoom)
@@ -124,8 +123,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getXZoom()
 		{
-			double xzoom = this.xzoom;
-			return xzoom;
+			return this.xzoom;
 		}
 
 		public void setYZoom(double yzoom)
@@ -137,8 +135,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getYZoom()
 		{
-			double yzoom = this.yzoom;
-			return yzoom;
+			return this.yzoom;
 		}
 
 		public void setXShift(double xshift)
@@ -150,8 +147,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getXShift()
 		{
-			double xshift = this.xshift;
-			return xshift;
+			return this.xshift;
 		}
 
 		public void setYShift(double yshift)
@@ -163,8 +159,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getYShift()
 		{
-			double yshift = this.yshift;
-			return yshift;
+			return this.yshift;
 		}
 
 		public void setRotation(double rotation)
@@ -176,8 +171,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getRotation()
 		{
-			double rotation = this.rotation;
-			return rotation;
+			return this.rotation;
 		}
 
 		private class Specific:Proxy.Specific

@@ -35,8 +35,7 @@ namespace lornevia.toolkit.imaging
 
 		public Topology.Transform3Exporter getInput()
 		{
-			Topology.Transform3Exporter input = this.input;
-			return input;
+			return this.input;
 		}
 
 		public void setInput(Topology.Transform3Exporter value)
@@ -48,8 +47,7 @@ namespace lornevia.toolkit.imaging
 
 		public TransformPolicy getPolicy()
 		{
-			TransformPolicy policy = this.policy;
-			return policy;
+			return this.policy;
 		}
 
 		public void setPolicy(TransformPolicy value)
@@ -84,8 +82,7 @@ namespace lornevia.toolkit.imaging
 		public lornevia.toolkit.utility.Matrix getRotation()
 		{
 			// Hands out a copy so callers cannot modify the stored rotation in place.
-			lornevia.toolkit.utility.Matrix rotation = (lornevia.toolkit.utility.Matrix) this.rotation.MemberwiseClone();
-			return rotation;
+			return (lornevia.toolkit.utility.Matrix) this.rotation.MemberwiseClone();
 		}
 
 		public void setRotation(lornevia.toolkit.utility.Matrix value)
@@ -97,8 +94,7 @@ namespace lornevia.toolkit.imaging
 
 		public lornevia.toolkit.utility.Vector getTranslation()
 		{
-			lornevia.toolkit.utility.Vector translation = this.translation;
-			return translation;
+			return this.translation;
 		}
 
 		public void setTranslation(lornevia.toolkit.utility.Vector value)
@@ -109,8 +105,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getScale()
 		{
-			double scale = this.scale;
-			return scale;
+			return this.scale;
 		}
 
 		public void setScale(double value)

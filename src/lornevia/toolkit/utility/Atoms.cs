@@ -62,8 +62,7 @@ public class Atoms
                 }
             }
         }
-        int atom = connection.getAtom(name);
-        return atom;
+        return connection.getAtom(name);
     }
 
     [JavaThrownExceptions(@"1;java/lang/CloneNotSupportedException;")] [JavaFlags(4227077)] public virtual object MemberwiseClone() { ObjectImpl.clone(this); return base.MemberwiseClone(); }

@@ -440,8 +440,7 @@ namespace lornevia
                      */
                     public virtual double getDouble()
                     {
-                        double value = get_jdouble(buffer);
-                        return value;
+                        return get_jdouble(buffer);
                     }
 
                     /**
@@ -487,8 +486,7 @@ namespace lornevia
                      */
                     public virtual float getFloat()
                     {
-                        float value = get_jfloat(buffer);
-                        return value;
+                        return get_jfloat(buffer);
                     }
 
                     /**

@@ -185,13 +185,11 @@ namespace lornevia.toolkit.utility
 		}
 		private double toRadians(double degrees)
 		{
-			double val = degrees * (System.Math.PI / 180.0);
-			return val;
+			return degrees * (System.Math.PI / 180.0);
 		}
 		private double toDegrees(double radians)
 		{
-			double val = radians * (180.0 / System.Math.PI);
-			return val;
+			return radians * (180.0 / System.Math.PI);
 		}
 		/// transpose, invert
 		private double[][] invertM3(double[][] matrixTmp)
@@ -204,14 +202,12 @@ namespace lornevia.toolkit.utility
 		/// Returns squared length of the given column's vector.
 		private static double getColumnSqrLength(double[][] matrix, int col)
 		{
-            double c0len = System.Math.Pow(matrix[0][col], 2.0) + System.Math.Pow(matrix[1][col], 2.0) + System.Math.Pow(matrix[2][col], 2.0);
-            return c0len;
+            return System.Math.Pow(matrix[0][col], 2.0) + System.Math.Pow(matrix[1][col], 2.0) + System.Math.Pow(matrix[2][col], 2.0);
         }
 		/// Returns column's vector squared length.
 		private static double getColumnSqrLength(Matrix mtx, int col)
 		{
-			double len = getColumnSqrLength(Matrix.toArray(mtx), col);
-			return len;
+			return getColumnSqrLength(Matrix.toArray(mtx), col);
 		}
 		/// Returns row's vector squared length.
 		private static double getRowSqrLength(Matrix mtx, int rowInd)
@@ -219,8 +215,7 @@ namespace lornevia.toolkit.utility
 			Vector rowVect = mtx.row(rowInd);
 			// This returns the squared norm, matching the column lengths compared in
 			// isRotationValid.
-			double len = rowVect.scalarproduct(rowVect);
-			return len;
+			return rowVect.scalarproduct(rowVect);
 		}
 		/// Decomposes into angles in degrees, of the matrix or of its inverse.
 		private  void  decomposeDegrees(int mode, double[][] matrix, Angles angles)
@@ -314,8 +309,7 @@ namespace lornevia.toolkit.utility
 		/// Clips a value.
 		private double clipIt(double a, double val, double b)
 		{
-			double clippedIt = (val < a)?a:(val > b)?b:val;
-			return clippedIt;
+			return (val < a)?a:(val > b)?b:val;
 		}
 		/// Checkings matrix validness (for rotations only) - performed after transformation!
 		/// Rows and columns must match the given factor in length and be

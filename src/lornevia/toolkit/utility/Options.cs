@@ -332,13 +332,11 @@ public class Options
             int t = buffer.getInt();
             switch (t) {
             case OPT_INT: {
-                Option o = new Option(k, buffer.getInt());
-                return o;
+                return new Option(k, buffer.getInt());
             }
 
             case OPT_FLT: {
-                Option o = new Option(k, buffer.getFloat());
-                return o;
+                return new Option(k, buffer.getFloat());
             }
 
             default: {
