@@ -57,8 +57,7 @@ namespace lornevia.c4.services {
                 Serializer serializer = new Serializer();
                 serializer.putString(this.name);
                 serializer.putString(this.value);
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {
@@ -105,8 +104,7 @@ namespace lornevia.c4.services {
                     // getSerializable.
                     serializer.putSerializable(this.properties[i]);
                 }
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {

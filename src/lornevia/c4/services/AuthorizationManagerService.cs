@@ -96,8 +96,7 @@ namespace lornevia.c4.services {
                 for (int i = 0; i < this.profileIDs.Length; i++) {
                     serializer.putString(this.profileIDs[i]);
                 }
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {
@@ -165,8 +164,7 @@ namespace lornevia.c4.services {
                 for (int i = 0; i < this.operationIDs.Length; i++) {
                     serializer.putString(this.operationIDs[i]);
                 }
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {
@@ -221,8 +219,7 @@ namespace lornevia.c4.services {
                 Serializer serializer = new Serializer();
                 serializer.putString(this.operationID);
                 serializer.putString(this.description);
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {

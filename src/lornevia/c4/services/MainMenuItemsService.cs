@@ -41,8 +41,7 @@ namespace lornevia.c4.services {
                 for (int i = 0; i < this.properties.Length; i++) {
                     serializer.putSerializable(this.properties[i]);
                 }
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {
@@ -80,8 +79,7 @@ namespace lornevia.c4.services {
                 Serializer serializer = new Serializer();
                 serializer.putString(this.name);
                 serializer.putString(this.value);
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {

@@ -37,8 +37,7 @@ namespace lornevia.c4.services {
                 Serializer serializer = new Serializer();
                 serializer.putString(this.path);
                 serializer.putString(this.value);
-                sbyte[] bytes = serializer.bytes();
-                return bytes;
+                return serializer.bytes();
             }
             
             public virtual void  deserialize(sbyte[] bytes) {

@@ -17,8 +17,7 @@ namespace lornevia.c4.utilities
 			// The sbyte and byte copies share one bit pattern, so -1 travels as 0xFF and Base64
 			// sees the raw bytes unchanged.
 			Buffer.BlockCopy(data, 0, _temp, 0, data.Length);
-			string ret = Convert.ToBase64String(_temp);
-			return ret;
+			return Convert.ToBase64String(_temp);
 		}
 
 		/// <summary>	Decodes. </summary>

@@ -115,8 +115,7 @@ namespace lornevia.c4.utilities
 				Conversation c = (Conversation)conversations.get(conversation);
 				retval = c.theirProtocolVersion();
 			}
-			string retval2 = retval;
-			return retval2;
+			return retval;
 		}
 		/// <summary>
 		/// Sends on a named conversation and throws IllegalArgumentException for an unknown name.
@@ -147,8 +146,7 @@ namespace lornevia.c4.utilities
 			{
 				throw new java.lang.IllegalArgumentException("Unknown conversation [" + conversation + "].");
 			}
-			ChannelResult retvalChannelResult = retval;
-			return retvalChannelResult;
+			return retval;
 		}
 		/// <summary>
 		/// Does nothing until a thread exists; otherwise renames the thread as "name(connect)" with
@@ -187,8 +185,7 @@ namespace lornevia.c4.utilities
 		{
 			string retval = "c_" + System.Convert.ToString(conversationId);
 			conversationId++;
-			string retval2 = retval;
-			return retval2;
+			return retval;
 		}
 		private partial class Conversation
 		{

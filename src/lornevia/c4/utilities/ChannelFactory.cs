@@ -28,8 +28,7 @@ namespace lornevia.c4.utilities
 			{
 				retval = new Channel();
 			}
-			Channel retvalChannel = retval;
-			return retvalChannel;
+			return retval;
 		}
 	}
 }

@@ -135,8 +135,7 @@ namespace lornevia.c4.utilities
 			{
 				throw new java.lang.IllegalArgumentException("invalid resource name: " + path);
 			}
-			java.io.InputStream retvalIOInputStream = retval;
-			return retvalIOInputStream;
+			return retval;
 		}
 	}
 }

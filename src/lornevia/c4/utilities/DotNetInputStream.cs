@@ -104,8 +104,7 @@ namespace lornevia.c4.utilities
             // The Position setter does the bounds check, so going before 0 or past the length
             // throws.
             Position = start(origin) + offset;
-            long position = cursor;
-            return position;
+            return cursor;
         }
 
         public override void Write(

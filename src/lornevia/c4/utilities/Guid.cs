@@ -21,8 +21,7 @@ namespace lornevia.c4.utilities
         public static String generate()
         {
             System.Guid guid = System.Guid.NewGuid();
-            String guidToString = guid.ToString();
-            return guidToString;
+            return guid.ToString();
         }
 
     } //class Guid

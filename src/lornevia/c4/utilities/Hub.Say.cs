@@ -18,8 +18,7 @@ namespace lornevia.c4.utilities
 				text.Append(arguments[i]);
 			}
 			logger.log("trace", "say(): [" + text + "] to conversation [" + conversation + "].");
-			ChannelResult result = channel.say(conversation, (sbyte[]) (System.Array) System.Text.Encoding.Default.GetBytes(text.ToString()));
-			return result;
+			return channel.say(conversation, (sbyte[]) (System.Array) System.Text.Encoding.Default.GetBytes(text.ToString()));
 		}
 	}
 }

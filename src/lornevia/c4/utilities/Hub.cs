@@ -106,14 +106,12 @@ namespace lornevia.c4.utilities
 		
 		public virtual bool isActive()
 		{
-			bool active = channel.isActive();
-			return active;
+			return channel.isActive();
 		}
 		
 		public virtual System.String register(System.Object entity, System.String name)
 		{
-			System.String guid = register(entity, name, Guid.generate());
-			return guid;
+			return register(entity, name, Guid.generate());
 		}
 		
 		public virtual System.String[] getEntities()
@@ -174,8 +172,7 @@ namespace lornevia.c4.utilities
 		
 		public virtual System.String[] getConversations()
 		{
-			System.String[] conversations = channel.getConversations();
-			return conversations;
+			return channel.getConversations();
 		}
 		
 		public virtual void  kill()
@@ -418,8 +415,7 @@ namespace lornevia.c4.utilities
 
 			public virtual ChannelResult hear(System.String conversation, sbyte[] message)
 			{
-				ChannelResult result = enclosingInstance.hear(conversation, message);
-				return result;
+				return enclosingInstance.hear(conversation, message);
 			}
 		}
 		

@@ -97,8 +97,7 @@ namespace lornevia.c4.utilities
             serializer.putString(this.exception);
             serializer.putString(this.message);
 
-            sbyte[] data = serializer.bytes();
-            return data;
+            return serializer.bytes();
         }
 
         /// <summary>

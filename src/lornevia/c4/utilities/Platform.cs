@@ -30,20 +30,17 @@ namespace lornevia.c4.utilities
 
         public static String getCommonApplicationDataPath()
         {
-            String path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-            return path;
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
         }
 
         public static String getLocalApplicationDataPath()
         {
-            String path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-            return path;
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
         }
 
         public static String getApplicationDataPath()
         {
-            String path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-            return path;
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
         }
 
         public static String getProcessId()
@@ -325,8 +322,7 @@ namespace lornevia.c4.utilities
         public static String getEnv(String key)
         {
             // Returns null when the variable is not set.
-            String var = System.Environment.GetEnvironmentVariable(key);
-            return var;
+            return System.Environment.GetEnvironmentVariable(key);
         }
 
         [JavaFlags(4227077)]

@@ -201,8 +201,7 @@ namespace lornevia.c4.utilities
 		
 		public static String getExecutableExtension()
 		{
-			String newExtension = ".exe";
-			return newExtension;
+			return ".exe";
 		}
 		
 		/// <summary>

@@ -189,8 +189,7 @@ public partial class ProxyHouse {
 			writeObjects(conversation, s, parameterTypes, parameters, null);
 		}
         logger.log("trace", "respondToGetObject(): Returning a response.");
-        sbyte[] result = s.bytes();
-        return result;
+        return s.bytes();
     }
     /// <summary>
     /// Drops this conversation's reference to a strong instance. The reply is always just the
@@ -246,8 +245,7 @@ public partial class ProxyHouse {
         logger.log("trace", "respondToRelease(): Wrote Request.Release [" + Request.Release + "] to message.");
 
         logger.log("trace", "respondToRelease(): Returning a response.");
-        sbyte[] result = s.bytes();
-        return result;
+        return s.bytes();
     }
     /// <summary>
     /// Invokes a named method on a strong local instance. Every failure becomes an InvokeFailure in
@@ -425,12 +423,10 @@ public partial class ProxyHouse {
     /// Finds an instance by guid when given a string, and otherwise by object identity.
     /// </summary>
     private Instance getInstance(object search) {
-        Instance instance = getInstance(search, false, false, false, false);
-        return instance;
+        return getInstance(search, false, false, false, false);
     }
     private Instance getStrongInstance(object search) {
-        Instance instance = getInstance(search, false, false, true, false);
-        return instance;
+        return getInstance(search, false, false, true, false);
     }
     /// <summary>
     /// Each flag, when true, narrows the match. The head is always instances[0], so onlyHead and
@@ -461,16 +457,13 @@ public partial class ProxyHouse {
         return result;
     }
     private Instance getInstanceFromAnyHouse(object search) {
-        Instance result = getInstanceFromAnyHouse(search, false, false, false, false, false, false);
-        return result;
+        return getInstanceFromAnyHouse(search, false, false, false, false, false, false);
     }
     private Instance getInstanceFromAnyLocalHouse(object search) {
-        Instance result = getInstanceFromAnyHouse(search, true, false, false, false, false, false);
-        return result;
+        return getInstanceFromAnyHouse(search, true, false, false, false, false, false);
     }
     private Instance getHeadInstanceFromAnyHouse(object search) {
-        Instance result = getInstanceFromAnyHouse(search, false, false, true, false, false, false);
-        return result;
+        return getInstanceFromAnyHouse(search, false, false, true, false, false, false);
     }
     /// <summary>
     /// houses holds weak references, so houses that were already collected are skipped. Houses are
@@ -621,8 +614,7 @@ public partial class ProxyHouse {
             parameter.getReferences().add(this);
         }
         public virtual string getConversation() {
-            string conversation = instance.getConversation();
-            return conversation;
+            return instance.getConversation();
         }
         /// <summary>
         /// Polling can finish the result as well as the listener. If the channel result is already
@@ -742,8 +734,7 @@ public partial class ProxyHouse {
             return o;
         }
         public virtual bool isWeak() {
-            bool result = conversation != null;
-            return result;
+            return conversation != null;
         }
         public virtual string getConversation() {
             return conversation;
@@ -784,8 +775,7 @@ public partial class ProxyHouse {
             house.conversationEnded(conversation);
         }
         public virtual ChannelResult hear(string conversation, sbyte[] message) {
-            ChannelResult result = house.hear(conversation, message);
-            return result;
+            return house.hear(conversation, message);
         }
         public HouseChannelHandler(ProxyHouse house) {
                 this.house = house;
@@ -794,8 +784,7 @@ public partial class ProxyHouse {
     public class ProxyHandler : InvocationHandler {
         private ProxyHouse house;
         public virtual object invoke(object proxy, Method method, object[] args) {
-            object o = house.proxyInvoked(proxy, method, args);
-            return o;
+            return house.proxyInvoked(proxy, method, args);
         }
         public ProxyHandler(ProxyHouse house) {
                 this.house = house;

@@ -36,8 +36,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static Result getResult(AsyncResult inner)
         {
-            Result result = new Result(inner);
-            return result;
+            return new Result(inner);
         }
 
         /// <summary>
@@ -83,8 +82,7 @@ namespace lornevia.c4.utilities
         {
             // The resolve helpers all go through getCompletedResult. Each one blocks, and an
             // InvokeFailure state throws before any conversion is tried.
-            Object state = getCompletedResult(inner).getState();
-            return state;
+            return getCompletedResult(inner).getState();
         }
 
         /// <summary>
@@ -97,8 +95,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static bool resolveAsBoolean(AsyncResult inner)
         {
-            bool state = getCompletedResult(inner).getStateBoolean();
-            return state;
+            return getCompletedResult(inner).getStateBoolean();
         }
 
         /// <summary>
@@ -111,8 +108,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static sbyte resolveAsByte(AsyncResult inner)
         {
-            sbyte state = getCompletedResult(inner).getStateByte();
-            return state;
+            return getCompletedResult(inner).getStateByte();
         }
 
         /// <summary>
@@ -125,8 +121,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static char resolveAsChar(AsyncResult inner)
         {
-            char state = getCompletedResult(inner).getStateChar();
-            return state;
+            return getCompletedResult(inner).getStateChar();
         }
 
         /// <summary>
@@ -139,8 +134,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static double resolveAsDouble(AsyncResult inner)
         {
-            double state = getCompletedResult(inner).getStateDouble();
-            return state;
+            return getCompletedResult(inner).getStateDouble();
         }
 
         /// <summary>
@@ -153,8 +147,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static float resolveAsFloat(AsyncResult inner)
         {
-            float state = getCompletedResult(inner).getStateFloat();
-            return state;
+            return getCompletedResult(inner).getStateFloat();
         }
 
         /// <summary>
@@ -167,8 +160,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static int resolveAsInt(AsyncResult inner)
         {
-            int state = getCompletedResult(inner).getStateInt();
-            return state;
+            return getCompletedResult(inner).getStateInt();
         }
 
         /// <summary>
@@ -181,8 +173,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static long resolveAsLong(AsyncResult inner)
         {
-            long state = getCompletedResult(inner).getStateLong();
-            return state;
+            return getCompletedResult(inner).getStateLong();
         }
 
         /// <summary>
@@ -195,8 +186,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static short resolveAsShort(AsyncResult inner)
         {
-            short state = getCompletedResult(inner).getStateShort();
-            return state;
+            return getCompletedResult(inner).getStateShort();
         }
 
         /// <summary>
@@ -209,8 +199,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public static String resolveAsString(AsyncResult inner)
         {
-            String state = getCompletedResult(inner).getStateString();
-            return state;
+            return getCompletedResult(inner).getStateString();
         }
 
         /// <summary>
@@ -297,8 +286,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateBoolean(): result has no state.");
             }
 
-            bool resolved = Platform.unboxBoolean(state);
-            return resolved;
+            return Platform.unboxBoolean(state);
         }
 
         /// <summary>
@@ -316,8 +304,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateByte(): result has no state.");
             }
 
-            sbyte resolved = Platform.unboxByte(state);
-            return resolved;
+            return Platform.unboxByte(state);
         }
 
         /// <summary>
@@ -335,8 +322,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateChar(): result has no state.");
             }
 
-            char resolved = Platform.unboxChar(state);
-            return resolved;
+            return Platform.unboxChar(state);
         }
 
         /// <summary>
@@ -354,8 +340,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateDouble(): result has no state.");
             }
 
-            double resolved = Platform.unboxDouble(state);
-            return resolved;
+            return Platform.unboxDouble(state);
         }
 
         /// <summary>
@@ -373,8 +358,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateFloat(): result has no state.");
             }
 
-            float resolved = Platform.unboxFloat(state);
-            return resolved;
+            return Platform.unboxFloat(state);
         }
 
         /// <summary>
@@ -392,8 +376,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateInt(): result has no state.");
             }
 
-            int resolved = Platform.unboxInt(state);
-            return resolved;
+            return Platform.unboxInt(state);
         }
 
         /// <summary>
@@ -411,8 +394,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateLong(): result has no state.");
             }
 
-            long resolved = Platform.unboxLong(state);
-            return resolved;
+            return Platform.unboxLong(state);
         }
 
         /// <summary>
@@ -430,8 +412,7 @@ namespace lornevia.c4.utilities
                 throw new IllegalStateException("getStateShort(): result has no state.");
             }
 
-            short resolved = Platform.unboxShort(state);
-            return resolved;
+            return Platform.unboxShort(state);
         }
 
         /// <summary>
@@ -463,8 +444,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public override Object getIdentity()
         {
-            Object identity = this.inner.getIdentity();
-            return identity;
+            return this.inner.getIdentity();
         }
 
         /// <summary>
@@ -478,8 +458,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public override Object getState()
         {
-            Object state = this.inner.getState();
-            return state;
+            return this.inner.getState();
         }
 
         /// <summary>

@@ -151,8 +151,7 @@ namespace lornevia.c4.utilities
             {
                 // toByteArray returns a copy of what has been written so far. Later writes do not
                 // change an array that was already returned.
-                sbyte[] thisToBytes = this.@out.toByteArray();
-                return thisToBytes;
+                return this.@out.toByteArray();
             }
         } //class Serializer
 
