@@ -140,8 +140,7 @@ namespace lornevia.util
 		{
 			object o = this;
 			com.ms.vjsharp.lang.ObjectImpl.clone( o );
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 
@@ -197,8 +196,7 @@ namespace lornevia.util
 			{
 				object o = this;
 				com.ms.vjsharp.lang.ObjectImpl.clone( o );
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 
@@ -254,15 +252,13 @@ namespace lornevia.util
         
 			public override System.Object identity()
 			{
-				object result = _identity;
-				return result;
+				return _identity;
 			}
 
 			public override System.Object state()
 			{
 				// A read-only view over the private copy.
-				object result = java.util.Collections.unmodifiableList(java.util.Arrays.asList(inner));
-				return result;
+				return java.util.Collections.unmodifiableList(java.util.Arrays.asList(inner));
 			}
 
 			/// <summary>
@@ -307,8 +303,7 @@ namespace lornevia.util
 				{
 					object o=this;
                     com.ms.vjsharp.lang.ObjectImpl.clone(o);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 

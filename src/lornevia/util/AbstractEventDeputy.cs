@@ -35,8 +35,7 @@ namespace lornevia.util
 		{
 			object o = this;
             com.ms.vjsharp.lang.ObjectImpl.clone(o);
-			object o1 = base.MemberwiseClone();
-			return o1;
+			return base.MemberwiseClone();
 		}
 
 		public override System.String ToString()

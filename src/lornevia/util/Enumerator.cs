@@ -84,8 +84,7 @@ namespace lornevia.util
 		{
 			object o = this;
 			com.ms.vjsharp.lang.ObjectImpl.clone( o );
-			object o1 = base.MemberwiseClone();
-			return o1;
+			return base.MemberwiseClone();
 		}
 
 
@@ -134,8 +133,7 @@ namespace lornevia.util
 			{
 				object o = this;
 				com.ms.vjsharp.lang.ObjectImpl.clone( o );
-				object o1 = base.MemberwiseClone();
-				return o1;
+				return base.MemberwiseClone();
 			}
 
 

@@ -196,8 +196,7 @@ namespace lornevia.util
             IntHashtable enclosingInstance = this;
             // find returns either the key's slot or a free slot holding null, so a missing key
             // yields null.
-            object result = values[enclosingInstance.find(key & keyMask)];
-            return result;
+            return values[enclosingInstance.find(key & keyMask)];
         }
 
 		/// <summary> Remove entry associated with the given key

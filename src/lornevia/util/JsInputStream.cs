@@ -151,8 +151,7 @@ namespace lornevia.util
         public override string ToString()
         {
             string rval = ObjectImpl.jloToString(this);
-            String s = rval;
-            return s;
+            return rval;
         }
     }
 }

@@ -69,8 +69,7 @@ namespace lornevia.util
 			{
 				uiLocale = getDefaultUILocale();
 			}
-			String uiLocaleString = uiLocale.ToString();
-			return uiLocaleString;
+			return uiLocale.ToString();
 		}
 
 		public virtual string getFormatLocale()
@@ -79,8 +78,7 @@ namespace lornevia.util
 			{
 				formatLocale = getDefaultFormatLocale();
 			}
-			String formatLocaleString = formatLocale.ToString();
-			return formatLocaleString;
+			return formatLocale.ToString();
 		}
 		///<summary>
 		/// Sets the Locales which will be used by load the appropriate satellite assemblies

@@ -34,8 +34,7 @@ namespace lornevia.util
 		}
 		public virtual int getCapacity()
 		{
-			int capacity = this.capacity;
-			return capacity;
+			return this.capacity;
 		}
 		public virtual void setCapacity(int capacity)
 		{
@@ -46,8 +45,7 @@ namespace lornevia.util
 		}
 		public virtual int getPriority()
 		{
-			int priority = this.priority;
-			return priority;
+			return this.priority;
 		}
 		public virtual void setPriority(int priority)
 		{
@@ -71,8 +69,7 @@ namespace lornevia.util
 		}
 		public virtual Postable getPostable()
 		{
-			Postable postmaster = this.postmaster;
-			return postmaster;
+			return this.postmaster;
 		}
 		public virtual void setPostable(Postable postable)
 		{
