@@ -182,14 +182,12 @@ namespace lornevia.services.messaging
 			
 			public static Connector.Listener add(Connector.Listener a, Connector.Listener b)
 			{
-				Connector.Listener v = (Connector.Listener) addInternal(a, b);
-				return v;
+				return (Connector.Listener) addInternal(a, b);
 			}
 			
 			public static Connector.Listener remove(Connector.Listener l, Connector.Listener oldl)
 			{
-				Connector.Listener v = (Connector.Listener) removeInternal(l, oldl);
-				return v;
+				return (Connector.Listener) removeInternal(l, oldl);
 			}
 			
 			public  void closed(Connector sender)

@@ -25,13 +25,11 @@ namespace lornevia.services.messaging
         }
         public static Bus.Listener add(Bus.Listener a, Bus.Listener b)
         {
-            Bus.Listener result = (Bus.Listener)addInternal(a, b);
-            return result;
+            return (Bus.Listener)addInternal(a, b);
         }
         public static Bus.Listener remove(Bus.Listener l, Bus.Listener oldl)
         {
-            Bus.Listener result = (Bus.Listener)removeInternal(l, oldl);
-            return result;
+            return (Bus.Listener)removeInternal(l, oldl);
         }
         Multicaster(EventListener first, EventListener second)
         {
