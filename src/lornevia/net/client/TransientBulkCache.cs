@@ -170,8 +170,7 @@ using lornevia.toolkit.imaging;
 		
 		private System.String cipher(DataSet host)
 		{
-            System.String cipher = this.master.cipher(host);
-			return cipher;
+            return this.master.cipher(host);
 		}
 		
 		public virtual System.Int32 capacity()

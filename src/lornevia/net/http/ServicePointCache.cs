@@ -62,8 +62,7 @@ namespace lornevia.net.http
 		}
 		public virtual ServicePoint servicePoint(URL url)
 		{
-			ServicePoint point = servicePoint(new ServicePoint.Context(url));
-			return point;
+			return servicePoint(new ServicePoint.Context(url));
 		}
 		public virtual ServicePoint servicePoint(ServicePoint.Context context)
 		{

@@ -96,8 +96,7 @@ namespace lornevia.net.util
         
         public virtual int pace()
         {
-            int pacing = this.pacing;
-            return pacing;
+            return this.pacing;
         }
         
         public virtual void register(SelectableChannel channel, int flags, Selectable attachment)
@@ -548,23 +547,20 @@ namespace lornevia.net.util
             [com.ms.vjsharp.cor.JavaFlags(17)]
             public ChannelMaster master()
             {
-                ChannelMaster cm = this.cm;
-                return cm;
+                return this.cm;
             }
             
             /// <summary>Questions inner socket of this channel.</summary>
             [com.ms.vjsharp.cor.JavaFlags(17)]
             public SocketChannel socket()
             {
-                SocketChannel inner = this.inner;
-                return inner;
+                return this.inner;
             }
             
             /// <summary>Returns attached relay.</summary>
             public virtual Relay relay()
             {
-                Relay attached = this.attached;
-                return attached;
+                return this.attached;
             }
             
             public virtual void relay(Relay relay)
@@ -580,8 +576,7 @@ namespace lornevia.net.util
             
             public virtual ByteBuffer inpbuf()
             {
-                ByteBuffer input = this.input;
-                return input;
+                return this.input;
             }
             
             public virtual void inpbuf(ByteBuffer inpbuf)
