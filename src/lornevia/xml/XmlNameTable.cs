@@ -7,13 +7,11 @@ namespace lornevia.xml{
 	{
 		public virtual System.String add(System.String name)
 		{
-			System.String retval = Add(name);
-			return retval;
+			return Add(name);
 		}
 		public virtual System.String get(System.String name)
 		{
-			System.String retval = Get(name);
-			return retval;
+			return Get(name);
 		}
 	}
 }

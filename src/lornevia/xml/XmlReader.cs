@@ -304,8 +304,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String @namespace()
 		{
-			System.String retval = inner.NamespaceURI;
-			return retval;
+			return inner.NamespaceURI;
 		}
 
 

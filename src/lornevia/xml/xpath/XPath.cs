@@ -68,8 +68,7 @@ namespace lornevia.xml.xpath
   }
 
   public virtual String @namespace() {
-    String s = BLANK;
-    return s;
+    return BLANK;
   }
 };
 
@@ -92,8 +91,7 @@ namespace lornevia.xml.xpath
   public abstract bool isValidChild(Node node);
 
   public virtual java.util.Iterator children() {
-    java.util.Iterator iterator = childList.iterator();
-    return iterator;
+    return childList.iterator();
   }
 
   public virtual Node child(int index) {
@@ -126,8 +124,7 @@ namespace lornevia.xml.xpath
   }
 
   public virtual java.util.Iterator attributes() {
-    java.util.Iterator iterator = attributeList.iterator();
-    return iterator;
+    return attributeList.iterator();
   }
 
   public virtual Attribute attribute(int index) {
