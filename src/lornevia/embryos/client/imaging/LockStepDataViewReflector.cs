@@ -483,8 +483,7 @@ namespace lornevia.embryos.client.imaging
             {
                 // Looks up by the id stamped on the image; null when the id is absent or its input
                 // has been disconnected.
-                TransientBulkDataView view = (TransientBulkDataView) this.inputDvMap.get(image.getStringAt(5506048, 0));
-                return view;
+                return (TransientBulkDataView) this.inputDvMap.get(image.getStringAt(5506048, 0));
             }
         }
 
@@ -1066,8 +1065,7 @@ namespace lornevia.embryos.client.imaging
         private static lornevia.data.model.DataAttribute attribute(lornevia.data.model.DataSet set, int tag)
         {
             {
-                lornevia.data.model.DataAttribute result = set == null ? null : ((DataAttribute) set.get(tag));
-                return result;
+                return set == null ? null : ((DataAttribute) set.get(tag));
             }
         }
 
@@ -1148,8 +1146,7 @@ namespace lornevia.embryos.client.imaging
         public virtual java.util.Iterator ports()
         {
             {
-                java.util.Iterator result = this.portal.ports();
-                return result;
+                return this.portal.ports();
             }
         }
 
@@ -1159,8 +1156,7 @@ namespace lornevia.embryos.client.imaging
         public virtual lornevia.core.Port port(string name)
         {
             {
-                lornevia.core.Port result = this.portal.port(name);
-                return result;
+                return this.portal.port(name);
             }
         }
 
@@ -1187,8 +1183,7 @@ namespace lornevia.embryos.client.imaging
         public virtual bool containsPort(string role)
         {
             {
-                bool result = this.portal.containsPort(role);
-                return result;
+                return this.portal.containsPort(role);
             }
         }
         
@@ -1228,8 +1223,7 @@ namespace lornevia.embryos.client.imaging
         public override int rank()
         {
             {
-                int result = this.inner.rank();
-                return result;
+                return this.inner.rank();
             }
         }
 
@@ -1239,8 +1233,7 @@ namespace lornevia.embryos.client.imaging
         public override int length(int dimension)
         {
             {
-                int result = this.inner.length(dimension);
-                return result;
+                return this.inner.length(dimension);
             }
         }
 
@@ -1318,8 +1311,7 @@ namespace lornevia.embryos.client.imaging
         public override bool contains(lornevia.data.model.DataNode image)
         {
             {
-                bool result = this.inner.contains(image);
-                return result;
+                return this.inner.contains(image);
             }
         }
 
@@ -1329,8 +1321,7 @@ namespace lornevia.embryos.client.imaging
         public override lornevia.data.model.Infospace infospace()
         {
             {
-                lornevia.data.model.Infospace result = ContextBroker.infospace();
-                return result;
+                return ContextBroker.infospace();
             }
         }
 
@@ -1351,8 +1342,7 @@ namespace lornevia.embryos.client.imaging
         public override java.util.Collection content()
         {
             {
-                java.util.Collection result = this.inner.content();
-                return result;
+                return this.inner.content();
             }
         }
 
