@@ -49,10 +49,10 @@ public abstract class ActivationSet : DataDomainSentry
 	private HashMap inner = new HashMap();
 
 	private StateChangeListener sentryListener;
-	private class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+	private class SentryListener : StateChangeListener
 	{
 		private ActivationSet outerInstance;
-		public StateChangeListenerAnonymousInnerClassHelper(ActivationSet outerInstance)
+		public SentryListener(ActivationSet outerInstance)
 		{
 			this.outerInstance = outerInstance;
 		}
@@ -88,10 +88,10 @@ public abstract class ActivationSet : DataDomainSentry
 	private bool locked = false;
 
 	private Portal.Listener portalListener;
-	private class PortalListenerAnonymousInnerClassHelper : Portal.Listener
+	private class PortalListener : Portal.Listener
 	{
 		private ActivationSet outerInstance;
-		public PortalListenerAnonymousInnerClassHelper(ActivationSet outerInstance)
+		public PortalListener(ActivationSet outerInstance)
 		{
 			this.outerInstance = outerInstance;
 		}
@@ -125,8 +125,8 @@ public abstract class ActivationSet : DataDomainSentry
 	public ActivationSet(Port port)
 		: base(null)
 	{
-		sentryListener = new StateChangeListenerAnonymousInnerClassHelper(this);
-		portalListener = new PortalListenerAnonymousInnerClassHelper(this);
+		sentryListener = new SentryListener(this);
+		portalListener = new PortalListener(this);
 		if (port == null)
 			throw new java.lang.IllegalArgumentException();
 		this.port = port;
@@ -134,13 +134,13 @@ public abstract class ActivationSet : DataDomainSentry
 
 		// Respond to changes in the portal.
 		port.addListener(
-			new PortalListenerAnonymous5OuterInstance(this)
+			new PortListener(this)
 		);
 	}
-	private class PortalListenerAnonymous5OuterInstance : Portal.Listener
+	private class PortListener : Portal.Listener
 	{
 		private ActivationSet outerInstance;
-		public PortalListenerAnonymous5OuterInstance(ActivationSet outerInstance)
+		public PortListener(ActivationSet outerInstance)
 		{
 			this.outerInstance = outerInstance;
 		}

@@ -158,18 +158,15 @@ namespace lornevia.imaging
 		
 		public int selfGeometry()
 		{
-			int self = 1074598153;
-			return self;
+			return 1074598153;
 		}
 		public int selfText()
 		{
-			int self = 1074598154;
-			return self;
+			return 1074598154;
 		}
 		public int selfTransformer3D()
 		{
-			int self = 1074598157;
-			return self;
+			return 1074598157;
 		}
 		public virtual Geometry geom()
 		{
@@ -386,40 +383,40 @@ namespace lornevia.imaging
 			{
 			case 1074598153: 
 				// Geometry Exporter - Importer
-				Geometry temp1 = (Geometry) root;
+				Geometry rootGeometry = (Geometry) root;
 				// Connecting is idempotent: an input is added only if missing and removed only if
 				// present, so repeated visibility updates do not duplicate links.
-				if (temp1.hasInput(geom()))
+				if (rootGeometry.hasInput(geom()))
 				{
 					if (!connect)
 					{
-						temp1.removeInput(geom());
+						rootGeometry.removeInput(geom());
 					}
 				}
 				else
 				{
 					if (connect)
 					{
-						temp1.addInput(geom());
+						rootGeometry.addInput(geom());
 					}
 				}
 				break;
 			
 			case 1074598154: 
 				// Text Exporter - Importer
-				Text temp2 = (Text) root;
-				if (temp2.hasInput(text()))
+				Text rootText = (Text) root;
+				if (rootText.hasInput(text()))
 				{
 					if (!connect)
 					{
-						temp2.removeInput(text());
+						rootText.removeInput(text());
 					}
 				}
 				else
 				{
 					if (connect)
 					{
-						temp2.addInput(text());
+						rootText.addInput(text());
 					}
 				}
 				break;

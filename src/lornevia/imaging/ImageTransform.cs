@@ -240,8 +240,7 @@ namespace lornevia.imaging
 		public double xyzToPatient(double distance)
 		{
 			// The first spacing value is the unit: 10 units at 0.5 mm spacing is 5 mm.
-			double temp = distance * mPixelSize[0];
-			return temp;
+			return distance * mPixelSize[0];
 		}
 
 		/// <summary> the distance mapping world space(mm)-> xyz space  (smallest dimension is the unit)
@@ -255,8 +254,7 @@ namespace lornevia.imaging
 		{
 			// This is the inverse of the distance scaling above: 5 mm at 0.5 mm spacing is 10
 			// units.
-			double temp = distance / mPixelSize[0];
-			return temp;
+			return distance / mPixelSize[0];
 		}
 		/// <summary> Detaches tranform from current dataset</summary>
 		private void  reset()
@@ -276,7 +274,7 @@ namespace lornevia.imaging
 		{
 			// The listener must exist before reset and registration, because setImage invokes it
 			// directly.
-			imageSink = new AnonymousClassStateChangeListener(this);
+			imageSink = new ImageSinkListener(this);
 			reset();
 			hSource.addListener(imageSink);
 		}
@@ -332,9 +330,9 @@ namespace lornevia.imaging
 		/// Recomputes every cached field from the sentry's current dataset whenever that dataset
 		/// changes state.
 		/// </summary>
-		public class AnonymousClassStateChangeListener:StateChangeListener
+		public class ImageSinkListener:StateChangeListener
 		{
-			public AnonymousClassStateChangeListener(ImageTransform enclosingInstance)
+			public ImageSinkListener(ImageTransform enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}

@@ -67,8 +67,7 @@ namespace lornevia.imaging
         /// <summary> Return the class of the toolkit filter proxy driven by this trafo. </summary>
         public override java.lang.Class transformer()
         {
-            java.lang.Class converted = java.lang.Class.FromType(typeof(Filter));
-            return converted;
+            return java.lang.Class.FromType(typeof(Filter));
         }
         
         /// <summary> Return the array of attribute tags the aspect reacts to. </summary>
@@ -83,20 +82,17 @@ namespace lornevia.imaging
         /// <returns> The initialised <c> DataSentry </c> instance. </returns>
         public override DataSentry initSentry()
         {
-            DataSentry sentry = new DataDomainSentry(this.host(), new PreprocessingTrafo.DomainQualifier(this));
-            return sentry;
+            return new DataDomainSentry(this.host(), new PreprocessingTrafo.DomainQualifier(this));
         }
         
         private string exPath(int type)
         {
-            string result = "Filter2." + type + ".Path";
-            return result;
+            return "Filter2." + type + ".Path";
         }
         
         private string exName(int type)
         {
-            string result = "Filter2." + type + ".Name";
-            return result;
+            return "Filter2." + type + ".Name";
         }
         
         private Filter.Operation operation()
@@ -164,8 +160,7 @@ namespace lornevia.imaging
         private Filter.HalfSize kernel()
         {
             // Both half sizes default to 1 when the attribute is absent.
-            Filter.HalfSize half = new Filter.HalfSize(this.host().getIntAt(PREPROCESSING_X, 0, 1), this.host().getIntAt(PREPROCESSING_Y, 0, 1));
-            return half;
+            return new Filter.HalfSize(this.host().getIntAt(PREPROCESSING_X, 0, 1), this.host().getIntAt(PREPROCESSING_Y, 0, 1));
         }
         
         private Filter[] filters(ImagingAspect[] pss)
@@ -182,8 +177,7 @@ namespace lornevia.imaging
             
             // Binding happens before updateAll sets the parameters. A dataset parameter with index
             // 0 or 1 is set later and so replaces the subscription or filter handle written here.
-            Filter[] bound = this.bind(result);
-            return bound;
+            return this.bind(result);
         }
         
         /// <summary> Reset the filters of the given images to the identity operation. </summary>
@@ -364,26 +358,22 @@ namespace lornevia.imaging
         
         public virtual lornevia.data.model.Context context()
         {
-            lornevia.data.model.Context result = this.factory();
-            return result;
+            return this.factory();
         }
         
         public virtual bool canRead()
         {
-            bool result = true;
-            return result;
+            return true;
         }
         
         public virtual bool canWrite()
         {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public virtual bool canImport()
         {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public virtual void unload()
@@ -415,9 +405,9 @@ namespace lornevia.imaging
         /// The mapping is only read-only, and it needs at least one parent because the pixels come
         /// from the first parent's filter.
         /// </summary>
-        public virtual AsyncResult obtain(lornevia.data.model.DataSet o, bool readonly_Renamed)
+        public virtual AsyncResult obtain(lornevia.data.model.DataSet o, bool @readonly)
         {
-            if ((readonly_Renamed != true))
+            if ((@readonly != true))
             {
                 throw new java.lang.IllegalArgumentException("mapping is not available for writing");
             }
@@ -428,8 +418,7 @@ namespace lornevia.imaging
             }
             
             Filter f = (Filter)getParents()[0].get(this.self());
-            AsyncResult perform = new BulkAsyncResult(this, this, f, null);
-            return perform;
+            return new BulkAsyncResult(this, this, f, null);
         }
         
         public virtual void setSupplier(lornevia.data.MemoryBulk.Supplier s)
@@ -443,10 +432,10 @@ namespace lornevia.imaging
             /// <summary> Process the input pixels into the output buffer asynchronously. </summary>
             /// <param name="image">   dataset which contains the image in question </param>
             /// <param name="pp">      dataset which contains the preprocessing parameters </param>
-            /// <param name="in_Renamed">  read-only input pixel buffer </param>
-            /// <param name="out_Renamed"> output pixel buffer </param>
+            /// <param name="input">  read-only input pixel buffer </param>
+            /// <param name="output"> output pixel buffer </param>
             /// <returns> asynchronous result which completes when the output is written. </returns>
-            AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer in_Renamed, ByteBuffer out_Renamed);
+            AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer output);
         }
         
         
@@ -505,8 +494,7 @@ namespace lornevia.imaging
                 
             }
             
-            Filter[] res = fs;
-            return res;
+            return fs;
         }
         
         private int subscribe(Filter filter)
@@ -517,8 +505,7 @@ namespace lornevia.imaging
             // The subscription is one per connection. The binder factory creates the relay
             // transformer on first access, and its handle is returned.
             Proxy subscription = (Proxy)filter.connection.getAssociation().get(SUBSCRIPTION, _binder, filter.connection);
-            int result = subscription.handle;
-            return result;
+            return subscription.handle;
         }
         
         private void relay(Filter f, long peer)
@@ -533,9 +520,9 @@ namespace lornevia.imaging
             
             lornevia.data.model.DataSet image = (lornevia.data.model.DataSet)((Proxy)f.getInput()).getAssociation().get(ImageFrame.HOST);
             // The input plane is passed read-only, so a worker can only write to the output plane.
-            ByteBuffer in_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, true), PreprocessingTrafo.nilength(peer, true)).asReadOnlyBuffer();
-            ByteBuffer out_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, false), PreprocessingTrafo.nilength(peer, false));
-            AsyncResult perform = w.perform(image, this.host(), in_Renamed, out_Renamed);
+            ByteBuffer input = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, true), PreprocessingTrafo.nilength(peer, true)).asReadOnlyBuffer();
+            ByteBuffer output = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, false), PreprocessingTrafo.nilength(peer, false));
+            AsyncResult perform = w.perform(image, this.host(), input, output);
             perform.notify(new Completer(peer));
         }
         
@@ -561,8 +548,7 @@ namespace lornevia.imaging
         {
             public virtual object newInstance(string key, object arg)
             {
-                object result = arg;
-                return result;
+                return arg;
             }
         }
         
@@ -669,8 +655,7 @@ namespace lornevia.imaging
                     a = 1;
                 }
                 
-                bool result = a != 0;
-                return result;
+                return a != 0;
             }
         }
         
@@ -685,12 +670,11 @@ namespace lornevia.imaging
             {
             }
             
-            public virtual AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer in_Renamed, ByteBuffer out_Renamed)
+            public virtual AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer output)
             {
-                Cleaner task = new Cleaner(this, out_Renamed);
+                Cleaner task = new Cleaner(this, output);
                 new Thread(task).start();
-                AsyncResult result = task;
-                return result;
+                return task;
             }
             
             public class Cleaner : AbstractAsyncResult, Runnable
@@ -698,22 +682,20 @@ namespace lornevia.imaging
                 public readonly ByteBuffer _out;
                 private PreprocessingTrafo.ClearWorker owner;
                 
-                public Cleaner(PreprocessingTrafo.ClearWorker owner, ByteBuffer out_Renamed)
+                public Cleaner(PreprocessingTrafo.ClearWorker owner, ByteBuffer output)
                 {
                     this.owner = owner;
-                    this._out = out_Renamed;
+                    this._out = output;
                 }
                 
                 public override object state()
                 {
-                    object state = null;
-                    return state;
+                    return null;
                 }
                 
                 public override object identity()
                 {
-                    object id = null;
-                    return id;
+                    return null;
                 }
                 
                 public virtual void run()
@@ -810,14 +792,12 @@ namespace lornevia.imaging
             
             public override object identity()
             {
-                object identity = ident;
-                return identity;
+                return ident;
             }
             
             public override object state()
             {
-                object state = result;
-                return state;
+                return result;
             }
             
             public virtual void occurred(Proxy.Message m)

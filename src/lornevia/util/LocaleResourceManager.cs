@@ -69,8 +69,7 @@ namespace lornevia.util
 			{
 				uiLocale = getDefaultUILocale();
 			}
-			String uiLocaleString = uiLocale.ToString();
-			return uiLocaleString;
+			return uiLocale.ToString();
 		}
 
 		public virtual string getFormatLocale()
@@ -79,8 +78,7 @@ namespace lornevia.util
 			{
 				formatLocale = getDefaultFormatLocale();
 			}
-			String formatLocaleString = formatLocale.ToString();
-			return formatLocaleString;
+			return formatLocale.ToString();
 		}
 		///<summary>
 		/// Sets the Locales which will be used by load the appropriate satellite assemblies
@@ -222,8 +220,8 @@ namespace lornevia.util
 			{
 				// Value is null if not found.
 				// Value is non-null if found.
-				Object tempValue = resourceCache.get(key);
-				return (tempValue != nullValue) ? tempValue : null;	
+				Object cached = resourceCache.get(key);
+				return (cached != nullValue) ? cached : null;	
 			}
 
 			Object valueX = null;
@@ -453,8 +451,7 @@ namespace lornevia.util
 	{
 		String fileBaseName = getResourceFileName(klass, resource);
 		
-		DataSet tempDS = getTemplate(klass, root, graft, resource, extractAssembly(klass), fileBaseName);
-		return tempDS;
+		return getTemplate(klass, root, graft, resource, extractAssembly(klass), fileBaseName);
 	}
 
 	///<summary>
@@ -495,8 +492,7 @@ namespace lornevia.util
 	{
 		String fileBaseName = getResourceFileName(klass, resource);
 			
-		DataSet tempDS = getTemplate(klass, root, graft, identity, resource, extractAssembly(klass), fileBaseName);
-		return tempDS;
+		return getTemplate(klass, root, graft, identity, resource, extractAssembly(klass), fileBaseName);
 	}
 
 	///<summary>

@@ -21,8 +21,7 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual AsyncResult submit(DataNode parent, DataCluster cluster, DataSet[] protocols, DataSet[] imageAttributes)
 		{
-			AsyncResult ar = submit(factory, parent, cluster, protocols, imageAttributes);
-			return ar;
+			return submit(factory, parent, cluster, protocols, imageAttributes);
 		}
 
 		/// <summary>
@@ -61,8 +60,7 @@ namespace lornevia.imaging.hardcopy
 		private static VirtualManager manager(Actor engine, string name)
 		{
 			DataSet model = engine.getModel();
-			VirtualManager vm = (VirtualManager) model.traverse(mgrseeker, new object[]{engine, name});
-			return vm;
+			return (VirtualManager) model.traverse(mgrseeker, new object[]{engine, name});
 		}
 
 		/// <summary>
@@ -312,15 +310,13 @@ namespace lornevia.imaging.hardcopy
 
 			public virtual System.Object identity()
 			{
-				object identity = inner.identity();
-				return identity;
+				return inner.identity();
 			}
 
 
 			public virtual bool isCompleted()
 			{
-				bool status = inner.isCompleted();
-				return status;
+				return inner.isCompleted();
 			}
 
 
@@ -347,8 +343,7 @@ namespace lornevia.imaging.hardcopy
 						latest = candidate;
 					}
 				}
-				object state = latest.aspect.host();
-				return state;
+				return latest.aspect.host();
 			}
 
 			private class Submission : AbstractAsyncResult
@@ -369,7 +364,7 @@ namespace lornevia.imaging.hardcopy
 				public Submission(Job enclosingInstance, DataSet protocol, DataSet prototype, int instance)
 				{
 					job = enclosingInstance;
-					completer = new AnonymousClassAsyncResultListener(this);
+					completer = new CompletionListener(this);
 					engine = new PresentationEngine(enclosingInstance.factory);
 					engine.setFastDispose(true);
 					engine.setModel(protocol);
@@ -390,30 +385,26 @@ namespace lornevia.imaging.hardcopy
 				public virtual AsyncResult init()
 				{
 					idler = manager(engine, null).canvas().confirm(30000);
-					idler.notify(new AnonymousClassListener(this));
-					AsyncResult status = this;
-					return status;
+					idler.notify(new CanvasConfirmListener(this));
+					return this;
 				}
 
 
 				public override System.Object identity()
 				{
-					object identity = inner.identity();
-					return identity;
+					return inner.identity();
 				}
 
 
 				public override System.Object state()
 				{
-					object state = inner.state();
-					return state;
+					return inner.state();
 				}
 				
 				
 				public long timestamp()
 				{
-					long result = _timestamp;
-					return result;
+					return _timestamp;
 				}
 
 
@@ -423,7 +414,7 @@ namespace lornevia.imaging.hardcopy
 				/// time and then completes. The timestamp is set before complete() so that state()
 				/// already sees it when listeners run.
 				/// </summary>
-				private class AnonymousClassAsyncResultListener : AsyncResult.Listener
+				private class CompletionListener : AsyncResult.Listener
 				{
 					public virtual void  completed(AsyncResult result)
 					{
@@ -433,7 +424,7 @@ namespace lornevia.imaging.hardcopy
 						enclosingInstance._timestamp = java.lang.System.currentTimeMillis();
 						enclosingInstance.complete();
 					}
-					public AnonymousClassAsyncResultListener(Submission enclosingInstance)
+					public CompletionListener(Submission enclosingInstance)
 					{
 						this.enclosingInstance = enclosingInstance;
 					}
@@ -447,7 +438,7 @@ namespace lornevia.imaging.hardcopy
 				/// source is still applied, so an exception state does not stop the image from
 				/// being produced.
 				/// </summary>
-				private class AnonymousClassListener : AsyncResult.Listener
+				private class CanvasConfirmListener : AsyncResult.Listener
 				{
 					public virtual void  completed(AsyncResult result)
 					{
@@ -458,7 +449,7 @@ namespace lornevia.imaging.hardcopy
 						enclosingInstance.inner = enclosingInstance.aspect.setSource((RasterExporter) result.identity());
 						enclosingInstance.inner.notify(enclosingInstance.completer);
 					}
-					public AnonymousClassListener(Submission enclosingInstance)
+					public CanvasConfirmListener(Submission enclosingInstance)
 					{
 						this.enclosingInstance = enclosingInstance;
 					}
@@ -469,7 +460,7 @@ namespace lornevia.imaging.hardcopy
 		}
 
 		/// <summary>This class is an anonymous DataEntity.TraverseHandler that is embedded in the class SCImageGenerator</summary>
-		public class AnonymousClassTraverseHandler:DataEntity.TraverseHandler
+		public class ManagerSeeker:DataEntity.TraverseHandler
 		{
 			/// <summary>
 			/// The relay must be an object array holding the context and then the name. It returns
@@ -477,7 +468,6 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public virtual object handle(DataEntity candidate, object relay, java.util.List path)
 			{
-				int AspectRegistry_typeof = 1074352135;
 				Context context = (Context) ((object[]) relay)[0];
 				String name = (String) ((object[]) relay)[1];
 				if (candidate.name().Equals(PresentationEngine.Model.Composite.Name))
@@ -485,14 +475,14 @@ namespace lornevia.imaging.hardcopy
 					DataSet cset = (DataSet) candidate;
 					if (cset.contains(context) && (name == null || name.Equals(cset.getStringAt(PresentationEngine.Model.Composite.name, 0, ""))))
 					{
-						return cset.aspects(context).get(AspectRegistry_typeof);
+						return cset.aspects(context).get(PresentationEngine.Model.Context.windowManagerInstance);
 					}
 				}
 				return null;
 			}
 		}
 
-		private static readonly DataEntity.TraverseHandler mgrseeker = new AnonymousClassTraverseHandler();
+		private static readonly DataEntity.TraverseHandler mgrseeker = new ManagerSeeker();
 		private ImagingContext factory;
 		private static readonly UIDGenerator uids = new DicomUIDGenerator();
 		private static readonly Logger logger = Logger.getLogger(typeof(SCImageGenerator));

@@ -39,8 +39,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// With a null name this returns the first engine composite found; with a name, only
 			// the composite whose name matches.
-			VirtualManager obj = (VirtualManager) engine.getModel().traverse(mgrseeker, name);
-			return obj;
+			return (VirtualManager) engine.getModel().traverse(mgrseeker, name);
 		}
 
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -105,7 +104,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual System.Object handle(DataEntity candidate, System.Object relay, java.util.List path)
 			{
 				// Aspect slot holding the composite's manager within the engine's aspects.
-				int aspectKey = 1074352135;
+				int aspectKey = PresentationEngine.Model.Context.windowManagerInstance;
 				if (com.ms.vjsharp.lang.StringImpl.equals(candidate.name(), PresentationEngine.Model.Composite.Name))
 				{
 					DataSet composite = (DataSet) candidate;
@@ -119,8 +118,7 @@ namespace lornevia.imaging.hardcopy
 							return composite.aspects(this.owner.engine).get(aspectKey);
 					}
 				}
-				System.Object obj = null;
-				return obj;
+				return null;
 			}
 
 			public ManagerSeeker(SheetSaver owner)

@@ -57,7 +57,7 @@ namespace lornevia.imaging.protocol
 		{
 			// Maps a component name to its cell, then the cell to the rectangle the last layout
 			// pass produced; a name with no cell gets an empty rectangle at the origin.
-			Object obj = ((Object)this.contentToCellMap.get((Object)componentName));
+			Object obj = this.contentToCellMap.get(componentName);
 			Rectangle rectangle;
 			if (obj != null)
 			{
@@ -85,7 +85,7 @@ namespace lornevia.imaging.protocol
 				Rectangle rect = findComponentRectangle(name);
 				// Only names that own a layout cell are moved; plain members keep their own
 				// bounds.
-				if (contentToCellMap.containsKey((Object)name))
+				if (contentToCellMap.containsKey(name))
 				{
 					move(child, rect != null?rect:new Rectangle(0, 0, 0, 0));
 				}
@@ -94,7 +94,7 @@ namespace lornevia.imaging.protocol
 		
 		public virtual void removeChild(String name)
 		{
-			if (contentToCellMap.containsKey((Object)name))
+			if (contentToCellMap.containsKey(name))
 			{
 				// setComponent is called for its return value, but it also binds the name again
 				// and adds the result to the site, so the part is collapsed before it is removed.
@@ -169,19 +169,17 @@ namespace lornevia.imaging.protocol
 		
 		private void addMember(String member)
 		{
-			members.add((Object)member);
+			members.add(member);
 		}
 		
 		public virtual Object getParent(String name)
 		{
-			Object obj = !members.contains((Object)name) && !contentToCellMap.containsKey((Object)name) ? null : site;
-			return obj;
+			return !members.contains(name) && !contentToCellMap.containsKey(name) ? null : site;
 		}
 		
 		public virtual DataSet getModel()
 		{
-			DataSet dataSet = model;
-			return dataSet;
+			return model;
 		}
 		
 		public virtual void setModel(DataSet model)
@@ -216,10 +214,10 @@ namespace lornevia.imaging.protocol
 			
 			// If the descriptor already holds a composite under this tag, it is adopted at once
 			// instead of waiting for a change event.
-			Object obj = descriptor.aspects(context).get(1074352129);
+			Object obj = descriptor.aspects(context).get(PresentationEngine.Model.Context.compositeInstance);
 			if (obj != null)
 			{
-				setComposite(((Object)obj), null);
+				setComposite(obj, null);
 			}
 			// The flag keeps repeated setModel calls from adding the descriptor listener more than
 			// once.
@@ -249,8 +247,7 @@ namespace lornevia.imaging.protocol
 				width = surface.getIntAt(Composite.Surface.size, 0);
 				height = surface.getIntAt(Composite.Surface.size, 1);
 			}
-			Rectangle rect = new Rectangle(width, height);
-			return rect;
+			return new Rectangle(width, height);
 		}
 		
 		private Point getSurfaceLocation(DataSet surface, Rectangle surfaceSize)
@@ -271,8 +268,7 @@ namespace lornevia.imaging.protocol
 				x = surface.getIntAt(Composite.Surface.location, 0);
 				y = surface.getIntAt(Composite.Surface.location, 1);
 			}
-			Point point = new Point(x, y);
-			return point;
+			return new Point(x, y);
 		}
 		
 		[JavaFlags(4)]
@@ -320,8 +316,7 @@ namespace lornevia.imaging.protocol
 		[JavaFlags(4227073)]
 		public override String ToString()
 		{
-			String string2 = ObjectImpl.jloToString((Object)this);
-			return string2;
+			return ObjectImpl.jloToString((Object)this);
 		}
 		
 		static CoreManager()
@@ -379,9 +374,9 @@ namespace lornevia.imaging.protocol
                         AspectStateChange aspectStateChange = (AspectStateChange)sc;
                         // Only adding or changing the composite aspect rebinds the site; a removal
                         // event is ignored here.
-                        if (aspectStateChange.tag() == 1074352129 && (aspectStateChange.transition() == StateTransition.Added || aspectStateChange.transition() == StateTransition.Modified))
+                        if (aspectStateChange.tag() == PresentationEngine.Model.Context.compositeInstance && (aspectStateChange.transition() == StateTransition.Added || aspectStateChange.transition() == StateTransition.Modified))
                         {
-                            object site = dataSet.aspects(this.owner.context).get(1074352129);
+                            object site = dataSet.aspects(this.owner.context).get(PresentationEngine.Model.Context.compositeInstance);
                             this.owner.setComposite(site, null);
                         }
                     }

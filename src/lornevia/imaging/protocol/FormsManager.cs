@@ -39,7 +39,7 @@ namespace lornevia.imaging.protocol
 
             // Storing the form under the composite tag lets the descriptor listener, once it is
             // attached, pass this form to setComposite as the site.
-            descriptor.aspects(context).set(1074352129, form);
+            descriptor.aspects(context).set(PresentationEngine.Model.Context.compositeInstance, form);
             form.Show();
         }
 
@@ -47,8 +47,7 @@ namespace lornevia.imaging.protocol
         {
             // Working area leaves out taskbars, so windows sized by fraction do not cover them.
             System.Drawing.Rectangle rectangle = screen.WorkingArea;
-            Rectangle awtBased = new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
-            return awtBased;
+            return new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
         }
 
         
@@ -84,8 +83,7 @@ namespace lornevia.imaging.protocol
             Point point = ((Control)c).Location;
             // Client size is used so cells are laid out inside the borders and title bar.
             System.Drawing.Size size = ((Control)c).ClientSize;
-            Rectangle rectangle = new Rectangle(point.X, point.Y, size.Width, size.Height);
-            return rectangle;
+            return new Rectangle(point.X, point.Y, size.Width, size.Height);
         }
 
         private void controlResized(object sender, EventArgs e)

@@ -167,8 +167,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual Interactor getExclusiveInteractor()
 		{
-			Interactor temp = exclusiveInteractor;
-			return temp;
+			return exclusiveInteractor;
 		}
 		
 		public virtual void  setMouseInteractor(Interactor actor)
@@ -182,8 +181,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual Interactor getMouseInteractor()
 		{
-			Interactor temp = mouseInteractor;
-			return temp;
+			return mouseInteractor;
 		}
 		
 		public virtual void  setKeyInteractor(Interactor actor)
@@ -202,8 +200,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual Interactor getKeyInteractor()
 		{
-			Interactor temp = keyInteractor;
-			return temp;
+			return keyInteractor;
 		}
 		
 		//========================================================================
@@ -272,8 +269,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual InteractorArbitrator getInteractorArbitrator()
 		{
-			InteractorArbitrator arb = (arbitrator != null)?arbitrator:InteractorManager.defaultInteractorArbitrator;
-			return arb;
+			return (arbitrator != null)?arbitrator:InteractorManager.defaultInteractorArbitrator;
 		}
 		
 		public virtual InteractorArbitrator getDefaultInteractorArbitrator()
@@ -284,15 +280,13 @@ namespace lornevia.imaging.viewer
 		
 		public virtual bool isDefaultInteractorArbitrator(InteractorArbitrator arbitrator)
 		{
-			bool isDefault = arbitrator is InteractorManager.DefaultInteractorArbitrator;
-			return isDefault;
+			return arbitrator is InteractorManager.DefaultInteractorArbitrator;
 		}
 		
 		public virtual bool isDefaultInteractorArbitrator()
 		{
 			InteractorArbitrator arb = getInteractorArbitrator(); // answer the current
-			bool isDefault = arb is InteractorManager.DefaultInteractorArbitrator;
-			return isDefault;
+			return arb is InteractorManager.DefaultInteractorArbitrator;
 		}
 		//========================================================================
 		// Private dispatch methods

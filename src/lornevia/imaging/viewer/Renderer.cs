@@ -35,8 +35,7 @@ namespace lornevia.imaging.viewer
 
         private static Logger logger()
         {
-            Logger log = Renderer.log;
-            return log;
+            return Renderer.log;
         }
 
         /// <summary>
@@ -128,8 +127,7 @@ namespace lornevia.imaging.viewer
 
         public virtual bool isCineActive()
         {
-            bool flag = switcher.isCineActive();
-            return flag;
+            return switcher.isCineActive();
         }
 
         /// <summary>
@@ -164,8 +162,7 @@ namespace lornevia.imaging.viewer
                 return new int[0];
             }
 
-            int[] pointIndices = switcher.getPointIndices(pin);
-            return pointIndices;
+            return switcher.getPointIndices(pin);
         }
 
         /// <summary>
@@ -218,8 +215,7 @@ namespace lornevia.imaging.viewer
                 c = 1;
             }
 
-            bool flag = c != 0;
-            return flag;
+            return c != 0;
         }
 
         /// <summary>
@@ -298,8 +294,7 @@ namespace lornevia.imaging.viewer
             /// </summary>
             public static DataSet template()
             {
-                DataSet dataSet = (DataSet) Renderer.rendererTemplate.copy();
-                return dataSet;
+                return (DataSet) Renderer.rendererTemplate.copy();
             }
 
             public Model()
@@ -582,8 +577,7 @@ namespace lornevia.imaging.viewer
                 /// </summary>
                 public static DataSet template()
                 {
-                    DataSet dataSet = (DataSet) Switcher.fusionTemplate.copy();
-                    return dataSet;
+                    return (DataSet) Switcher.fusionTemplate.copy();
                 }
 
                 public Mixer()
@@ -693,8 +687,7 @@ namespace lornevia.imaging.viewer
                 /// </summary>
                 public static DataSet template()
                 {
-                    DataSet dataSet = (DataSet) Switcher.cineTemplate.copy();
-                    return dataSet;
+                    return (DataSet) Switcher.cineTemplate.copy();
                 }
 
                 public Cine()

@@ -719,8 +719,8 @@ namespace lornevia.imaging.viewer
         return;
       // The memory hint is mirrored into the fusion object, as in FusionSwitcher.fusion: 1 for
       // MinimumMemory, 0 for anything else.
-      int num1 = 133001;
-      int num2 = 133001;
+      int num1 = Fusion.FUS_PROP_MIN_MEM;
+      int num2 = Fusion.FUS_PROP_MIN_MEM;
       int[] darray = new int[1]
       {
         optimizePolicy != Viewport.OptimizePolicy.MinimumMemory ? 0 : 1
@@ -1180,8 +1180,7 @@ namespace lornevia.imaging.viewer
         int length = view.rank();
         int[] ints = new int[length];
         Arrays.fill(ints, -1);
-        DataPoint dataPoint = new DataPoint(ints);
-        return dataPoint;
+        return new DataPoint(ints);
       }
 
       public virtual int getTotalStates()
@@ -1378,8 +1377,8 @@ namespace lornevia.imaging.viewer
           this.fusObjects.put((Object) key, (Object) fusion);
           Viewport.OptimizePolicy optimizePolicy = (Viewport.OptimizePolicy) this.owner.property.get("#MemoryHint", !this.owner.cine.isActive() ? 0 : 1);
           Fusion obj = fusion;
-          int atom1 = 133001;
-          int atom2 = 133001;
+          int atom1 = Fusion.FUS_PROP_MIN_MEM;
+          int atom2 = Fusion.FUS_PROP_MIN_MEM;
           int[] ds = new int[1]
           {
             optimizePolicy != Viewport.OptimizePolicy.MinimumMemory ? 0 : 1
@@ -1409,8 +1408,7 @@ namespace lornevia.imaging.viewer
         instance.putItem(this.exName(num), StringImpl.substring(name, StringImpl.lastIndexOf(name, ".") + 1));
         instance.putItem(this.exPath(num), path);
         instance.flush();
-        Fusion.Operation operation = new Fusion.Operation(name, num);
-        return operation;
+        return new Fusion.Operation(name, num);
       }
 
       private string exPath(int type)
@@ -1517,8 +1515,7 @@ namespace lornevia.imaging.viewer
         hsb1[0] = hsb1[0] + f * (hsb2[0] - hsb1[0]);
         hsb1[1] = hsb1[1] + f * (hsb2[1] - hsb1[1]);
         hsb1[2] = hsb1[2] + f * (hsb2[2] - hsb1[2]);
-        java.awt.Color color = new java.awt.Color(java.awt.Color.HSBtoRGB(hsb1[0], hsb1[1], hsb1[2]));
-        return color;
+        return new java.awt.Color(java.awt.Color.HSBtoRGB(hsb1[0], hsb1[1], hsb1[2]));
       }
 
       private class Key
@@ -1683,8 +1680,7 @@ namespace lornevia.imaging.viewer
         // state * frame time. Within the stamps it is stamp / factor. Beyond the last stamp it
         // continues in frame-time steps. For example, stamps {0, 40, 100}, factor 2 and frame time
         // 33: state 1 gives 20, and state 4 gives 100/2 + (4-2)*33 = 116.
-        int num = this.timeStamps.Length <= 0 ? state * this.owner.mx.getTime() : (this.timeStamps.Length <= state ? com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[this.timeStamps.Length - 1] / this.factor + (float) ((state - (this.timeStamps.Length - 1)) * (int) this.owner.mx.getTime())) : com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[state] / this.factor));
-        return num;
+        return this.timeStamps.Length <= 0 ? state * this.owner.mx.getTime() : (this.timeStamps.Length <= state ? com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[this.timeStamps.Length - 1] / this.factor + (float) ((state - (this.timeStamps.Length - 1)) * (int) this.owner.mx.getTime())) : com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[state] / this.factor));
       }
 
       private void update(AttributeStateChange asc)
@@ -1801,8 +1797,8 @@ namespace lornevia.imaging.viewer
         if (flag && this.owner.synchro.isSynchronized())
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          Object obj1 = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
-          bool flag2 = ((java.lang.Boolean)obj1).booleanValue();
+          Object fillGaps = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
+          bool flag2 = ((java.lang.Boolean)fillGaps).booleanValue();
           this.owner.setBlankPolicy(!flag2 ? ScreenWindow.BlankingPolicy.Idle : ScreenWindow.BlankingPolicy.Noop);
         }
         else
@@ -2116,8 +2112,8 @@ namespace lornevia.imaging.viewer
         if (synchroState.position >= this.suggestedStateNames.Length - 1)
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          Object obj1 = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
-          bool flag = ((java.lang.Boolean)obj1).booleanValue();
+          Object fillGaps = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
+          bool flag = ((java.lang.Boolean)fillGaps).booleanValue();
           if (!flag)
             return;
         }
@@ -2147,9 +2143,9 @@ namespace lornevia.imaging.viewer
         if (this.owner.mx.getMaster() == null)
           return;
         Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-        Object obj1 = multiplexor.getAssociation()
+        Object completionList = multiplexor.getAssociation()
             .get("lornevia.imaging.viewer.CineSynchronizer.ExCompletionList");
-        Map dictionary = (Map) obj1;
+        Map dictionary = (Map) completionList;
         ArrayList arrayList = null;
         for (int name = state.name; name <= state.extension; ++name)
         {
@@ -2271,21 +2267,21 @@ namespace lornevia.imaging.viewer
               // The property name is read from the origin node's name attribute, with "" when it
               // is missing. An empty or unknown name matches none of the branches below, so
               // nothing is stored for it.
-              string str1 = this.owner.canonicalName((string) this.owner.sentry.origin().getAt(1074221056, 0, (Object) ""));
+              string propertyName = this.owner.canonicalName((string) this.owner.sentry.origin().getAt(1074221056, 0, (Object) ""));
               string[] strArray = (string[]) this.owner.sentry.origin().get(tag).toArray();
               for (int index1 = 0; index1 < 2 && index1 < strArray.Length; ++index1)
               {
                 bool flag = false;
-                if (StringImpl.equalsIgnoreCase(str1, "#Interactivity"))
+                if (StringImpl.equalsIgnoreCase(propertyName, "#Interactivity"))
                 {
                   java.lang.Float @float = new java.lang.Float(strArray[index1]);
-                  ((Float[]) this.owner.property.get((Object) str1))[index1] = @float;
+                  ((Float[]) this.owner.property.get((Object) propertyName))[index1] = @float;
                   // Only the idle-mode interactivity controls reset timing. A value of 0 makes
                   // every postponed reset run at once instead of being posted.
                   if (index1 == 0)
                     this.owner.owner.resetter.setImmediate(@float.floatValue() == 0.0);
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#MemoryHint"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#MemoryHint"))
                 {
                   Viewport.OptimizePolicy optimizePolicy = Viewport.OptimizePolicy.Interaction;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Interaction"))
@@ -2298,9 +2294,9 @@ namespace lornevia.imaging.viewer
                     optimizePolicy = Viewport.OptimizePolicy.LowMemory;
                   else
                     flag = true;
-                  ((Viewport.OptimizePolicy[]) this.owner.property.get((Object) str1))[index1] = optimizePolicy;
+                  ((Viewport.OptimizePolicy[]) this.owner.property.get((Object) propertyName))[index1] = optimizePolicy;
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#Overlay"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#Overlay"))
                 {
                   Viewport.OverlayPolicy overlayPolicy = Viewport.OverlayPolicy.Off;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Off"))
@@ -2315,9 +2311,9 @@ namespace lornevia.imaging.viewer
                     overlayPolicy = Viewport.OverlayPolicy.Interact;
                   else
                     flag = true;
-                  ((Viewport.OverlayPolicy[]) this.owner.property.get((Object) str1))[index1] = overlayPolicy;
+                  ((Viewport.OverlayPolicy[]) this.owner.property.get((Object) propertyName))[index1] = overlayPolicy;
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#Interpolation"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#Interpolation"))
                 {
                   Interpolation interpolation = null;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Bilinear"))
@@ -2328,9 +2324,9 @@ namespace lornevia.imaging.viewer
                     interpolation = Interpolation.Replicate;
                   else
                     flag = true;
-                  ((Interpolation[]) this.owner.property.get((Object) str1))[index1] = interpolation;
+                  ((Interpolation[]) this.owner.property.get((Object) propertyName))[index1] = interpolation;
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#Blanking"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#Blanking"))
                 {
                   ScreenWindow.BlankingPolicy blankingPolicy = null;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Blank"))
@@ -2341,7 +2337,7 @@ namespace lornevia.imaging.viewer
                     blankingPolicy = ScreenWindow.BlankingPolicy.Noop;
                   else
                     flag = true;
-                  ((ScreenWindow.BlankingPolicy[]) this.owner.property.get((Object) str1))[index1] = blankingPolicy;
+                  ((ScreenWindow.BlankingPolicy[]) this.owner.property.get((Object) propertyName))[index1] = blankingPolicy;
                   // Only the value for the current mode (0 = idle, 1 = cine) is pushed to the
                   // sites right away. The other value takes effect when the mode switches.
                   if (!flag && index1 == (!this.owner.owner.cine.isActive() ? 0 : 1))
@@ -2350,7 +2346,7 @@ namespace lornevia.imaging.viewer
                 if (flag)
                 {
                   Switcher.logger().warn((Object) new StringBuffer()
-                      .append("Unsupported Renderer property value: name='").append(str1).append("', value='")
+                      .append("Unsupported Renderer property value: name='").append(propertyName).append("', value='")
                       .append(strArray[index1]).append("'").ToString());
                 }
               }
@@ -2358,8 +2354,8 @@ namespace lornevia.imaging.viewer
               // "Always" } sets index 0 and then copies it into index 1. With two or more values,
               // index 0 is the idle value, index 1 is the cine value, and any extra entries are
               // never read.
-              if (strArray.Length == 1 && this.owner.property.containsKey((Object) str1))
-                ((Object[]) this.owner.property.get((Object) str1))[1] = ((Object[]) this.owner.property.get((Object) str1))[0];
+              if (strArray.Length == 1 && this.owner.property.containsKey((Object) propertyName))
+                ((Object[]) this.owner.property.get((Object) propertyName))[1] = ((Object[]) this.owner.property.get((Object) propertyName))[0];
             }
           }
           this.owner.owner.adjustViewports();

@@ -60,18 +60,18 @@ namespace lornevia.imaging.volume
 		{
 			this.disposed = false;
 			this.computeListeners = null;
-			this.updatePixelRescale = new updatePixelRescale_occurred(this);
-			this.updateStackTransform = new updateStackTransform_occurred(this);
-			this.updateThreshold = new updateThreshold_occurred(this);
-			this.updateInclusiveSeeds = new updateInclusiveSeeds_occurred(this);
-			this.updateExclusiveSeeds = new updateExclusiveSeeds_occurred(this);
-			this.updateHoleFilling = new updateHoleFilling_occurred(this);
-			this.updateTolerance = new updateTolerance_occurred(this);
-			this.updateBridgeThickness = new updateBridgeThickness_occurred(this);
-			this.updateDilationMagnitude = new updateDilationMagnitude_occurred(this);
+			this.updatePixelRescale = new PixelRescaleListener(this);
+			this.updateStackTransform = new StackTransformListener(this);
+			this.updateThreshold = new ThresholdListener(this);
+			this.updateInclusiveSeeds = new InclusiveSeedsListener(this);
+			this.updateExclusiveSeeds = new ExclusiveSeedsListener(this);
+			this.updateHoleFilling = new HoleFillingListener(this);
+			this.updateTolerance = new ToleranceListener(this);
+			this.updateBridgeThickness = new BridgeThicknessListener(this);
+			this.updateDilationMagnitude = new DilationMagnitudeListener(this);
 			this.binaryInput = null;
-			this.updateBinaryInput = new updateBinaryInput_occurred(this);
-			this.updateInputBv = new updateInputBv_occurred(this);
+			this.updateBinaryInput = new BinaryInputListener(this);
+			this.updateInputBv = new InputBvListener(this);
 			this.thresholdLevel = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
 			this.thresholder = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
 			// The thresholder reads its window from thresholdLevel, so updateThreshold only has to
@@ -255,8 +255,7 @@ namespace lornevia.imaging.volume
 		private int getHostmmValue(int tag, double defaultValue)
 		{
 			StackTransform xform = new StackTransform(this.factory(), (this.clipping().series() == null)?null:this.clipping().series().host());
-			int rval = com.ms.vjsharp.util.Utilities.doubleToInt(this.host().getDoubleAt(tag, 0, defaultValue) / xform.stackPixelSize()[0]);
-			return rval;
+			return com.ms.vjsharp.util.Utilities.doubleToInt(this.host().getDoubleAt(tag, 0, defaultValue) / xform.stackPixelSize()[0]);
 		}
 		
 		private int getLinkSize()
@@ -264,8 +263,7 @@ namespace lornevia.imaging.volume
 			BinaryRegionGrowClip tmp = this;
 			// The bridge thickness is read from the same tag that updateBridgeThickness listens
 			// to, with a default of 1.0 mm.
-			int linkSize = tmp.getHostmmValue(537350884, 1.0);
-			return linkSize;
+			return tmp.getHostmmValue(537350884, 1.0);
 		}
 		
 		private int getTolerance()
@@ -273,8 +271,7 @@ namespace lornevia.imaging.volume
 			BinaryRegionGrowClip tmp = this;
 			// The tolerance is read from the same tag that updateTolerance listens to, with a
 			// default of 1.0 mm.
-			int tolerance = tmp.getHostmmValue(537350881, 1.0);
-			return tolerance;
+			return tmp.getHostmmValue(537350881, 1.0);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		public virtual lornevia.toolkit.utility.Vector[] translateArray(double[] points)
@@ -339,7 +336,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updatePixelRescale_occurred : lornevia.data.model.StateChangeListener
+		public class PixelRescaleListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -351,7 +348,7 @@ namespace lornevia.imaging.volume
 				owner.updateThreshold.occurred(source, e);
 			}
 			
-			public updatePixelRescale_occurred(BinaryRegionGrowClip owner) 
+			public PixelRescaleListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -379,7 +376,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateStackTransform_occurred : lornevia.data.model.StateChangeListener
+		public class StackTransformListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -389,7 +386,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateStackTransform_occurred(BinaryRegionGrowClip owner) 
+			public StackTransformListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -414,7 +411,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateThreshold_occurred : lornevia.data.model.StateChangeListener
+		public class ThresholdListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -457,7 +454,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateThreshold_occurred(BinaryRegionGrowClip owner) 
+			public ThresholdListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -482,7 +479,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateInclusiveSeeds_occurred : lornevia.data.model.StateChangeListener
+		public class InclusiveSeedsListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -492,7 +489,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateInclusiveSeeds_occurred(BinaryRegionGrowClip owner) 
+			public InclusiveSeedsListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -517,7 +514,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class updateExclusiveSeeds_occurred : lornevia.data.model.StateChangeListener
+		public class ExclusiveSeedsListener : lornevia.data.model.StateChangeListener
 		{
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -527,7 +524,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateExclusiveSeeds_occurred(BinaryRegionGrowClip owner) 
+			public ExclusiveSeedsListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -552,7 +549,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateHoleFilling_occurred : lornevia.data.model.StateChangeListener
+		public class HoleFillingListener : lornevia.data.model.StateChangeListener
 		{
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -562,7 +559,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateHoleFilling_occurred(BinaryRegionGrowClip owner) 
+			public HoleFillingListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -587,7 +584,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class updateTolerance_occurred : lornevia.data.model.StateChangeListener
+		public class ToleranceListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -597,7 +594,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateTolerance_occurred(BinaryRegionGrowClip owner) 
+			public ToleranceListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -622,7 +619,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class updateBridgeThickness_occurred : lornevia.data.model.StateChangeListener
+		public class BridgeThicknessListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -639,7 +636,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateBridgeThickness_occurred(BinaryRegionGrowClip owner) 
+			public BridgeThicknessListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -664,7 +661,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateDilationMagnitude_occurred : lornevia.data.model.StateChangeListener
+		public class DilationMagnitudeListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -694,7 +691,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateDilationMagnitude_occurred(BinaryRegionGrowClip owner) 
+			public DilationMagnitudeListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -719,7 +716,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateBinaryInput_occurred : lornevia.data.model.StateChangeListener
+		public class BinaryInputListener : lornevia.data.model.StateChangeListener
 		{
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -753,7 +750,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateBinaryInput_occurred(BinaryRegionGrowClip owner) 
+			public BinaryInputListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
@@ -778,7 +775,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateInputBv_occurred : lornevia.data.model.StateChangeListener
+		public class InputBvListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -792,7 +789,7 @@ namespace lornevia.imaging.volume
 				this.owner.updateSeeds();
 			}
 			
-			public updateInputBv_occurred(BinaryRegionGrowClip owner) 
+			public InputBvListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)

@@ -44,18 +44,18 @@ namespace lornevia.imaging.volume
 		private readonly StateChangeListener updateOpacityModulationMap;
 
 
-		private BoxClipping boxClipping_Renamed;
+		private BoxClipping currentBoxClipping;
 		private readonly StateChangeListener updateBoxClipping;
 
 
-		private WedgeClipping wedgeClipping_Renamed;
+		private WedgeClipping currentWedgeClipping;
 		private readonly StateChangeListener updateWedgeClipping;
 
 
-		private BinaryClipping binaryClipping_Renamed;
+		private BinaryClipping currentBinaryClipping;
 		private readonly StateChangeListener updateBinaryClipping;
 
-		private BinaryClipping binaryClippingPostProcess_Renamed;
+		private BinaryClipping currentBinaryClippingPostProcess;
 		private readonly StateChangeListener updateBinaryClippingPostProcess;
 
 		private readonly StateChangeListener updateLim3;
@@ -100,13 +100,13 @@ namespace lornevia.imaging.volume
 		  updateInterpolationCubicFilter = new CubicFilterListener(this);
 		  updateDRC = new DisplayRangeListener(this);
 		  updateOpacityModulationMap = new OpacityModulationMapListener(this);
-		  boxClipping_Renamed = null;
+		  currentBoxClipping = null;
 		  updateBoxClipping = new BoxClippingListener(this);
-		  wedgeClipping_Renamed = null;
+		  currentWedgeClipping = null;
 		  updateWedgeClipping = new WedgeClippingListener(this);
-		  binaryClipping_Renamed = null;
+		  currentBinaryClipping = null;
 		  updateBinaryClipping = new BinaryClippingListener(this);
-		  binaryClippingPostProcess_Renamed = null;
+		  currentBinaryClippingPostProcess = null;
 		  updateBinaryClippingPostProcess = new BinaryClippingPostProcessListener(this);
 		  updateLim3 = new BoxConstraintListener(this);
 		  updateBv = new BinaryVolumeListener(this);
@@ -165,28 +165,28 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public virtual BoxClipping boxClipping()
 		{
-		   return boxClipping_Renamed;
+		   return currentBoxClipping;
 		}
 		/// <summary>
 		/// Returns the wedge clipping currently bound to this volume.
 		/// </summary>
 		public virtual WedgeClipping wedgeClipping()
 		{
-		   return wedgeClipping_Renamed;
+		   return currentWedgeClipping;
 		}
 		/// <summary>
 		/// Returns the binary clipping currently bound to this volume.
 		/// </summary>
 		public virtual BinaryClipping binaryClipping()
 		{
-		   return binaryClipping_Renamed;
+		   return currentBinaryClipping;
 		}
 		/// <summary>
 		/// Returns the post-process binary clipping currently bound to this volume.
 		/// </summary>
 		public virtual BinaryClipping binaryClippingPostProcess()
 		{
-		   return binaryClippingPostProcess_Renamed;
+		   return currentBinaryClippingPostProcess;
 		}
 
 		public override void updateClassifications()
@@ -279,24 +279,24 @@ namespace lornevia.imaging.volume
 
 		public override void setSeriesForClippings(Series series)
 		{
-		  if (boxClipping_Renamed != null)
+		  if (currentBoxClipping != null)
 		  {
-		    boxClipping_Renamed.setSeries(series);
+		    currentBoxClipping.setSeries(series);
 		  }
 
-		  if (wedgeClipping_Renamed != null)
+		  if (currentWedgeClipping != null)
 		  {
-		    wedgeClipping_Renamed.setSeries(series);
+		    currentWedgeClipping.setSeries(series);
 		  }
 
-		  if (binaryClipping_Renamed != null)
+		  if (currentBinaryClipping != null)
 		  {
-		    binaryClipping_Renamed.setSeries(series);
+		    currentBinaryClipping.setSeries(series);
 		  }
 
-		  if (binaryClippingPostProcess_Renamed != null)
+		  if (currentBinaryClippingPostProcess != null)
 		  {
-		    binaryClippingPostProcess_Renamed.setSeries(series);
+		    currentBinaryClippingPostProcess.setSeries(series);
 		  }
 		}
 
@@ -668,28 +668,28 @@ namespace lornevia.imaging.volume
 		    // parent, series and listener hub before the new one is hooked up, so no clipping is
 		    // ever linked to two volumes.
 		    BoxClipping bc = (BoxClipping) owner.factory().bind(owner.host().getDataSetAt(537350758,0,null));
-		    if (owner.boxClipping_Renamed != bc)
+		    if (owner.currentBoxClipping != bc)
 		    {
-		      if (owner.boxClipping_Renamed!=null)
+		      if (owner.currentBoxClipping!=null)
 		      {
-		        owner.boxClipping_Renamed.removeParent(owner);
-		        owner.boxClipping_Renamed.setSeries(null);
-		        owner.boxClipping_Renamed.dispatcher().removeListener("volume:BoxClip",owner.dispatcher().listenerHub);
+		        owner.currentBoxClipping.removeParent(owner);
+		        owner.currentBoxClipping.setSeries(null);
+		        owner.currentBoxClipping.dispatcher().removeListener("volume:BoxClip",owner.dispatcher().listenerHub);
 		      }
 
-		      owner.boxClipping_Renamed = bc;
+		      owner.currentBoxClipping = bc;
 
-		      if (owner.boxClipping_Renamed!=null)
+		      if (owner.currentBoxClipping!=null)
 		      {
-		        owner.boxClipping_Renamed.addParent(owner);
-		        owner.boxClipping_Renamed.setSeries(owner.series());
-		        owner.boxClipping_Renamed.dispatcher().addListener("volume:BoxClip",owner.dispatcher().listenerHub);
+		        owner.currentBoxClipping.addParent(owner);
+		        owner.currentBoxClipping.setSeries(owner.series());
+		        owner.currentBoxClipping.dispatcher().addListener("volume:BoxClip",owner.dispatcher().listenerHub);
 		      }
 		    }
 
 		    // Runs even when the binding did not change, so edits inside the same clipping still
 		    // reach the pipes.
-		    owner.updateLim3.occurred(owner.boxClipping_Renamed == null ? null : owner.boxClipping_Renamed.sentry(), null);
+		    owner.updateLim3.occurred(owner.currentBoxClipping == null ? null : owner.currentBoxClipping.sentry(), null);
 		  }
 
 		  public BoxClippingListener(ComputedVolume enclosing)
@@ -712,28 +712,28 @@ namespace lornevia.imaging.volume
 		    }
 
 		    WedgeClipping wc = (WedgeClipping) owner.factory().bind(owner.host().getDataSetAt(537350761,0,null));
-		    if (owner.wedgeClipping_Renamed != wc)
+		    if (owner.currentWedgeClipping != wc)
 		    {
-		      if (owner.wedgeClipping_Renamed!=null)
+		      if (owner.currentWedgeClipping!=null)
 		      {
-		        owner.wedgeClipping_Renamed.removeParent(owner);
-		        owner.wedgeClipping_Renamed.setSeries(null);
-		        owner.wedgeClipping_Renamed.dispatcher().removeListener("volume:WedgeClip",owner.dispatcher().listenerHub);
+		        owner.currentWedgeClipping.removeParent(owner);
+		        owner.currentWedgeClipping.setSeries(null);
+		        owner.currentWedgeClipping.dispatcher().removeListener("volume:WedgeClip",owner.dispatcher().listenerHub);
 		      }
 
-		      owner.wedgeClipping_Renamed = wc;
+		      owner.currentWedgeClipping = wc;
 
-		      if (owner.wedgeClipping_Renamed!=null)
+		      if (owner.currentWedgeClipping!=null)
 		      {
-		        owner.wedgeClipping_Renamed.addParent(owner);
-		        owner.wedgeClipping_Renamed.setSeries(owner.series());
-		        owner.wedgeClipping_Renamed.dispatcher().addListener("volume:WedgeClip",owner.dispatcher().listenerHub);
+		        owner.currentWedgeClipping.addParent(owner);
+		        owner.currentWedgeClipping.setSeries(owner.series());
+		        owner.currentWedgeClipping.dispatcher().addListener("volume:WedgeClip",owner.dispatcher().listenerHub);
 		      }
 		    }
 
 		    // Routes through the visibility listener, which also weighs the post-process binary
 		    // clipping.
-		    owner.updateVf.occurred(owner.wedgeClipping_Renamed==null?null:owner.wedgeClipping_Renamed.sentry(),null);
+		    owner.updateVf.occurred(owner.currentWedgeClipping==null?null:owner.currentWedgeClipping.sentry(),null);
 		  }
 
 		  public WedgeClippingListener(ComputedVolume enclosing)
@@ -756,28 +756,28 @@ namespace lornevia.imaging.volume
 		    }
 
 		    BinaryClipping bc = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(537350762,0,null));
-		    if (owner.binaryClipping_Renamed!=bc)
+		    if (owner.currentBinaryClipping!=bc)
 		    {
-		      if (owner.binaryClipping_Renamed!=null)
+		      if (owner.currentBinaryClipping!=null)
 		      {
-		        owner.binaryClipping_Renamed.removeParent(owner);
-		        owner.binaryClipping_Renamed.setSeries(null);
+		        owner.currentBinaryClipping.removeParent(owner);
+		        owner.currentBinaryClipping.setSeries(null);
 		        // This clipping's sensors drive the binary volume listener, which feeds
 		        // addBinaryVolume on both pipes.
-		        owner.binaryClipping_Renamed.dispatcher().removeListener(owner.binaryClipping_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
+		        owner.currentBinaryClipping.dispatcher().removeListener(owner.currentBinaryClipping.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
 		      }
 
-		      owner.binaryClipping_Renamed = bc;
+		      owner.currentBinaryClipping = bc;
 
-		      if (owner.binaryClipping_Renamed!=null)
+		      if (owner.currentBinaryClipping!=null)
 		      {
-		        owner.binaryClipping_Renamed.addParent(owner);
-		        owner.binaryClipping_Renamed.setSeries(owner.series());
-		        owner.binaryClipping_Renamed.dispatcher().addListener(owner.binaryClipping_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
+		        owner.currentBinaryClipping.addParent(owner);
+		        owner.currentBinaryClipping.setSeries(owner.series());
+		        owner.currentBinaryClipping.dispatcher().addListener(owner.currentBinaryClipping.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
 		      }
 		    }
 
-		    owner.updateBv.occurred(owner.binaryClipping_Renamed == null ? null : owner.binaryClipping_Renamed.sentry(),null);
+		    owner.updateBv.occurred(owner.currentBinaryClipping == null ? null : owner.currentBinaryClipping.sentry(),null);
 		  }
 
 		  public BinaryClippingListener(ComputedVolume enclosing)
@@ -800,28 +800,28 @@ namespace lornevia.imaging.volume
 		    }
 
 		    BinaryClipping bc = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(537350763,0,null));
-		    if (owner.binaryClippingPostProcess_Renamed!=bc)
+		    if (owner.currentBinaryClippingPostProcess!=bc)
 		    {
-		      if (owner.binaryClippingPostProcess_Renamed!=null)
+		      if (owner.currentBinaryClippingPostProcess!=null)
 		      {
-		        owner.binaryClippingPostProcess_Renamed.removeParent(owner);
-		        owner.binaryClippingPostProcess_Renamed.setSeries(null);
+		        owner.currentBinaryClippingPostProcess.removeParent(owner);
+		        owner.currentBinaryClippingPostProcess.setSeries(null);
 		        // The post-process clipping is wired to the visibility listener and not to the
 		        // binary volume listener. Its data reaches the pipes as a visibility filter.
-		        owner.binaryClippingPostProcess_Renamed.dispatcher().removeListener(owner.binaryClippingPostProcess_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
+		        owner.currentBinaryClippingPostProcess.dispatcher().removeListener(owner.currentBinaryClippingPostProcess.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
 		      }
 
-		      owner.binaryClippingPostProcess_Renamed = bc;
+		      owner.currentBinaryClippingPostProcess = bc;
 
-		      if (owner.binaryClippingPostProcess_Renamed!=null)
+		      if (owner.currentBinaryClippingPostProcess!=null)
 		      {
-		        owner.binaryClippingPostProcess_Renamed.addParent(owner);
-		        owner.binaryClippingPostProcess_Renamed.setSeries(owner.series());
-		        owner.binaryClippingPostProcess_Renamed.dispatcher().addListener(owner.binaryClippingPostProcess_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
+		        owner.currentBinaryClippingPostProcess.addParent(owner);
+		        owner.currentBinaryClippingPostProcess.setSeries(owner.series());
+		        owner.currentBinaryClippingPostProcess.dispatcher().addListener(owner.currentBinaryClippingPostProcess.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
 		      }
 		    }
 
-		    owner.updateVf.occurred(owner.binaryClippingPostProcess_Renamed == null ? null : owner.binaryClippingPostProcess_Renamed.sentry(),null);
+		    owner.updateVf.occurred(owner.currentBinaryClippingPostProcess == null ? null : owner.currentBinaryClippingPostProcess.sentry(),null);
 		  }
 
 		  public BinaryClippingPostProcessListener(ComputedVolume enclosing)
@@ -845,12 +845,12 @@ namespace lornevia.imaging.volume
 		      return;
 		    }
 
-		    if (owner.boxClipping_Renamed != null)
+		    if (owner.currentBoxClipping != null)
 		    {
 		      // Export slot 1 goes to the fast pipe and slot 0 to the quality pipe. The binary and
 		      // wedge exports keep the same rule: the higher slot feeds the fast pipe.
-		      owner.imagePipe.vol().addConstraint((ConstraintExporter)owner.boxClipping_Renamed.get(1));
-		      owner.slicePipe.vol().addConstraint((ConstraintExporter)owner.boxClipping_Renamed.get(0));
+		      owner.imagePipe.vol().addConstraint((ConstraintExporter)owner.currentBoxClipping.get(1));
+		      owner.slicePipe.vol().addConstraint((ConstraintExporter)owner.currentBoxClipping.get(0));
 		    }
 		    else
 		    {
@@ -880,10 +880,10 @@ namespace lornevia.imaging.volume
 		      return;
 		    }
 
-		    if (owner.binaryClipping_Renamed != null)
+		    if (owner.currentBinaryClipping != null)
 		    {
-		      owner.imagePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.binaryClipping_Renamed.get(3));
-		      owner.slicePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.binaryClipping_Renamed.get(2));
+		      owner.imagePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.currentBinaryClipping.get(3));
+		      owner.slicePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.currentBinaryClipping.get(2));
 		    }
 		    else
 		    {
@@ -918,16 +918,16 @@ namespace lornevia.imaging.volume
 		    BinaryVolumeExporter wcbvImg = null;
 		    BinaryVolumeExporter wcbvSlice = null;
 
-		    if (owner.wedgeClipping_Renamed != null)
+		    if (owner.currentWedgeClipping != null)
 		    {
-		      wcv = (VisibilityFilterExporter)owner.wedgeClipping_Renamed.get(6);
-		      wcvSlice = (VisibilityFilterExporter)owner.wedgeClipping_Renamed.get(5);
+		      wcv = (VisibilityFilterExporter)owner.currentWedgeClipping.get(6);
+		      wcvSlice = (VisibilityFilterExporter)owner.currentWedgeClipping.get(5);
 		    }
 
-		    if (owner.binaryClippingPostProcess_Renamed != null)
+		    if (owner.currentBinaryClippingPostProcess != null)
 		    {
-		      wcbvImg = (BinaryVolumeExporter)owner.binaryClippingPostProcess_Renamed.get(3);
-		      wcbvSlice = (BinaryVolumeExporter)owner.binaryClippingPostProcess_Renamed.get(2);
+		      wcbvImg = (BinaryVolumeExporter)owner.currentBinaryClippingPostProcess.get(3);
+		      wcbvSlice = (BinaryVolumeExporter)owner.currentBinaryClippingPostProcess.get(2);
 		    }
 
 		    // Visibility filter has precedence over binary volume.

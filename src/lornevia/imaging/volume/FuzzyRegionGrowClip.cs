@@ -132,9 +132,7 @@ namespace lornevia.imaging.volume {
         private void raiseStart() {
             if (this.startListeners != null) {
                 {
-                    java.util.EventListener[] tempArray1 = this.startListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray5 = tempArray1;
+                    java.util.EventListener[] stepArray5 = this.startListeners.invocations();
                     for (int index = 0; index < stepArray5.Length; index++) {
                         java.util.EventListener listener = stepArray5[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.StartListener)(object)listener).occurred(this);
@@ -164,9 +162,7 @@ namespace lornevia.imaging.volume {
         private void raiseProgress(int currentPass, int percentageVoxelsProcessed, int totalPasses) {
             if (this.computeListeners != null) {
                 {
-                    java.util.EventListener[] tempArray2 = this.computeListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray6 = tempArray2;
+                    java.util.EventListener[] stepArray6 = this.computeListeners.invocations();
                     for (int index = 0; index < stepArray6.Length; index++) {
                         java.util.EventListener listener = stepArray6[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ProgressListener)(object)listener).occurred(this, currentPass, percentageVoxelsProcessed, totalPasses);
@@ -196,9 +192,7 @@ namespace lornevia.imaging.volume {
         private void raiseFinish() {
             if (this.finishListeners != null) {
                 {
-                    java.util.EventListener[] tempArray3 = this.finishListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray7 = tempArray3;
+                    java.util.EventListener[] stepArray7 = this.finishListeners.invocations();
                     for (int index = 0; index < stepArray7.Length; index++) {
                         java.util.EventListener listener = stepArray7[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.FinishListener)(object)listener).occurred(this);
@@ -228,9 +222,7 @@ namespace lornevia.imaging.volume {
         private void raiseComputeFinish() {
             if (this.computeFinishListeners != null) {
                 {
-                    java.util.EventListener[] tempArray4 = this.computeFinishListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray8 = tempArray4;
+                    java.util.EventListener[] stepArray8 = this.computeFinishListeners.invocations();
                     for (int index = 0; index < stepArray8.Length; index++) {
                         java.util.EventListener listener = stepArray8[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ComputeFinishListener)(object)listener).occurred(this);
@@ -266,9 +258,7 @@ namespace lornevia.imaging.volume {
             this.newOutputExpected = false;
             if (this.errorListeners != null) {
                 {
-                    java.util.EventListener[] tempArray5 = this.errorListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray9 = tempArray5;
+                    java.util.EventListener[] stepArray9 = this.errorListeners.invocations();
                     for (int index = 0; index < stepArray9.Length; index++) {
                         java.util.EventListener listener = stepArray9[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorListener)(object)listener).occurred(this, detail);
@@ -329,7 +319,7 @@ namespace lornevia.imaging.volume {
                     // if computing was switched off while the run was in progress.
                     this.newOutputExpected = true;
                 }
-                // Teardown is deferred to this point because PropertyChangedListener0 will not
+                // Teardown is deferred to this point because ComputableListener will not
                 // destroy the pipeline while a run is in progress or output is still expected.
                 // Once the last expected output has arrived and computing is no longer requested,
                 // the pipeline is released here.
@@ -609,8 +599,7 @@ namespace lornevia.imaging.volume {
             if (!this.connection().getAssociation().containsKey(COMPUTE_TICKET_BOOTH)) {
                 this.connection().getAssociation().put(COMPUTE_TICKET_BOOTH, new lornevia.util.TicketBooth());
             }
-            lornevia.util.TicketVendor ticketBooth = (lornevia.util.TicketVendor)this.connection().getAssociation().get(COMPUTE_TICKET_BOOTH);
-            return ticketBooth;
+            return (lornevia.util.TicketVendor)this.connection().getAssociation().get(COMPUTE_TICKET_BOOTH);
         }
         
         /// <summary>
@@ -621,7 +610,7 @@ namespace lornevia.imaging.volume {
         private void initiateCompute() {
             FuzzyRegionGrowClip fuzzyRegionGrowClip = this;
             if (this.segment == null && this.clipping().series() != null && this.clipping().series().stack() != null) {
-                fuzzyRegionGrowClip.venue().purchase(new FuzzyRegionGrowClip.TicketHolder1(this), 2147483647, this);
+                fuzzyRegionGrowClip.venue().purchase(new FuzzyRegionGrowClip.PipelineTicketHolder(this), 2147483647, this);
             }
         }
         
@@ -641,9 +630,9 @@ namespace lornevia.imaging.volume {
             this.opacity = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
             fuzzyRegionGrowClip.setOpacityValues();
             this.segment = lornevia.toolkit.imaging.Segment3.newInstance(this.connection());
-            ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.ErrorHandler1(this));
-            this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.Listener1(this));
-            this.segment.addFinishListener(new FuzzyRegionGrowClip.Listener2(this));
+            ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.SegmentErrorHandler(this));
+            this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.SegmentProgressListener(this));
+            this.segment.addFinishListener(new FuzzyRegionGrowClip.SegmentFinishListener(this));
             fuzzyRegionGrowClip.setSegmentValues();
             if (this.clipping().series() != null && this.clipping().series().stack() != null) {
                 this.segment.setSliceStack(this.clipping().series().stack());
@@ -652,7 +641,7 @@ namespace lornevia.imaging.volume {
             this.thresholdControl = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
             fuzzyRegionGrowClip.setThresholdControlValues();
             this.threshold = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
-            ((lornevia.toolkit.Proxy)(object)this.threshold).addErrorHandler(new FuzzyRegionGrowClip.ErrorHandler2(this));
+            ((lornevia.toolkit.Proxy)(object)this.threshold).addErrorHandler(new FuzzyRegionGrowClip.ThresholdErrorHandler(this));
             fuzzyRegionGrowClip.setThresholdValues();
             this.threshold.setSliceStack(((lornevia.toolkit.imaging.Topology.StackExporter)(object)this.segment));
             this.threshold.setPixelValueTransformer(((lornevia.toolkit.imaging.Topology.PixelTableExporter)(object)this.thresholdControl));
@@ -730,13 +719,11 @@ namespace lornevia.imaging.volume {
         private class ErrorDetailImpl : lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail {
             
             public static lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail newNoValidSeedsError() {
-                lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail error = new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS);
-                return error;
+                return new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS);
             }
             
             public static lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail newOutOfMemoryError() {
-                lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorDetail error = new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY);
-                return error;
+                return new lornevia.imaging.volume.FuzzyRegionGrowClip.ErrorDetailImpl(FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY);
             }
             
             private ErrorDetailImpl(int type) {
@@ -758,13 +745,11 @@ namespace lornevia.imaging.volume {
             }
 
             public virtual bool isNoValidSeeds() {
-                bool match = this.type == FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS;
-                return match;
+                return this.type == FuzzyRegionGrowClip.ErrorDetailImpl.NO_VALID_SEEDS;
             }
             
             public virtual bool isOutOfMemory() {
-                bool match = this.type == FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY;
-                return match;
+                return this.type == FuzzyRegionGrowClip.ErrorDetailImpl.OUT_OF_MEMORY;
             }
             
             private int type;
@@ -775,11 +760,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-        public class PropertyChangedListener0 : lornevia.data.model.StateChangeListener {
+        public class ComputableListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener0(FuzzyRegionGrowClip clip) {
+            public ComputableListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -824,11 +809,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener1 : lornevia.data.model.StateChangeListener {
+        public class PixelRescaleListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener1(FuzzyRegionGrowClip clip) {
+            public PixelRescaleListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -863,11 +848,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
         [JavaFlags(32)]
-        public class PropertyChangedListener2 : lornevia.data.model.StateChangeListener {
+        public class StackTransformListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener2(FuzzyRegionGrowClip clip) {
+            public StackTransformListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -897,11 +882,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener3 : lornevia.data.model.StateChangeListener {
+        public class ExtentsListener : lornevia.data.model.StateChangeListener {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener3(FuzzyRegionGrowClip clip) {
+            public ExtentsListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -931,11 +916,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
         [JavaFlags(32)]
-        public class PropertyChangedListener4 : lornevia.data.model.StateChangeListener {
+        public class SeedsListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener4(FuzzyRegionGrowClip clip) {
+            public SeedsListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -965,11 +950,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener5 : lornevia.data.model.StateChangeListener {
+        public class MaximumSizeListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener5(FuzzyRegionGrowClip clip) {
+            public MaximumSizeListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -999,11 +984,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-        public class PropertyChangedListener6 : lornevia.data.model.StateChangeListener {
+        public class DistanceWeightTypeListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener6(FuzzyRegionGrowClip clip) {
+            public DistanceWeightTypeListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1033,11 +1018,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener7 : lornevia.data.model.StateChangeListener {
+        public class PathLengthWeightListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener7(FuzzyRegionGrowClip clip) {
+            public PathLengthWeightListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1067,11 +1052,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener8 : lornevia.data.model.StateChangeListener {
+        public class EuclideanWeightListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener8(FuzzyRegionGrowClip clip) {
+            public EuclideanWeightListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1101,11 +1086,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener9 : lornevia.data.model.StateChangeListener {
+        public class MinimumDensityListener : lornevia.data.model.StateChangeListener {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener9(FuzzyRegionGrowClip clip) {
+            public MinimumDensityListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1135,11 +1120,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
-        public class PropertyChangedListener10 : lornevia.data.model.StateChangeListener {
+        public class MinimumMembershipListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener10(FuzzyRegionGrowClip clip) {
+            public MinimumMembershipListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1169,11 +1154,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
-        public class PropertyChangedListener11 : lornevia.data.model.StateChangeListener {
+        public class MembershipThresholdListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener11(FuzzyRegionGrowClip clip) {
+            public MembershipThresholdListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1203,11 +1188,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-        public class PropertyChangedListener12 : lornevia.data.model.StateChangeListener {
+        public class DilationMagnitudeListener : lornevia.data.model.StateChangeListener {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener12(FuzzyRegionGrowClip clip) {
+            public DilationMagnitudeListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1237,11 +1222,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener13 : lornevia.data.model.StateChangeListener {
+        public class InterpolationListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener13(FuzzyRegionGrowClip clip) {
+            public InterpolationListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1271,11 +1256,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener14 : lornevia.data.model.StateChangeListener {
+        public class OpacityMapListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener14(FuzzyRegionGrowClip clip) {
+            public OpacityMapListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1305,11 +1290,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [JavaFlags(32)]
-        public class Listener0 : lornevia.toolkit.Proxy.Listener {
+        public class NewOutputListener : lornevia.toolkit.Proxy.Listener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public Listener0(FuzzyRegionGrowClip clip) {
+            public NewOutputListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1339,11 +1324,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/util/TicketHolder;")]
         [InnerAttribute]
         [JavaFlags(32)]
-        public class TicketHolder1 : lornevia.util.TicketHolder {
+        public class PipelineTicketHolder : lornevia.util.TicketHolder {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public TicketHolder1(FuzzyRegionGrowClip clip) {
+            public PipelineTicketHolder(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1385,11 +1370,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/toolkit/Proxy+ErrorHandler;")]
-        public class ErrorHandler1 : lornevia.toolkit.Proxy.ErrorHandler {
+        public class SegmentErrorHandler : lornevia.toolkit.Proxy.ErrorHandler {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public ErrorHandler1(FuzzyRegionGrowClip clip) {
+            public SegmentErrorHandler(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1397,8 +1382,7 @@ namespace lornevia.imaging.volume {
             }
             
             public virtual bool handled(lornevia.toolkit.Proxy.Error error) {
-                bool result = this.clip.segmentErrorOccurred(error);
-                return result;
+                return this.clip.segmentErrorOccurred(error);
             }
 
             [JavaFlags(4227077)]
@@ -1420,11 +1404,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class Listener1 : lornevia.toolkit.Proxy.Listener {
+        public class SegmentProgressListener : lornevia.toolkit.Proxy.Listener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public Listener1(FuzzyRegionGrowClip clip) {
+            public SegmentProgressListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1454,11 +1438,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class Listener2 : lornevia.toolkit.Proxy.Listener {
+        public class SegmentFinishListener : lornevia.toolkit.Proxy.Listener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public Listener2(FuzzyRegionGrowClip clip) {
+            public SegmentFinishListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1488,11 +1472,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/toolkit/Proxy+ErrorHandler;")]
-        public class ErrorHandler2 : lornevia.toolkit.Proxy.ErrorHandler {
+        public class ThresholdErrorHandler : lornevia.toolkit.Proxy.ErrorHandler {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public ErrorHandler2(FuzzyRegionGrowClip clip) {
+            public ThresholdErrorHandler(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1500,8 +1484,7 @@ namespace lornevia.imaging.volume {
             }
             
             public virtual bool handled(lornevia.toolkit.Proxy.Error error) {
-                bool result = this.clip.segmentErrorOccurred(error);
-                return result;
+                return this.clip.segmentErrorOccurred(error);
             }
 
             [JavaFlags(4227077)]
@@ -1663,25 +1646,25 @@ namespace lornevia.imaging.volume {
             this.finishListeners = null;
             this.computeFinishListeners = null;
             this.errorListeners = null;
-            this.updateComputable = new FuzzyRegionGrowClip.PropertyChangedListener0(this);
-            this.updatePixelRescale = new FuzzyRegionGrowClip.PropertyChangedListener1(this);
-            this.updateStackTransform = new FuzzyRegionGrowClip.PropertyChangedListener2(this);
-            this.updateExtents = new FuzzyRegionGrowClip.PropertyChangedListener3(this);
-            this.updateSeeds = new FuzzyRegionGrowClip.PropertyChangedListener4(this);
-            this.updateMaximumSize = new FuzzyRegionGrowClip.PropertyChangedListener5(this);
-            this.updateDistanceWeightType = new FuzzyRegionGrowClip.PropertyChangedListener6(this);
-            this.updatePathLengthWeight = new FuzzyRegionGrowClip.PropertyChangedListener7(this);
-            this.updateEuclideanWeight = new FuzzyRegionGrowClip.PropertyChangedListener8(this);
-            this.updateMinimumDensity = new FuzzyRegionGrowClip.PropertyChangedListener9(this);
-            this.updateMinimumMembership = new FuzzyRegionGrowClip.PropertyChangedListener10(this);
-            this.updateMembershipThreshold = new FuzzyRegionGrowClip.PropertyChangedListener11(this);
-            this.updateDilationMagnitude = new FuzzyRegionGrowClip.PropertyChangedListener12(this);
-            this.updateInterpolation = new FuzzyRegionGrowClip.PropertyChangedListener13(this);
-            this.updateOpacityMap = new FuzzyRegionGrowClip.PropertyChangedListener14(this);
+            this.updateComputable = new FuzzyRegionGrowClip.ComputableListener(this);
+            this.updatePixelRescale = new FuzzyRegionGrowClip.PixelRescaleListener(this);
+            this.updateStackTransform = new FuzzyRegionGrowClip.StackTransformListener(this);
+            this.updateExtents = new FuzzyRegionGrowClip.ExtentsListener(this);
+            this.updateSeeds = new FuzzyRegionGrowClip.SeedsListener(this);
+            this.updateMaximumSize = new FuzzyRegionGrowClip.MaximumSizeListener(this);
+            this.updateDistanceWeightType = new FuzzyRegionGrowClip.DistanceWeightTypeListener(this);
+            this.updatePathLengthWeight = new FuzzyRegionGrowClip.PathLengthWeightListener(this);
+            this.updateEuclideanWeight = new FuzzyRegionGrowClip.EuclideanWeightListener(this);
+            this.updateMinimumDensity = new FuzzyRegionGrowClip.MinimumDensityListener(this);
+            this.updateMinimumMembership = new FuzzyRegionGrowClip.MinimumMembershipListener(this);
+            this.updateMembershipThreshold = new FuzzyRegionGrowClip.MembershipThresholdListener(this);
+            this.updateDilationMagnitude = new FuzzyRegionGrowClip.DilationMagnitudeListener(this);
+            this.updateInterpolation = new FuzzyRegionGrowClip.InterpolationListener(this);
+            this.updateOpacityMap = new FuzzyRegionGrowClip.OpacityMapListener(this);
             this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvQuality.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvQuality.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Modify);
-            this.bvQuality.addNewListener(new FuzzyRegionGrowClip.Listener0(this));
+            this.bvQuality.addNewListener(new FuzzyRegionGrowClip.NewOutputListener(this));
             this.bvAgility = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvAgility.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvAgility.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Static);

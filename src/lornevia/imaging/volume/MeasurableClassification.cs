@@ -42,11 +42,11 @@ namespace lornevia.imaging.volume
             disposed = false;
             eventDispatcher = null;
             boxClipping = null;
-            updateBoxClipping = new StateChangeListenerAnonymousInnerClassHelper(this);
+            updateBoxClipping = new BoxClippingChangeListener(this);
             binaryClipping = null;
-            updateBinaryClipping = new StateChangeListenerAnonymousInnerClassHelper2(this);
+            updateBinaryClipping = new BinaryClippingChangeListener(this);
             volume = null;
-            updateVolume = new StateChangeListenerAnonymousInnerClassHelper3(this);
+            updateVolume = new VolumeChangeListener(this);
 
             // Both volumes are created before the dispatcher fires its listeners, because those
             // listeners write into them at once.
@@ -151,11 +151,11 @@ namespace lornevia.imaging.volume
         /// Rebinds the box clipping and puts its mask in as bvIntermediate's source; with no
         /// clipping an empty volume is used, not null.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class BoxClippingChangeListener : StateChangeListener
         {
             private readonly MeasurableClassification outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableClassification outerInstance)
+            public BoxClippingChangeListener(MeasurableClassification outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
@@ -175,11 +175,11 @@ namespace lornevia.imaging.volume
         /// Rebinds the binary clipping and puts its mask in as bvIntermediate's modifier; with no
         /// clipping an empty volume is used.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper2 : StateChangeListener
+        public class BinaryClippingChangeListener : StateChangeListener
         {
             private readonly MeasurableClassification outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper2(MeasurableClassification outerInstance)
+            public BinaryClippingChangeListener(MeasurableClassification outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
@@ -197,11 +197,11 @@ namespace lornevia.imaging.volume
         /// Follows the first parent of the classification to its volume, and forwards that volume's
         /// events into this dispatcher.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper3 : StateChangeListener
+        public class VolumeChangeListener : StateChangeListener
         {
             private readonly MeasurableClassification outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper3(MeasurableClassification outerInstance)
+            public VolumeChangeListener(MeasurableClassification outerInstance)
             {
                 this.outerInstance = outerInstance;
             }

@@ -32,7 +32,7 @@ namespace lornevia.imaging.volume
             disposed = false;
             eventDispatcher = null;
             geometry = null;
-            updateGeometry = new StateChangeListenerAnonymousInnerClassHelper(this);
+            updateGeometry = new GeometryChangeListener(this);
 
             // Copy, so the image mask is exactly the geometry mask.
             bv = BinaryVolume.newInstance(connection());
@@ -71,8 +71,7 @@ namespace lornevia.imaging.volume
         /// </summary>
         public override lornevia.data.model.DataSentry initSentry()
         {
-            lornevia.data.model.DataSentry sentry = new lornevia.data.model.DataDomainSentry(host(), new Qualifier_AnonymousInnerClassHelper2(this));
-            return sentry;
+            return new lornevia.data.model.DataDomainSentry(host(), new ImageQualifier(this));
         }
 
         public virtual Dispatcher dispatcher()
@@ -115,11 +114,11 @@ namespace lornevia.imaging.volume
             return null;
         }
         #endregion Utility methods
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class GeometryChangeListener : StateChangeListener
         {
             private readonly MeasurableImage outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableImage outerInstance)
+            public GeometryChangeListener(MeasurableImage outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
@@ -141,11 +140,11 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public class Qualifier_AnonymousInnerClassHelper2 : lornevia.data.model.DataDomainSentry.Qualifier
+        public class ImageQualifier : lornevia.data.model.DataDomainSentry.Qualifier
         {
             private readonly MeasurableImage outerInstance;
 
-            public Qualifier_AnonymousInnerClassHelper2(MeasurableImage outerInstance)
+            public ImageQualifier(MeasurableImage outerInstance)
             {
                 this.outerInstance = outerInstance;
             }

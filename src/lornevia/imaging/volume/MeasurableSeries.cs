@@ -33,9 +33,9 @@ namespace lornevia.imaging.volume
             bv = null;
             disposed = false;
             eventDispatcher = null;
-            updateOrientation = new StateChangeListenerAnonymousInnerClassHelper(this);
-            updateExtents = new StateChangeListenerAnonymousInnerClassHelper2(this);
-            updateInput = new StateChangeListenerAnonymousInnerClassHelper3(this);
+            updateOrientation = new OrientationChangeListener(this);
+            updateExtents = new ExtentsChangeListener(this);
+            updateInput = new InputChangeListener(this);
 
             bv = BinaryVolume.newInstance(connection());
             // Complement inverts inside the bounding box set from the series extents.
@@ -105,11 +105,11 @@ namespace lornevia.imaging.volume
         }
         #endregion Methods that correspond to the Measurable interface
 
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class OrientationChangeListener : StateChangeListener
         {
             private readonly MeasurableSeries outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableSeries outerInstance)
+            public OrientationChangeListener(MeasurableSeries outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
@@ -126,11 +126,11 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public class StateChangeListenerAnonymousInnerClassHelper2 : StateChangeListener
+        public class ExtentsChangeListener : StateChangeListener
         {
             private readonly MeasurableSeries outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper2(MeasurableSeries outerInstance)
+            public ExtentsChangeListener(MeasurableSeries outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
@@ -146,11 +146,11 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public class StateChangeListenerAnonymousInnerClassHelper3 : StateChangeListener
+        public class InputChangeListener : StateChangeListener
         {
             private readonly MeasurableSeries outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper3(MeasurableSeries outerInstance)
+            public InputChangeListener(MeasurableSeries outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
