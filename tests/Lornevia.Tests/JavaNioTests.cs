@@ -165,6 +165,26 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void ABlockingAcceptLeavesTheChannelsStateToOtherThreads()
+        {
+            ServerSocketChannel server = ServerSocketChannel.open();
+            ((JsServerSocketChannel)server).bind(new java.net.InetSocketAddress("127.0.0.1", 0), 0);
+            int port = server.socket().getLocalPort();
+            System.Threading.Tasks.Task<SocketChannel> accept = System.Threading.Tasks.Task.Run(() => server.accept());
+            System.Threading.Thread.Sleep(500);
+            System.Threading.Tasks.Task<bool> state = System.Threading.Tasks.Task.Run(
+                () => ((JsServerSocketChannel)server).isBound() && server.socket().getLocalPort() == port);
+            bool returned = state.Wait(5000);
+            SocketChannel client = SocketChannel.open(new java.net.InetSocketAddress("127.0.0.1", port));
+            Assert.True(accept.Wait(10000));
+            accept.Result.close();
+            client.close();
+            server.close();
+            Assert.True(returned, "isBound and socket waited for the accept");
+            Assert.True(state.Result);
+        }
+
+        [Fact]
         public void WakingAClosedSelectorDoesNothing()
         {
             Selector selector = Selector.open();

@@ -103,6 +103,7 @@ namespace talvetro.jsharp.nio {
 					} else if (!isBound()) {
 						throw new NotYetBoundException();
 					}
+				}
 
 					try {
 
@@ -121,7 +122,6 @@ namespace talvetro.jsharp.nio {
 
 						throw new IOException(e.ToString());
 					}
-				}
 			}
 		}
 		
