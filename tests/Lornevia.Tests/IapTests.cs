@@ -152,5 +152,29 @@ namespace Lornevia.Tests
             }
             WaitUntil(() => !IAPMgr.isDcServerRunning(), "DcS stops");
         }
+
+        [Fact]
+        public void RegistryXmlCarriesAMultiStringValueBackIntoTheRegistry()
+        {
+            string path = "Software\\Talvetro\\RegistryUtil" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] strings = { "C:\\Program Files\\a", "b c", "", "d" };
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path))
+                key.SetValue("List", strings, Microsoft.Win32.RegistryValueKind.MultiString);
+            try
+            {
+                string xml = RegistryUtil.registryToXml("HKEY_CURRENT_USER" + Path.DirectorySeparatorChar + path.Replace('\\', Path.DirectorySeparatorChar));
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path);
+                RegistryUtil.xmlToRegistry(xml);
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(path))
+                {
+                    Assert.Equal(Microsoft.Win32.RegistryValueKind.MultiString, key.GetValueKind("List"));
+                    Assert.Equal(strings, (string[])key.GetValue("List"));
+                }
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path, false);
+            }
+        }
     }
 }

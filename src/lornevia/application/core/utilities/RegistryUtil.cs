@@ -230,11 +230,15 @@ namespace lornevia.application.core.utilities
                 {
                     objValue = Base64Coder.encode((sbyte[])objValue);
                 }
+                else if (type.Equals(Microsoft.Win32.RegistryValueKind.MultiString))
+                {
+                    objValue = System.String.Join("\n", (System.String[])objValue);
+                }
 
                 writer.writeStartElement(XML_VALUE);
                 writer.writeAttributeString(XML_NAME, name);
-                // Multi-string values are written with ToString, which gives the array type name
-                // rather than its contents.
+                // Multi-string values are written one string a line, as the registry editor shows
+                // them; readValue splits them again.
                 writer.writeAttributeString(XML_VALUE2, objValue.ToString());
                 writer.writeAttributeString(XML_TYPE, type.ToString());
                 writer.writeEndElement();
@@ -404,9 +408,13 @@ namespace lornevia.application.core.utilities
             Microsoft.Win32.RegistryValueKind valType = convertType(type);
             if (valType.Equals(Microsoft.Win32.RegistryValueKind.Binary))
             {
-                // Only Binary needs conversion; other kinds are passed to SetValue as the
-                // attribute string.
+                // Only Binary and MultiString need conversion; other kinds are passed to SetValue
+                // as the attribute string.
                 value = Base64Coder.decode(value as System.String);
+            }
+            else if (valType.Equals(Microsoft.Win32.RegistryValueKind.MultiString))
+            {
+                value = ((System.String)value).Split('\n');
             }
 
             reg.SetValue(name, value, valType);
