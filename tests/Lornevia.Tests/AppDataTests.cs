@@ -158,6 +158,44 @@ namespace Lornevia.Tests
             }
         }
 
+        private sealed class ClusterChanges : DataSource.ChangeListener
+        {
+            public readonly List<string> changes = new List<string>();
+            public void occurred(DataSource sender, DataSource.ChangeEvent e)
+            {
+                foreach (DataSource.Change change in e)
+                    changes.Add(change.transition() + " " + (change.node() == null ? "" : change.node().getStringAt(Dicom.sopInstanceUid, 0, "")));
+            }
+        }
+
+        [Fact]
+        public void ThePrimaryClusterStillTellsOfWhatIsReadIntoItAfterALoad()
+        {
+            string dir = AppFixture.NewFolder();
+            string image = AppFixture.Dicom(dir, "1.2.6.1.1", AppFixture.Image(CT, "CT", "1.2.6.1", 1, 0), 1, 2, 3, 4);
+            // the same image again, with a comment that it did not have
+            string again = AppFixture.Dicom(AppFixture.NewFolder(), "1.2.6.1.1", AppFixture.Image(CT, "CT", "1.2.6.1", 1, 0, "(0020,4000) LT [again]"), 1, 2, 3, 4);
+            ClusterChanges listener = new ClusterChanges();
+            AppFixture.OnPostmaster(() =>
+            {
+                AppFixture.Context.clearData();
+                AppFixture.Context.loadData(new[] { image });
+                DataCluster cluster = AppFixture.Context.getCluster();
+                cluster.addListener(listener);
+                try
+                {
+                    cluster.beginUpdate();
+                    new DcmReader().read(cluster, again);
+                    cluster.endUpdate();
+                }
+                finally
+                {
+                    cluster.removeListener(listener);
+                }
+            });
+            Assert.Equal(new[] { StateTransition.Modified + " 1.2.6.1.1" }, listener.changes);
+        }
+
         /// <summary>A PET matcher's preferences (of its own class).</summary>
         private static void Expressions(System.Type matcher, string attenuated, string unattenuated, bool ignoreCorrectedImage)
         {

@@ -456,18 +456,16 @@ namespace lornevia.application.data
                 dahta.load();
             }
 
-            // The update bracket groups all navigator reads; the finally block always ends the
-            // update and rebuilds the view, even when a navigator fails part way, so partially
-            // read data still shows.
+            // The update bracket groups all navigator reads, with update notices off; the finally
+            // block always turns them back on, ends the update and rebuilds the view, even when a
+            // navigator fails part way, so partially read data still shows.
             try
             {
                 source.beginUpdate() ;
-                source.setNotifyUpdates(true);
+                source.setNotifyUpdates(false);
                 
                 for (int i = 0 ; i < navigators.Length ; i++)
                     navigators[i].readTo(source);
-                
-                source.setNotifyUpdates(false);
             }
             catch (java.io.IOException ex)
             {
@@ -477,6 +475,7 @@ namespace lornevia.application.data
             }
             finally
             {
+                source.setNotifyUpdates(true);
                 source.endUpdate() ;
                 rebuildSource();
             }
