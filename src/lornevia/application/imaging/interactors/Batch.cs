@@ -467,16 +467,15 @@ namespace lornevia.application.imaging.interactors
 		
 		private void removeRotationMarker()
 		{
-			// Without a marker (auto centre case) this does nothing, so rotate stays true. A
-			// rotation with auto centre therefore ends on "finish rotate" only if a marker had
-			// been drawn.
+			// Without a marker (auto centre case) there is nothing to unbind, but the rotation
+			// still ends, so "finish rotate" ends every rotation.
 			bool flag = this.graphicAnnotation == null;
 			if (!flag)
 			{
 				this.getViewer().bind(this.graphicAnnotation, false);
 				this.graphicAnnotation = null;
-				this.rotate = false;
 			}
+			this.rotate = false;
 		}
 		
 		/// <summary>
