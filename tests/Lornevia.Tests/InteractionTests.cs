@@ -230,6 +230,53 @@ namespace Lornevia.Tests
             Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top, rest);
         }
 
+        /// <summary>A viewer in a form at the screen's corner, showing the images of the data view, once it has its screen window.</summary>
+        private static FormsViewer Showing(Form form, DataViewlet images)
+        {
+            FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+            form.Controls.Add(viewer);
+            viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+            viewer.port(FormsViewer.DATA).connect("0", images);
+            form.Show();
+            Assert.True(Until(() => Area(viewer) != null && Area(viewer).Width > 100, 20), "no screen window");
+            return viewer;
+        }
+
+        /// <summary>A 2D image with its presentation, as a data view.</summary>
+        private static DataViewlet Viewlet(DataNode image, DataNode presentation)
+        {
+            DataViewlet viewlet = new DataViewlet();
+            viewlet.beginUpdate();
+            viewlet.put(image, presentation);
+            viewlet.endUpdate();
+            return viewlet;
+        }
+
+        /// <summary>A mouse event of the given type in the viewer's first cell, as the viewer hands it to an interactor.</summary>
+        private static lornevia.imaging.viewer.events.MouseEvent Mouse(FormsViewer viewer, int type)
+        {
+            return new lornevia.imaging.viewer.events.MouseEvent(type, lornevia.imaging.viewer.events.MouseEvent.BUTTON1, 10, 10, 0, viewer.cell(0), null);
+        }
+
+        [Fact]
+        public void EdgeEnhancementGainStepsStayOnThePresentation()
+        {
+            DataNode image = ImagingTests.Image((x, y) => x);
+            Ui.Call(() =>
+            {
+                Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                DataNode presentation = SoftcopyPresentation.derive(image);
+                FormsViewer viewer = Showing(form, Viewlet(image, presentation));
+                EdgeEnhancement edge = new EdgeEnhancement();
+                edge.m_event = Mouse(viewer, lornevia.imaging.viewer.events.MouseEvent.MOUSE_PRESSED);
+                edge.action("gaininc", "#start");
+                edge.action("gaininc", "#start");
+                DataSet parameter = presentation.getDataSetAt(Dicom.preprocessingSequence, 0, null).getDataSetAt(Dicom.preprocessingParameterSequence, 0, null);
+                Assert.Equal(1.0, parameter.getDoubleAt(Dicom.preprocessingDouble, 0, -1));
+                form.Close();
+            });
+        }
+
         [Fact]
         public void WindowLevelZoomAndPanToolsActOnTheViewerThroughTheScheme()
         {

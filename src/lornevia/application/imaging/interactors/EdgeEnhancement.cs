@@ -162,13 +162,13 @@ namespace lornevia.application.imaging.interactors
 		m_param.setAt(PREPROCESSING_PARAMETER_FUNCTION, 0, 0);
 		m_param.setAt(PREPROCESSING_PARAMETER_VALUE, 0, gainFactor);
 		m_pp.beginUpdate();
-		m_pp.setAt(PREPROCESSING_PARAMETER, 0, m_param);
+		m_pp.setAt(PREPROCESSING_PARAMETER, 0, (DataSet)m_param.copy());
 		m_pp.setAt(PREPROCESSING_KERNEL_SIZE_X, 0, sizes[kernelSizeIndex]);
 		m_pp.setAt(PREPROCESSING_KERNEL_SIZE_Y, 0, sizes[kernelSizeIndex]);
 		m_pp.setAt(PREPROCESSING_FUNCTION, 0, "enhancedunsharp");
 		m_pp.endUpdate();
-		// The value is taken out of the parameter once it has been pushed, so m_param only carries
-		// it during the update.
+		// The preprocessing item keeps its own copy of the parameter; the value is taken out of
+		// m_param once it has been pushed, so m_param only carries it during the update.
 		m_param.remove(PREPROCESSING_PARAMETER_VALUE);
 	}
 
