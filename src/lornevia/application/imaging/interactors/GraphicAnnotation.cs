@@ -1038,8 +1038,7 @@ namespace lornevia.application.imaging.interactors
 				{
 					if (((AspectStateChange) stateChange).tag() == 9000)
 					{
-						DataSet measurementDomain = (DataSet) sender.aspects(contextAspect).get(9000);
-						graphicAnnotation.updateMeasureDetails(measurementDomain);
+						graphicAnnotation.updateMeasureDetails(sender);
 					}
 				}
 			}
