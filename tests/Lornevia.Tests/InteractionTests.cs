@@ -278,6 +278,32 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void MprPlaneWheelStepsMoveTheReformatPlaneAlongItsNormal()
+        {
+            Ui.Call(() =>
+            {
+                DataSet series = Volume3DTests.Named("volume:Series", "0"), volume = Volume3DTests.Named("volume:Volume", "0");
+                DataSet mpr = Volume3DTests.Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 3.5 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 });
+                DataViewlet output = Volume3DTests.Render(Volume3DTests.Slices(0, 1, 2, 3, 4, 5, 6, 7), mpr);
+                // the stack's range, once the volume is built from the slices
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+                Assert.True(Until(() => series.aspects(context).get(5) != null, 20), "no stack range");
+                Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                FormsViewer viewer = Showing(form, output);
+                DataSet plane = lornevia.application.data.utilities.Render3dModel.getBasePlane((DataNode)mpr);
+                Func<double> y = () => ((double[])plane.get(537350422).toArray())[1];
+                MPRPlane interactor = new MPRPlane();
+                interactor.m_event = Mouse(viewer, lornevia.imaging.viewer.events.MouseEvent.MOUSE_WHEEL_DOWN);
+                interactor.action("mprPlane", "#start");
+                Assert.True(y() < 5, "the plane did not move back");
+                interactor.m_event = Mouse(viewer, lornevia.imaging.viewer.events.MouseEvent.MOUSE_WHEEL_UP);
+                interactor.action("mprPlane", "#start");
+                Assert.Equal(5, y(), 6);
+                form.Close();
+            });
+        }
+
+        [Fact]
         public void WindowLevelZoomAndPanToolsActOnTheViewerThroughTheScheme()
         {
             DataNode image = ImagingTests.Image((x, y) => x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100);

@@ -18,7 +18,7 @@ namespace lornevia.application.imaging.interactors
 		private utilities.MPRPlaneMgr mprPlaneMgr;
         private lornevia.application.core.interfaces.Logger bpLogger;
         private int lastMouseYCoord;
-        private double planeIncrement;
+        private double planeIncrement = 1;
         private double gesturePriority = 0;
 
 		public MPRPlane() 
@@ -93,8 +93,7 @@ namespace lornevia.application.imaging.interactors
                             // TransverseUpDown functionality
                     else if (((events.MouseEvent)evt).getType() == 9)
                     {
-                            // planeIncrement is never assigned here, so a step moves by its
-                            // default of 0 unless set elsewhere.
+                            // A wheel step moves the plane by one increment.
                             movePlane(-planeIncrement);
                     }
                     else if (((events.MouseEvent)evt).getType() == 8)
