@@ -401,6 +401,47 @@ namespace Lornevia.Tests
                 Assert.Equal(java.lang.Boolean.TRUE, cine.aspects((Context)ContextBroker.bindToObject("#ImagingContext")).get(12));
             });
         }
+
+        private sealed class Navigator : lornevia.application.imaging.interactors.VolumeNavigator
+        {
+            public DataNode shown;
+            public override DataNode image() { return shown; }
+        }
+
+        private sealed class Seeder : lornevia.application.imaging.interactors.MPRSeeder
+        {
+            public DataNode shown;
+            public override DataNode image() { return shown; }
+        }
+
+        [Fact]
+        public void VolumeOnlyModeIsOfferedOnAVolumeRenderOnlyAndAPlainImageTakesTheOthers()
+        {
+            OnUiThread(() =>
+            {
+                Navigator navigator = new Navigator { shown = Image((x, y) => x) };
+                DataSet model = ContextBroker.infospace().createDataSet("interactor:Model");
+                DataSet mode = ContextBroker.infospace().createDataSet("interactor:Mode");
+                mode.setAt(Config.name, 0, "moveThrough");
+                model.add(0x400753A2, mode);
+                navigator.setModel(model);
+                // a plain image (no Render3D) is no volume render
+                Assert.Null(navigator.solicit(new[] { "moveThrough" }));
+                // a reformat (Render3D of type (2007,5149) REFORMAT) is none either; a volume render is
+                DataSet render = ContextBroker.infospace().createDataSet("volume:Render3D");
+                render.setAt(0x20075149, 0, "REFORMAT");
+                Navigator rendered = new Navigator { shown = Image((x, y) => x) };
+                rendered.shown.add(0x20075101, render);
+                rendered.setModel(model);
+                Assert.Null(rendered.solicit(new[] { "moveThrough" }));
+                render.setAt(0x20075149, 0, "VOLUME");
+                Assert.Equal("moveThrough", rendered.solicit(new[] { "moveThrough" }));
+                // a mode whose volumeOnly (4007,5399) is n is offered on it, as the MPR seeder's mode
+                mode.setAt(0x40075399, 0, "n");
+                Assert.Equal("moveThrough", navigator.solicit(new[] { "moveThrough" }));
+                Assert.Equal("seed", new Seeder { shown = navigator.shown }.solicit(new[] { "seed" }));
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>

@@ -59,7 +59,7 @@ namespace lornevia.application.imaging.interactors
 
             // Without a Render3D node the seeder always answers; with one it answers only in
             // REFORMAT mode.
-            DataSet pr3d = (DataSet)image().select(".//volume:Render3D")[0];
+            DataSet pr3d = (DataSet)lornevia.application.data.utilities.Repository.selectFirst(image(), ".//volume:Render3D");
             if (pr3d != null)
             {
                 String plugin = pr3d.getStringAt(537350473, 0, "");

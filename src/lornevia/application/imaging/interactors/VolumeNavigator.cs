@@ -62,7 +62,7 @@ namespace lornevia.application.imaging.interactors
 				DataSet dataSet = (DataSet)getModel().select(".//interactor:Mode[config:name='" + candidates[0] + "']")[0];
 				if (dataSet != null && !StringImpl.equalsIgnoreCase(dataSet.getStringAt(volumeOnly, 0, ""), "n"))
 				{
-					DataSet dataSet2 = (DataSet)image().select(".//volume:Render3D")[0];
+					DataSet dataSet2 = (DataSet)Repository.selectFirst(image(), ".//volume:Render3D");
 					if (dataSet2 != null)
 					{
 						string stringAt = dataSet2.getStringAt(537350473, 0, "");
@@ -70,8 +70,8 @@ namespace lornevia.application.imaging.interactors
 						{
 							result = candidates[0];
 						}
-						return result;
 					}
+					return result;
 				}
 			}
 			result = candidates[0];
