@@ -442,6 +442,23 @@ namespace Lornevia.Tests
                 Assert.Equal("seed", new Seeder { shown = navigator.shown }.solicit(new[] { "seed" }));
             });
         }
+
+        [Fact]
+        public void EdgeEnhancementStaysOnThePresentation()
+        {
+            OnUiThread(() =>
+            {
+                DataNode image = Image((x, y) => x);
+                DataNode presentation = SoftcopyPresentation.derive(image);
+                lornevia.application.imaging.utilities.ImageUtil.edgeEnhance(image, presentation, 4, 2.5);
+                // its preprocessing item (2001,106B): function (2007,5200), mask (2007,5201) and strength (2007,5204 > 520D)
+                DataSet preprocessing = presentation.getDataSetAt(0x2001106B, 0, null);
+                Assert.NotNull(preprocessing);
+                Assert.Equal("enhancedunsharp", preprocessing.getStringAt(0x20075200, 0, ""));
+                Assert.Equal(4, preprocessing.getIntAt(0x20075201, 0, 0));
+                Assert.Equal(2.5, preprocessing.getDataSetAt(0x20075204, 0).getDoubleAt(0x2007520D, 0, 0));
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>

@@ -194,11 +194,6 @@ namespace lornevia.application.imaging.utilities
 				pp.setAt(TagMaskRows, 0, kernel);
 				pp.setAt(TagMaskColumns, 0, kernel);
 				pp.endUpdate();
-				// After the update, the arguments, the function and the item itself are removed
-				// from ps again.
-				args.remove(TagScalingFactorFloat);
-				pp.remove(TagPreprocessingArguments);
-				ps.remove(TagPreProcessingFunction, pp);
 			}
 		} //edgeEnhance
 	
