@@ -459,6 +459,45 @@ namespace Lornevia.Tests
                 Assert.Equal(2.5, preprocessing.getDataSetAt(0x20075204, 0).getDoubleAt(0x2007520D, 0, 0));
             });
         }
+
+        [Fact]
+        public void CineScrollerReportsTheCineViewerItScrolls()
+        {
+            OnUiThread(() =>
+            {
+                Func<int, string[], FormsViewer> viewer = (count, active) =>
+                {
+                    FormsViewer v = new FormsViewer();
+                    v.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                    // the renderer's (4007,5100) active pins (4007,5202)
+                    v.getModel().getDataSetAt(1074221312, 0).set(1074221570, active);
+                    DataViewlet data = new DataViewlet();
+                    for (int i = 0; i < count; i++)
+                    {
+                        DataNode image = Image((x, y) => x);
+                        data.put(image, SoftcopyPresentation.derive(image));
+                    }
+                    v.port(FormsViewer.DATA).connect("0", data);
+                    v.addPort(new Port.Definition("Scroller"));
+                    return v;
+                };
+                // the cine viewer (3 images on its control pin), and one of 5 whose first active pin is none of its own
+                FormsViewer cine = viewer(3, new string[0]), other = viewer(5, new[] { "1", "0" });
+                lornevia.application.imaging.utilities.DataIndexer indexer = new lornevia.application.imaging.utilities.DataIndexer(cine);
+                Assert.NotNull(indexer.controlIndexer());
+                Assert.Null(new lornevia.application.imaging.utilities.DataIndexer(other).controlIndexer());
+                Assert.Equal(5, new lornevia.application.imaging.utilities.DataIndexer(other).getNumPoints());
+                lornevia.application.imaging.utilities.ScrollerCineSync scroller = new lornevia.application.imaging.utilities.ScrollerCineSync();
+                DataSet model = lornevia.application.imaging.utilities.Scroller.Model.template();
+                scroller.setModel(model);
+                cine.port("Scroller").connect("scroller", scroller);
+                other.port("Scroller").connect("scroller", scroller);
+                indexer.setOffset(2);
+                Assert.Equal(2, model.getIntAt(lornevia.application.imaging.utilities.Scroller.Model.maximum, 0, -1));
+                Assert.Equal(2, model.getIntAt(lornevia.application.imaging.utilities.Scroller.Model.current, 0, -1));
+                Assert.Equal(2, indexer.getOffset());
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>

@@ -169,7 +169,8 @@ return count;
 /// Picks the indexer with the most points; ties keep whichever the map yields first. Returns null
 /// when no viewer is attached.
 /// </summary>
-private DataIndexer getBaseIndexer(){
+[JavaFlags(0x4)]
+public virtual DataIndexer getBaseIndexer(){
 DataIndexer baseIndexer=null;
 int npoints=0;
 java.util.Iterator indexers=viewerToIndexer.values().iterator();

@@ -64,6 +64,10 @@ reflecting=false;
 }
 }
 }
+[JavaFlags(0x4)]
+public override DataIndexer getBaseIndexer(){
+return getScrollIndexer();
+}
 /// <summary>
 /// Chooses, among indexers with a control indexer, the one with most points, and makes its viewer
 /// the synchronizer's master.
