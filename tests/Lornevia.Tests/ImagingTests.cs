@@ -401,6 +401,103 @@ namespace Lornevia.Tests
                 Assert.Equal(java.lang.Boolean.TRUE, cine.aspects((Context)ContextBroker.bindToObject("#ImagingContext")).get(12));
             });
         }
+
+        private sealed class Navigator : lornevia.application.imaging.interactors.VolumeNavigator
+        {
+            public DataNode shown;
+            public override DataNode image() { return shown; }
+        }
+
+        private sealed class Seeder : lornevia.application.imaging.interactors.MPRSeeder
+        {
+            public DataNode shown;
+            public override DataNode image() { return shown; }
+        }
+
+        [Fact]
+        public void VolumeOnlyModeIsOfferedOnAVolumeRenderOnlyAndAPlainImageTakesTheOthers()
+        {
+            OnUiThread(() =>
+            {
+                Navigator navigator = new Navigator { shown = Image((x, y) => x) };
+                DataSet model = ContextBroker.infospace().createDataSet("interactor:Model");
+                DataSet mode = ContextBroker.infospace().createDataSet("interactor:Mode");
+                mode.setAt(Config.name, 0, "moveThrough");
+                model.add(0x400753A2, mode);
+                navigator.setModel(model);
+                // a plain image (no Render3D) is no volume render
+                Assert.Null(navigator.solicit(new[] { "moveThrough" }));
+                // a reformat (Render3D of type (2007,5149) REFORMAT) is none either; a volume render is
+                DataSet render = ContextBroker.infospace().createDataSet("volume:Render3D");
+                render.setAt(0x20075149, 0, "REFORMAT");
+                Navigator rendered = new Navigator { shown = Image((x, y) => x) };
+                rendered.shown.add(0x20075101, render);
+                rendered.setModel(model);
+                Assert.Null(rendered.solicit(new[] { "moveThrough" }));
+                render.setAt(0x20075149, 0, "VOLUME");
+                Assert.Equal("moveThrough", rendered.solicit(new[] { "moveThrough" }));
+                // a mode whose volumeOnly (4007,5399) is n is offered on it, as the MPR seeder's mode
+                mode.setAt(0x40075399, 0, "n");
+                Assert.Equal("moveThrough", navigator.solicit(new[] { "moveThrough" }));
+                Assert.Equal("seed", new Seeder { shown = navigator.shown }.solicit(new[] { "seed" }));
+            });
+        }
+
+        [Fact]
+        public void EdgeEnhancementStaysOnThePresentation()
+        {
+            OnUiThread(() =>
+            {
+                DataNode image = Image((x, y) => x);
+                DataNode presentation = SoftcopyPresentation.derive(image);
+                lornevia.application.imaging.utilities.ImageUtil.edgeEnhance(image, presentation, 4, 2.5);
+                // its preprocessing item (2001,106B): function (2007,5200), mask (2007,5201) and strength (2007,5204 > 520D)
+                DataSet preprocessing = presentation.getDataSetAt(0x2001106B, 0, null);
+                Assert.NotNull(preprocessing);
+                Assert.Equal("enhancedunsharp", preprocessing.getStringAt(0x20075200, 0, ""));
+                Assert.Equal(4, preprocessing.getIntAt(0x20075201, 0, 0));
+                Assert.Equal(2.5, preprocessing.getDataSetAt(0x20075204, 0).getDoubleAt(0x2007520D, 0, 0));
+            });
+        }
+
+        [Fact]
+        public void CineScrollerReportsTheCineViewerItScrolls()
+        {
+            OnUiThread(() =>
+            {
+                Func<int, string[], FormsViewer> viewer = (count, active) =>
+                {
+                    FormsViewer v = new FormsViewer();
+                    v.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                    // the renderer's (4007,5100) active pins (4007,5202)
+                    v.getModel().getDataSetAt(1074221312, 0).set(1074221570, active);
+                    DataViewlet data = new DataViewlet();
+                    for (int i = 0; i < count; i++)
+                    {
+                        DataNode image = Image((x, y) => x);
+                        data.put(image, SoftcopyPresentation.derive(image));
+                    }
+                    v.port(FormsViewer.DATA).connect("0", data);
+                    v.addPort(new Port.Definition("Scroller"));
+                    return v;
+                };
+                // the cine viewer (3 images on its control pin), and one of 5 whose first active pin is none of its own
+                FormsViewer cine = viewer(3, new string[0]), other = viewer(5, new[] { "1", "0" });
+                lornevia.application.imaging.utilities.DataIndexer indexer = new lornevia.application.imaging.utilities.DataIndexer(cine);
+                Assert.NotNull(indexer.controlIndexer());
+                Assert.Null(new lornevia.application.imaging.utilities.DataIndexer(other).controlIndexer());
+                Assert.Equal(5, new lornevia.application.imaging.utilities.DataIndexer(other).getNumPoints());
+                lornevia.application.imaging.utilities.ScrollerCineSync scroller = new lornevia.application.imaging.utilities.ScrollerCineSync();
+                DataSet model = lornevia.application.imaging.utilities.Scroller.Model.template();
+                scroller.setModel(model);
+                cine.port("Scroller").connect("scroller", scroller);
+                other.port("Scroller").connect("scroller", scroller);
+                indexer.setOffset(2);
+                Assert.Equal(2, model.getIntAt(lornevia.application.imaging.utilities.Scroller.Model.maximum, 0, -1));
+                Assert.Equal(2, model.getIntAt(lornevia.application.imaging.utilities.Scroller.Model.current, 0, -1));
+                Assert.Equal(2, indexer.getOffset());
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
