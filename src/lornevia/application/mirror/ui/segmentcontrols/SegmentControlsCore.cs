@@ -2162,13 +2162,13 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			public virtual void  errorCompare()
 			{
-				enclosingInstance.resetSegmentation();
-				// resetSegmentation runs first and recreates the compare list empty, so this
-				// lookup happens after that reset.
+				// The failed series is looked up before resetSegmentation, which recreates the
+				// compare list empty.
 				DataView dataView = (DataView) enclosingInstance.m_compareDataViewList.get(enclosingInstance.m_currentCompareDataViewIndex - 1);
 				DataNode image = dataView.image(new DataPoint(0));
 				DataNode series = DataModelUtil.getSeriesFromImage(image);
 				enclosingInstance.m_logger.error("Segmentation for the compare series " + series.getStringAt(Dicom.SeriesInstanceUID, 0, "") + " failed");
+				enclosingInstance.resetSegmentation();
 			}
 			
 			public virtual void  finishedCompare(MeasurementData measurementData, HashMap overlayData, double increasing, double stable, double decreasing, float[] referencePixelValues, float[] comparePixelValues, int[] overlayColors)
