@@ -136,6 +136,31 @@ namespace Lornevia.Tests
             Assert.Equal(-1, Suv(LoadPet("(0010,1030) DS [70]"), SuvMgr.BodyWeightString));
         }
 
+        /// <summary>
+        /// The SUV patient information dialog: a dose typed in mCi is put in the MBq box as the mCi box is left (10 mCi
+        /// is 370 MBq); 3000 mCi, within the mCi box's range, is more than the MBq box takes: it gets its maximum.
+        /// </summary>
+        [Fact]
+        public void DoseInMillicurieFillsTheMegabecquerelBoxUpToItsMaximum()
+        {
+            AppFixture.OnPostmaster(() =>
+            {
+                using (var dialog = new lornevia.application.mirror.ui.suvpatientinfo.SuvPatientInfoUI())
+                {
+                    System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                    var mCi = (System.Windows.Forms.NumericUpDown)dialog.GetType().GetField("doseCurieUpDown", any).GetValue(dialog);
+                    var mBq = (System.Windows.Forms.NumericUpDown)dialog.GetType().GetField("doseUpDown", any).GetValue(dialog);
+                    System.Reflection.MethodInfo leave = dialog.GetType().GetMethod("doseCurieUpDown_Leave", any);
+                    mCi.Value = 10;
+                    leave.Invoke(dialog, new object[] { mCi, EventArgs.Empty });
+                    Assert.Equal(370m, mBq.Value);
+                    mCi.Value = 3000;
+                    leave.Invoke(dialog, new object[] { mCi, EventArgs.Empty });
+                    Assert.Equal(100000m, mBq.Value);
+                }
+            });
+        }
+
         [Fact]
         public void HotSpotValueTakesAGroupOfOneMemberBesideAPinOfNoGroup()
         {

@@ -397,7 +397,7 @@ namespace lornevia.application.mirror.ui.suvpatientinfo
 			double doseInCurie = System.Decimal.ToDouble(doseCurieUpDown.Value);
 			double doseInMBq = (doseInCurie * 37);
 			decimal mBq = new decimal(doseInMBq);
-			doseUpDown.Value = mBq;
+			doseUpDown.Value = System.Math.Min(doseUpDown.Maximum, mBq);
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
