@@ -112,6 +112,30 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The toolbar's permissions for a group of the review page's scheme whose RECIST tool is described as drawing and
+        /// whose zoom after it needs no right, for a user without the draw right: RECIST is off, zoom stays on.
+        /// </summary>
+        [Fact]
+        public void AToolNeedingNoRightStaysOnAfterADrawToolOfItsGroup()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            Ui.Call(() =>
+            {
+                var toolbar = (lornevia.application.mirror.ui.viewingcontrols.ToolbarCore)ContextBroker.bindToObject("@Application.ToolbarCore");
+                lornevia.application.imaging.interactors.InteractionScheme scheme = toolbar.getInteractionScheme();
+                var group = new lornevia.application.imaging.interactors.InteractionScheme.Group(scheme, "Tools", null, 0);
+                group.addItem(new lornevia.application.imaging.interactors.InteractionScheme.GroupItem(scheme, "recist.drawtarget", "draw", "RECIST", 1, 0));
+                group.addItem(new lornevia.application.imaging.interactors.InteractionScheme.GroupItem(scheme, "displayedarea.zoom", null, "Zoom", 1, 1));
+                ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).getModel()
+                    .setAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.drawMeasurements, 0, "false");
+                toolbar.updatePermissions(group);
+                Assert.False(toolbar.isInteractionEnabled("recist.drawtarget"));
+                Assert.True(toolbar.isInteractionEnabled("displayedarea.zoom"));
+            });
+        }
+
+        /// <summary>
         /// Paging through the loaded series (three images) on the review viewer, whatever the tool: a wheel notch toward
         /// the user over the image (the image area's wheel message) shows the second image, PageDown (its key messages)
         /// the last, the Up arrow the second again.

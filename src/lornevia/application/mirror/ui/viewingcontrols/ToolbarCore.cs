@@ -1196,9 +1196,10 @@ public partial class ToolbarCore : ViewingControls
   }
 
   /// <summary>
-  /// Unlike the overload, this does not check for a null scheme or model. The flags are not reset
-  /// per item, so every item in a "draw" group is gated by at least the draw right, and each gated
-  /// item affects the items that follow it. Subgroups start fresh through the recursive call.
+  /// Unlike the overload, this does not check for a null scheme or model. Each item starts from the
+  /// group's flags, so every item in a "draw" group is gated by at least the draw right, and an
+  /// item's own description does not affect the items that follow it. Subgroups start fresh
+  /// through the recursive call.
   /// </summary>
   public virtual void updatePermissions(InteractionScheme.Group group)
   {
@@ -1230,10 +1231,14 @@ public partial class ToolbarCore : ViewingControls
       InteractionScheme.Group group1 = (InteractionScheme.Group) enumerator.next();
       this.updatePermissions(group1);
     }
+    bool groupPermitted = permitted;
+    bool groupGated = gated;
     java.util.ListIterator iterator = group.getItems().listIterator();
     while (iterator.hasNext())
     {
       InteractionScheme.GroupItem current = (InteractionScheme.GroupItem) iterator.next();
+      permitted = groupPermitted;
+      gated = groupGated;
       groupDescription = current.getInteractionDescription();
       if (groupDescription != null)
       {
