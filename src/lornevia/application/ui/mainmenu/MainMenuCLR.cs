@@ -247,9 +247,9 @@ private void  modifyMenuItem(
       item.getIntAt(
       MainMenu.Model.Item.@checked, 0, 0
       ) != 0;
-   // Index is set from the model order value. The items were already sorted by that value before
-   // this call.
-   menuItem.Index = item.getIntAt(
+   // The model order value is kept as the merge order; the position comes from sorting the items by
+   // that value before this call.
+   menuItem.MergeOrder = item.getIntAt(
       MainMenu.Model.Item.index, 0, 0
       );
    menuItem.set_Tag(item);
