@@ -10,12 +10,11 @@ namespace lornevia.data
     using System = global::System;
     
     /// <summary>
-    /// Forwards presentation requests to a handler that must be a PresentationMapHandler; any other
-    /// handler type fails the cast on each call.
+    /// Forwards presentation requests to its PresentationMapHandler.
     /// </summary>
     public class PresentationMapDeputy : AbstractEventDeputy, PresentationMap
     {
-        public PresentationMapDeputy(DataScopeMatcherHandler handler) : base(handler)
+        public PresentationMapDeputy(PresentationMapHandler handler) : base(handler)
         {
         }
         public virtual DataNode presentation(DataNode image)
