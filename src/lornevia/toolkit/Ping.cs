@@ -22,9 +22,9 @@ namespace lornevia.toolkit
 
 	    lock (list)
 	    {
-		    // The id is the pending count plus one, so two pings in flight can share an id once
-		    // earlier ones have finished.
-		    id = list.size() + 1;
+		    // The id is one above the last pending ping's (the list keeps the order of creation),
+		    // so no two pings in flight share an id.
+		    id = list.isEmpty() ? 1 : ((Ping)list.get(list.size() - 1)).id + 1;
 	    }
  
 	  }
