@@ -485,17 +485,17 @@ namespace lornevia.data.dicom.codec
                         // arrayOffset are added because the buffer may be a slice of a larger
                         // backing array.
                         int last = bb.position() + bb.arrayOffset() + (int)length - 1;
+                        int count = (int)length;
                         if (ba[last] == 0)
                         {
-                            // Dropping the pad byte shrinks the element's own length field, so a
-                            // second call checks one byte earlier and the stored length no longer
-                            // matches the bytes read.
-                            length--;
+                            // The pad byte is left out of the string; the element keeps its
+                            // length.
+                            count--;
                         }
                         // The string is built straight from the backing array, starting at the
-                        // buffer's current position plus its offset and spanning the (possibly
-                        // shortened) length.
-                        return com.ms.vjsharp.lang.StringImpl.createString(ba, bb.arrayOffset() + bb.position(), (int)length);
+                        // buffer's current position plus its offset and spanning the length less
+                        // any pad byte.
+                        return com.ms.vjsharp.lang.StringImpl.createString(ba, bb.arrayOffset() + bb.position(), count);
                     }
                 }
                 return null;
