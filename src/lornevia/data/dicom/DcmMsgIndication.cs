@@ -169,10 +169,9 @@ namespace lornevia.data.dicom {
 	    return this.indicationInfo;
 	}
 	public virtual void onRead() {
-	    // If the indication has not completed and there is no reader or it has finished,
-	    // readability is handed back to the transport. Otherwise the pending reader consumes the
-	    // bytes, and this assumes a reader exists whenever the first test fails.
-	    if (!this.isCompleted() && (this.reader == null || this.reader.isCompleted())) {
+	    // If there is no reader, or the indication has not completed and its reader has finished,
+	    // readability is handed back to the transport. Otherwise the reader consumes the bytes.
+	    if (this.reader == null || (!this.isCompleted() && this.reader.isCompleted())) {
 		DcmDicomTk.msgTransportEvent(this.peer, DcmDicomTk.TCONN_READABLE);
 		return ;
 	    }
