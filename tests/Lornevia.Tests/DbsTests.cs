@@ -171,5 +171,28 @@ namespace Lornevia.Tests
             Assert.Equal(comment, patient.get(ContextBroker.infospace().getAttributeDefinition(PatientComments)).toDcmString());
             connection.dispose();
         }
+
+        /// <summary>
+        /// A record's update takes an array longer than its message's room, whether that room is a multiple of the
+        /// element size or not (a byte value before the array): the elements that fit go out, the rest in further
+        /// messages, and the server goes on answering.
+        /// </summary>
+        [Fact]
+        public void AnArrayLongerThanTheRoomOfAnUpdateGoesOutInSeveralMessages()
+        {
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dbs-" + System.Guid.NewGuid())).FullName;
+            DatabaseConnection connection = Open(root);
+            for (int bytes = 0; bytes < 2; bytes++)
+            {
+                lornevia.toolkit.database.Record.Update update = new lornevia.toolkit.database.Record.Update(lornevia.toolkit.database.Record.newInstance(connection));
+                if (bytes > 0)
+                    update.append(PatientKey, (short)1, new sbyte[] { 1 });
+                update.append(PatientKey, (short)3, new int[20000]);
+                update.send();
+            }
+            Store(connection, "Patient", Value(PatientId, "PAT006"));
+            Assert.Equal(1, Select(connection, "Patient", "").size());
+            connection.dispose();
+        }
     }
 }

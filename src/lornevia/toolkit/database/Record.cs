@@ -612,14 +612,14 @@ namespace lornevia.toolkit.database
                     // Sixteen bytes are held back for the per-element header of tag, vr, index and
                     // offset.
                     int i3 = l0.available() - 16;
-                    // Splits the run when the remaining room cannot hold every element at this
+                    // Splits the run when the remaining room cannot hold the elements left at this
                     // size; the first part takes as many elements as fit and the rest goes into a
                     // fresh message after sealing.
-                    if (i3 < i0 * count)
+                    if (i3 < i0 * (i1 - i2))
                     {
-                        // Rounds up, so with 30 bytes free and 4-byte elements the first part
-                        // takes 8 elements.
-                        int i4 = (i3 + i0 - 1) / i0;
+                        // Rounds down, so with 30 bytes free and 4-byte elements the first part
+                        // takes the 7 elements that fit.
+                        int i4 = i3 / i0;
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
@@ -658,9 +658,9 @@ namespace lornevia.toolkit.database
                 for (int i2 = start; i2 < i1; i2++)
                 {
                     int i3 = l0.available() - 16;
-                    if (i3 < i0 * count)
+                    if (i3 < i0 * (i1 - i2))
                     {
-                        int i4 = (i3 + i0 - 1) / i0;
+                        int i4 = i3 / i0;
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
@@ -693,9 +693,9 @@ namespace lornevia.toolkit.database
                 for (int i2 = start; i2 < i1; i2++)
                 {
                     int i3 = l0.available() - 16;
-                    if (i3 < i0 * count)
+                    if (i3 < i0 * (i1 - i2))
                     {
-                        int i4 = (i3 + i0 - 1) / i0;
+                        int i4 = i3 / i0;
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
@@ -728,9 +728,9 @@ namespace lornevia.toolkit.database
                 for (int i2 = start; i2 < i1; i2++)
                 {
                     int i3 = l0.available() - 16;
-                    if (i3 < i0 * count)
+                    if (i3 < i0 * (i1 - i2))
                     {
-                        int i4 = (i3 + i0 - 1) / i0;
+                        int i4 = i3 / i0;
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
@@ -765,9 +765,9 @@ namespace lornevia.toolkit.database
                 for (int i2 = start; i2 < i1; i2++)
                 {
                     int i3 = l0.available() - 16;
-                    if (i3 < i0 * count)
+                    if (i3 < i0 * (i1 - i2))
                     {
-                        int i4 = (i3 + i0 - 1) / i0;
+                        int i4 = i3 / i0;
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
