@@ -189,6 +189,21 @@ namespace Lornevia.Tests
             Assert.Single(cluster.getRoot().select("dicom:Patient/dicom:Study/dicom:Series"));
         }
 
+        /// <summary>The progressive source of a multi-frame file's pixel data serves every frame, as its length says.</summary>
+        [Fact]
+        public void ProgressiveSourceOfAMultiFrameImageServesEveryFrame()
+        {
+            ProgressiveBulkResolver.DeferredBulkSource source = new ProgressiveBulkResolver.DeferredBulkSource(WriteImplicitFile("1.2.3.12", "1", "1", 3), null, null);
+            lornevia.data.dicom.channels.DcmInputChannel channel = source.open(null);
+            java.nio.ByteBuffer pixels = java.nio.ByteBuffer.allocate(source.length());
+            while (pixels.hasRemaining() && channel.read(pixels) > 0)
+            {
+            }
+            channel.close();
+            Assert.Equal(new sbyte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 }, pixels.array());
+            Assert.Equal(12, pixels.position());
+        }
+
         private sealed class FileHandler : Logger.Handler
         {
             private readonly string path;
@@ -232,8 +247,9 @@ namespace Lornevia.Tests
             return nodes;
         }
 
-        /// <summary>A Part-10 file of a 2x2 secondary capture image whose data set is in implicit VR little endian.</summary>
-        private static string WriteImplicitFile(string sopInstance, string instanceNumber, string pixelSpacing)
+        /// <summary>A Part-10 file of a 2x2 secondary capture image whose data set is in implicit VR little endian; frame i's
+        /// pixels are 4i+1 to 4i+4.</summary>
+        private static string WriteImplicitFile(string sopInstance, string instanceNumber, string pixelSpacing, int frames = 1)
         {
             MemoryStream meta = new MemoryStream();
             Part10.Explicit(meta, 0x00020001, "OB", new byte[] { 0, 1 });
@@ -250,6 +266,8 @@ namespace Lornevia.Tests
             Part10.Implicit(data, 0x0020000E, Part10.Text("1.2.3.4", '\0'));
             Part10.Implicit(data, 0x00200013, Part10.Text(instanceNumber, ' '));
             Part10.Implicit(data, 0x00280002, new byte[] { 1, 0 });
+            if (frames > 1)
+                Part10.Implicit(data, 0x00280008, Part10.Text(frames.ToString(), ' '));
             Part10.Implicit(data, 0x00280004, Part10.Text("MONOCHROME2", ' '));
             Part10.Implicit(data, 0x00280010, new byte[] { 2, 0 });
             Part10.Implicit(data, 0x00280011, new byte[] { 2, 0 });
@@ -258,7 +276,10 @@ namespace Lornevia.Tests
             Part10.Implicit(data, 0x00280101, new byte[] { 8, 0 });
             Part10.Implicit(data, 0x00280102, new byte[] { 7, 0 });
             Part10.Implicit(data, 0x00280103, new byte[] { 0, 0 });
-            Part10.Implicit(data, 0x7FE00010, new byte[] { 1, 2, 3, 4 });
+            byte[] pixels = new byte[4 * frames];
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i] = (byte)(i + 1);
+            Part10.Implicit(data, 0x7FE00010, pixels);
             string path = Path.GetTempFileName();
             using (FileStream file = File.Create(path))
             {

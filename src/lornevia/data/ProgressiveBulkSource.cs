@@ -112,7 +112,8 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 		               : (this.dicomLength));
 	}
 	/// <summary>
-	/// Always positions at the stored offset and serves only the current frame, frame to frame + 1.
+	/// Always positions at the stored offset and serves the frames from the current one to the last,
+	/// as many as the length counts.
 	/// </summary>
 	public virtual DcmInputChannel open (DcmInputChannel input)  {
 		if (input == null) {
@@ -121,7 +122,7 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 		input.position (this.offset);
 		return new DcmChannelBulk (input,
 		    this.dicomLength, this.transferSyntax,
-		    this.frameSize, this.nframes, this.offset).getBulkChannel (frame, frame + 1);
+		    this.frameSize, this.nframes, this.offset).getBulkChannel (frame, (this.nframes <= 0) ? 1 : this.nframes);
 	}
 
 	/// <summary>

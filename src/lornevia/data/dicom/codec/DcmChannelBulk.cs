@@ -533,7 +533,14 @@ namespace lornevia.data.dicom.codec
 
 			public override int read(ByteBuffer dst)
 			{
-				return stream.read(dst);
+				int n = stream.read(dst);
+				// At the end of a frame the channel goes on with the next frame of its range.
+				if (n < 0 && stream.hasNext())
+				{
+					stream.next();
+					n = stream.read(dst);
+				}
+				return n;
 			}
 			
 			/// <exception cref="java.io.IOException">
