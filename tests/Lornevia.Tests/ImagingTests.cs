@@ -498,6 +498,39 @@ namespace Lornevia.Tests
                 Assert.Equal(2, indexer.getOffset());
             });
         }
+
+        /// <summary>
+        /// A loading cluster (the mirror's source cluster) cleared while the lazy read of an image's pixels has ended on
+        /// its loader's thread, and waits for the dispatch thread to merge it, does not take the image back.
+        /// </summary>
+        [Fact]
+        public void ClearedLoadingClusterTakesNoImageBackFromAReadUnderWay()
+        {
+            string file = Part10.Write("1.2.3.4.7", 0, Size, Size, new ushort[Size * Size], "500", "1000");
+            DataCluster read = new DataCluster(ContextBroker.infospace());
+            new DcmReader().read(read, file);
+            DataNode image = (DataNode)read.content().iterator().next();
+            image.remove(Dicom.pixelData);
+            image.setAt(Dicom.referencedFilePath, 0, file);
+            LoadingCluster cluster = null;
+            OnUiThread(() =>
+            {
+                cluster = new LoadingCluster();
+                cluster.beginUpdate();
+                cluster.adoptDataNode(image);
+                cluster.endUpdate();
+                DataNode lazy = (DataNode)cluster.content().iterator().next();
+                AbstractLoadMaster.AbstractBulk bulk = (AbstractLoadMaster.AbstractBulk)lazy.getBulkAt(Dicom.pixelData, 0, null);
+                cluster.loader().start(java.lang.Thread.NORM_PRIORITY);
+                cluster.loader().express(lazy);
+                for (int i = 0; i < 200 && !bulk.isReadDone(); i++)
+                    Thread.Sleep(50);
+                Assert.True(bulk.isReadDone());
+                cluster.clear();
+            });
+            Thread.Sleep(1000);
+            OnUiThread(() => Assert.Equal(0, cluster.content().size()));
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>

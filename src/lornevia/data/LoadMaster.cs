@@ -20,6 +20,11 @@ namespace lornevia.data {
         private bool fastP10;
         
         /// <summary>
+        /// Set by stop: a read that ends later merges nothing into the cluster.
+        /// </summary>
+        private volatile bool stopped;
+        
+        /// <summary>
         /// The reader and decoder are shared by every Bulk of this instance, so reads through one
         /// LoadMaster must not overlap.
         /// </summary>
@@ -159,6 +164,16 @@ namespace lornevia.data {
                 return this.owner.fastP10;
             }
             
+            /// <summary>
+            /// A read of a stopped loader, under way when it stopped, plays nothing back into the
+            /// cluster.
+            /// </summary>
+            public override void merge() {
+                if (!this.owner.stopped) {
+                    base.merge();
+                }
+            }
+            
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             public override object MemberwiseClone() {
@@ -177,10 +192,11 @@ namespace lornevia.data {
         }
 
         /// <summary>
-        /// Drops every queued image, so nothing more is read for the cluster; the loader
-        /// thread then waits idle.
+        /// Drops every queued image, so nothing more is read for the cluster, and keeps a read
+        /// under way from merging into it; the loader thread then waits idle.
         /// </summary>
         public virtual void stop() {
+            stopped = true;
             lock (mutex) {
                 fastQueue.clear();
                 slowQueue.clear();

@@ -49,8 +49,8 @@ namespace lornevia.data
 		/// </summary>
 		public override void clear()
 		{
-			base.clear();
 			loadMaster.stop();
+			base.clear();
 			loadMaster = new LoadMaster(this);
 		}
 
