@@ -584,6 +584,41 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>The spy's core (which the spy control wraps) on a spy model, over the product's data context: the
+        /// current data set names the model it shows, and a change of showBrowser tells its listeners to reconfigure.</summary>
+        [Fact]
+        public void SpyShowsTheModelItsCurrentDataSetNames()
+        {
+            Assert.NotNull(StartedProduct.MainWindow);
+            lornevia.application.data.DataContext context = (lornevia.application.data.DataContext)ContextBroker.bindToObject("@Application.DataBackbone");
+            SpyChanges changes = new SpyChanges();
+            DataSet shown = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+            lornevia.application.ui.spy.SpyCore spy = Ui.Call(() =>
+            {
+                lornevia.application.ui.spy.SpyCore core = new lornevia.application.ui.spy.SpyCore(null);
+                core.addListener(changes);
+                core.setModel(ContextBroker.infospace().createDataSet("spy:Spy"));
+                context.addModel("SpyTest", shown);
+                core.getModel().setAt(lornevia.application.ui.spy.Spy.Model.current, 0, "SpyTest");
+                return core;
+            });
+            Assert.Same(shown, Ui.Call(() => spy.getEntity()));
+            int before = changes.Count;
+            Ui.Call(() => spy.getModel().setAt(lornevia.application.ui.spy.Spy.Model.showBrowser, 0, "false"));
+            Assert.True(Ui.Until(() => changes.Count > before, 10000), "no change told");
+            Ui.Call(() => context.removeModel("SpyTest"));
+        }
+
+        private sealed class SpyChanges : lornevia.application.ui.spy.events.SpyListener
+        {
+            public int Count;
+
+            public void occurred(lornevia.application.ui.spy.events.SpyEvent e)
+            {
+                Count++;
+            }
+        }
+
         [Fact]
         public void FiltersAreSavedOnAFirstRunUnderAQuotedNameAndTheLastDeletedLeavesOne()
         {

@@ -64,11 +64,11 @@ namespace lornevia.application.ui.spy
 
             private static lornevia.data.model.DataSet modelData;
             public static readonly string Name;
-            public static readonly int showBrowser;
-            public static readonly int current;
-            public static readonly int dataset;
-            public static readonly int dump;
-            public static readonly int dumpFile;
+            public static readonly int showBrowser = getTag("showBrowser");
+            public static readonly int current = getTag("current");
+            public static readonly int dataset = getTag("dataset");
+            public static readonly int dump = getTag("dump");
+            public static readonly int dumpFile = getTag("dumpFile");
 
             /// <summary>
             /// Throws if the infoset has no attribute of that name, so the names must match the
@@ -104,10 +104,10 @@ namespace lornevia.application.ui.spy
             public sealed class DataSet
             {
                 public static readonly string Name;
-                public static readonly int name;
-                public static readonly int primary;
-                public static readonly int current;
-                public static readonly int bookmark;
+                public static readonly int name = getTag("name");
+                public static readonly int primary = getTag("primary");
+                public static readonly int current = getTag("current");
+                public static readonly int bookmark = getTag("bookmark");
 
                 public DataSet()
                 {
@@ -134,8 +134,8 @@ namespace lornevia.application.ui.spy
                 public sealed class Bookmark
                 {
                     public static readonly string Name;
-                    public static readonly int name;
-                    public static readonly int xpath;
+                    public static readonly int name = getTag("name");
+                    public static readonly int xpath = getTag("xpath");
 
                     public Bookmark()
                     {
@@ -165,7 +165,7 @@ namespace lornevia.application.ui.spy
         public sealed class Infoset
         {
             public const string prefix = "spy";
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, infosetFile);
             private const string infosetFile = "SpyInfoset.xml";
 
             [JavaFlags(8)]
