@@ -609,6 +609,30 @@ namespace Lornevia.Tests
             Ui.Call(() => context.removeModel("SpyTest"));
         }
 
+        /// <summary>The spy's core lists the data context's control model and DICOM cluster as its primary data sets, once
+        /// however often its model connects, and shows the one its current data set names.</summary>
+        [Fact]
+        public void SpyListsItsBuiltInModelsOnceAndShowsThem()
+        {
+            Assert.NotNull(StartedProduct.MainWindow);
+            lornevia.application.data.DataContext context = (lornevia.application.data.DataContext)ContextBroker.bindToObject("@Application.DataBackbone");
+            Ui.Call(() =>
+            {
+                lornevia.application.ui.spy.SpyCore spy = new lornevia.application.ui.spy.SpyCore(null);
+                DataSet model = ContextBroker.infospace().createDataSet("spy:Spy");
+                spy.setModel(model);
+                spy.setModel(null);
+                spy.setModel(model);
+                SequenceAttribute sets = (SequenceAttribute)model.get(lornevia.application.ui.spy.Spy.Model.dataset);
+                Assert.Equal(new[] { "ControlModel", "DicomModel" }, Enumerable.Range(0, sets.size()).Select(i => sets.get(i))
+                    .Where(d => d.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.primary, 0, "") == "true").Select(d => d.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, "")).ToArray());
+                model.setAt(lornevia.application.ui.spy.Spy.Model.current, 0, "ControlModel");
+                Assert.Same(context.getModel(), spy.getEntity());
+                model.setAt(lornevia.application.ui.spy.Spy.Model.current, 0, "DicomModel");
+                Assert.Same(context.getCluster().getRoot(), spy.getEntity());
+            });
+        }
+
         private sealed class SpyChanges : lornevia.application.ui.spy.events.SpyListener
         {
             public int Count;

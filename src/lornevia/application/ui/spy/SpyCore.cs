@@ -17,8 +17,8 @@ namespace lornevia.application.ui.spy
 		/// <java name="lornevia.application.ui.spy.SpyCore.Builtins" type="class" />
 		public sealed class Builtins
 		{
-			public static readonly System.String ControlModel;
-			public static readonly System.String DicomModel;
+			public static readonly System.String ControlModel = "ControlModel";
+			public static readonly System.String DicomModel = "DicomModel";
 			/// <java>public Builtins()</java>
 			public Builtins()
 			{
