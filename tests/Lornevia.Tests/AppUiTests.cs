@@ -643,6 +643,52 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>The fuzzy segmentation control's Cancel tells the controller's listeners which segmentation it cancelled.</summary>
+        [Fact]
+        public void SegmentationCancelTellsTheCancelledSegmentation()
+        {
+            SegmentationCancels cancels = new SegmentationCancels();
+            lornevia.application.ui.volumeprotocol.FuzzySegmentationControl control = Ui.Call(() => new lornevia.application.ui.volumeprotocol.FuzzySegmentationControl());
+            try
+            {
+                DataSet started = Ui.Call(() =>
+                {
+                    DataSet model = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                    DataSet defaults = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                    defaults.setAt(lornevia.data.Config.name, 0, "#FuzzyDefault");
+                    defaults.add(lornevia.data.Config.element, ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
+                    model.add(lornevia.data.Config.element, defaults);
+                    control.setModel(model);
+                    control.getController().addListener(cancels);
+                    control.getController().start(true);
+                    return control.getController().getCurrentSegmentationRoot();
+                });
+                Ui.Call(() => control.cancelSelected(null, EventArgs.Empty));
+                Assert.NotNull(started);
+                Assert.Equal(new[] { started }, cancels.Cancelled);
+            }
+            finally
+            {
+                Ui.Call(() => control.Dispose());
+            }
+        }
+
+        private sealed class SegmentationCancels : lornevia.application.ui.volumeprotocol.SegmentationController.Listener
+        {
+            public readonly System.Collections.Generic.List<DataSet> Cancelled = new System.Collections.Generic.List<DataSet>();
+
+            public void startingAnew(lornevia.application.ui.volumeprotocol.SegmentationController sender) { }
+
+            public void ready(lornevia.application.ui.volumeprotocol.SegmentationController sender, DataSet segmentation) { }
+
+            public void finished(lornevia.application.ui.volumeprotocol.SegmentationController sender) { }
+
+            public void cancelled(lornevia.application.ui.volumeprotocol.SegmentationController sender, DataSet segmentation)
+            {
+                Cancelled.Add(segmentation);
+            }
+        }
+
         [Fact]
         public void FiltersAreSavedOnAFirstRunUnderAQuotedNameAndTheLastDeletedLeavesOne()
         {

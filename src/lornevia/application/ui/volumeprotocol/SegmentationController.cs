@@ -331,11 +331,12 @@ namespace lornevia.application.ui.volumeprotocol
         /** Request to remove the current segmentation. */
         public virtual void cancel()
         {
-            // Because the segmentation is set to null first, Cancelled passes null as the
-            // segmentation to every listener.
+            // The segmentation is kept before it is set to null, so Cancelled passes every
+            // listener the segmentation that was cancelled.
+            DataSet segmentation = getCurrentSegmentationRoot();
             setCurrentSegmentation(null);
             this.standby();
-            raiseCancelled();
+            raiseCancelled(segmentation);
         }
 
         /// <summary>
@@ -391,7 +392,7 @@ namespace lornevia.application.ui.volumeprotocol
         }
 
         /** Notify a segmentationCancelled event to all the segmentation listener */
-        private void raiseCancelled()
+        private void raiseCancelled(DataSet segmentation)
         {
             if (multicaster == null)
             {
@@ -400,7 +401,7 @@ namespace lornevia.application.ui.volumeprotocol
             java.util.EventListener[] listeners = multicaster.invocations();
             for (int i = 0; i < listeners.Length; ++i)
             {
-                ((SegmentationController.Listener)listeners[i]).cancelled(this, getCurrentSegmentationRoot());
+                ((SegmentationController.Listener)listeners[i]).cancelled(this, segmentation);
             }
         }
 
