@@ -717,6 +717,21 @@ namespace Lornevia.Tests
             Assert.Empty(saved());
         }
 
+        /// <summary>The long-term storage dialog answers each of its buttons apart: Retrieve, Wait and Cancel.</summary>
+        [Fact]
+        public void LongTermStorageDialogTellsItsButtonsApart()
+        {
+            Assert.Equal(new[] { DialogResult.OK, DialogResult.No, DialogResult.Cancel }, new[] { "m_StartDearchiving", "m_Wait", "m_Cancel" }.Select(button => Ui.Call(() =>
+            {
+                using (LongTermStorageForm form = new LongTermStorageForm())
+                {
+                    form.Show();
+                    Field<Button>(form, button).PerformClick();
+                    return form.DialogResult;
+                }
+            })).ToArray());
+        }
+
         [Fact]
         public void StudyListComparerTiesRowsLackingTheColumnOrADate()
         {

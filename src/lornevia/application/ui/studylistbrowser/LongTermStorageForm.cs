@@ -61,7 +61,7 @@ namespace lornevia.application.ui.studylistbrowser {
         // 
         // m_Wait
         // 
-        this.m_Wait.DialogResult = System.Windows.Forms.DialogResult.OK;
+        this.m_Wait.DialogResult = System.Windows.Forms.DialogResult.No;
         resources.ApplyResources(this.m_Wait, "m_Wait");
         this.m_Wait.Name = "m_Wait";
         // 
