@@ -584,6 +584,111 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>The spy's core (which the spy control wraps) on a spy model, over the product's data context: the
+        /// current data set names the model it shows, and a change of showBrowser tells its listeners to reconfigure.</summary>
+        [Fact]
+        public void SpyShowsTheModelItsCurrentDataSetNames()
+        {
+            Assert.NotNull(StartedProduct.MainWindow);
+            lornevia.application.data.DataContext context = (lornevia.application.data.DataContext)ContextBroker.bindToObject("@Application.DataBackbone");
+            SpyChanges changes = new SpyChanges();
+            DataSet shown = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+            lornevia.application.ui.spy.SpyCore spy = Ui.Call(() =>
+            {
+                lornevia.application.ui.spy.SpyCore core = new lornevia.application.ui.spy.SpyCore(null);
+                core.addListener(changes);
+                core.setModel(ContextBroker.infospace().createDataSet("spy:Spy"));
+                context.addModel("SpyTest", shown);
+                core.getModel().setAt(lornevia.application.ui.spy.Spy.Model.current, 0, "SpyTest");
+                return core;
+            });
+            Assert.Same(shown, Ui.Call(() => spy.getEntity()));
+            int before = changes.Count;
+            Ui.Call(() => spy.getModel().setAt(lornevia.application.ui.spy.Spy.Model.showBrowser, 0, "false"));
+            Assert.True(Ui.Until(() => changes.Count > before, 10000), "no change told");
+            Ui.Call(() => context.removeModel("SpyTest"));
+        }
+
+        /// <summary>The spy's core lists the data context's control model and DICOM cluster as its primary data sets, once
+        /// however often its model connects, and shows the one its current data set names.</summary>
+        [Fact]
+        public void SpyListsItsBuiltInModelsOnceAndShowsThem()
+        {
+            Assert.NotNull(StartedProduct.MainWindow);
+            lornevia.application.data.DataContext context = (lornevia.application.data.DataContext)ContextBroker.bindToObject("@Application.DataBackbone");
+            Ui.Call(() =>
+            {
+                lornevia.application.ui.spy.SpyCore spy = new lornevia.application.ui.spy.SpyCore(null);
+                DataSet model = ContextBroker.infospace().createDataSet("spy:Spy");
+                spy.setModel(model);
+                spy.setModel(null);
+                spy.setModel(model);
+                SequenceAttribute sets = (SequenceAttribute)model.get(lornevia.application.ui.spy.Spy.Model.dataset);
+                Assert.Equal(new[] { "ControlModel", "DicomModel" }, Enumerable.Range(0, sets.size()).Select(i => sets.get(i))
+                    .Where(d => d.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.primary, 0, "") == "true").Select(d => d.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, "")).ToArray());
+                model.setAt(lornevia.application.ui.spy.Spy.Model.current, 0, "ControlModel");
+                Assert.Same(context.getModel(), spy.getEntity());
+                model.setAt(lornevia.application.ui.spy.Spy.Model.current, 0, "DicomModel");
+                Assert.Same(context.getCluster().getRoot(), spy.getEntity());
+            });
+        }
+
+        private sealed class SpyChanges : lornevia.application.ui.spy.events.SpyListener
+        {
+            public int Count;
+
+            public void occurred(lornevia.application.ui.spy.events.SpyEvent e)
+            {
+                Count++;
+            }
+        }
+
+        /// <summary>The fuzzy segmentation control's Cancel tells the controller's listeners which segmentation it cancelled.</summary>
+        [Fact]
+        public void SegmentationCancelTellsTheCancelledSegmentation()
+        {
+            SegmentationCancels cancels = new SegmentationCancels();
+            lornevia.application.ui.volumeprotocol.FuzzySegmentationControl control = Ui.Call(() => new lornevia.application.ui.volumeprotocol.FuzzySegmentationControl());
+            try
+            {
+                DataSet started = Ui.Call(() =>
+                {
+                    DataSet model = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                    DataSet defaults = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                    defaults.setAt(lornevia.data.Config.name, 0, "#FuzzyDefault");
+                    defaults.add(lornevia.data.Config.element, ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
+                    model.add(lornevia.data.Config.element, defaults);
+                    control.setModel(model);
+                    control.getController().addListener(cancels);
+                    control.getController().start(true);
+                    return control.getController().getCurrentSegmentationRoot();
+                });
+                Ui.Call(() => control.cancelSelected(null, EventArgs.Empty));
+                Assert.NotNull(started);
+                Assert.Equal(new[] { started }, cancels.Cancelled);
+            }
+            finally
+            {
+                Ui.Call(() => control.Dispose());
+            }
+        }
+
+        private sealed class SegmentationCancels : lornevia.application.ui.volumeprotocol.SegmentationController.Listener
+        {
+            public readonly System.Collections.Generic.List<DataSet> Cancelled = new System.Collections.Generic.List<DataSet>();
+
+            public void startingAnew(lornevia.application.ui.volumeprotocol.SegmentationController sender) { }
+
+            public void ready(lornevia.application.ui.volumeprotocol.SegmentationController sender, DataSet segmentation) { }
+
+            public void finished(lornevia.application.ui.volumeprotocol.SegmentationController sender) { }
+
+            public void cancelled(lornevia.application.ui.volumeprotocol.SegmentationController sender, DataSet segmentation)
+            {
+                Cancelled.Add(segmentation);
+            }
+        }
+
         [Fact]
         public void FiltersAreSavedOnAFirstRunUnderAQuotedNameAndTheLastDeletedLeavesOne()
         {
@@ -610,6 +715,21 @@ namespace Lornevia.Tests
                 filters.DeleteFilter(filter);
             Assert.Equal(new[] { "All" }, filters.Cast<Filter>().Select(f => f.getName()).ToArray());
             Assert.Empty(saved());
+        }
+
+        /// <summary>The long-term storage dialog answers each of its buttons apart: Retrieve, Wait and Cancel.</summary>
+        [Fact]
+        public void LongTermStorageDialogTellsItsButtonsApart()
+        {
+            Assert.Equal(new[] { DialogResult.OK, DialogResult.No, DialogResult.Cancel }, new[] { "m_StartDearchiving", "m_Wait", "m_Cancel" }.Select(button => Ui.Call(() =>
+            {
+                using (LongTermStorageForm form = new LongTermStorageForm())
+                {
+                    form.Show();
+                    Field<Button>(form, button).PerformClick();
+                    return form.DialogResult;
+                }
+            })).ToArray());
         }
 
         [Fact]
