@@ -406,6 +406,23 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void WorklistGroupsAnInputConnectedBeforeItsModel()
+        {
+            string image = AppFixture.Dicom(AppFixture.NewFolder(), "1.2.7.1.1", AppFixture.Image(CT, "CT", "1.2.7.1", 1, 0), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, image);
+                Worklist worklist = new Worklist();
+                worklist.port(Worklist.INPUTDATASOURCE).connect(input);
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                worklist.setModel(model);
+                // one work item, the image's study (the granularity the model leaves to its default)
+                Assert.Equal(new[] { "1.2.3" }, model.get(Worklist.Model.worklist).toArray());
+            });
+        }
+
         private static string DataModelUtilSeries(DataNode image)
         {
             return lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image).getStringAt(Dicom.SeriesInstanceUID, 0, null);

@@ -352,9 +352,15 @@ namespace lornevia.application.data
 		
 		private System.String getWorklistID(DataNode image)
 		{
-			// Granularity "all" puts every image under the single key "all". This needs
-			// granularity to be non-null, and it stays null until a model has been connected.
+			// Granularity "all" puts every image under the single key "all". Granularity stays
+			// null until a model has been connected: until then no image is grouped, and the
+			// model's connect groups them by its granularity.
 			System.String id = "all";
+			
+			if (granularity == null)
+			{
+				return null;
+			}
 			
 			if (!granularity.Equals("all", System.StringComparison.OrdinalIgnoreCase))
 			{
