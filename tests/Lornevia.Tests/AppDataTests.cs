@@ -423,6 +423,26 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void WorklistRegroupsItsImagesWhenItsGranularityChanges()
+        {
+            string image = AppFixture.Dicom(AppFixture.NewFolder(), "1.2.8.1.1", AppFixture.Image(CT, "CT", "1.2.8.1", 1, 0), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, image);
+                Worklist worklist = new Worklist();
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                model.setAt(Worklist.Model.granularity, 0, "Series");
+                worklist.setModel(model);
+                worklist.port(Worklist.INPUTDATASOURCE).connect(input);
+                Assert.Equal(new[] { "1.2.8.1" }, model.get(Worklist.Model.worklist).toArray());
+                // by patient: its ID and name
+                model.setAt(Worklist.Model.granularity, 0, "Patient");
+                Assert.Equal(new[] { "PID1Doe^Jane" }, model.get(Worklist.Model.worklist).toArray());
+            });
+        }
+
         private static string DataModelUtilSeries(DataNode image)
         {
             return lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image).getStringAt(Dicom.SeriesInstanceUID, 0, null);

@@ -132,11 +132,12 @@ namespace lornevia.application.data
 				currentWorkItem = null;
 				worklistMap.clear();
 			}
-			else if (isReconfigureRequired())
+			else if (clearList || isReconfigureRequired())
 			{
-				// With clearList true, the map is rebuilt from scratch; this happens on connection
-				// and on a change of granularity. With clearList false, the existing groups are
-				// kept and images are added to them, but the current selection is dropped.
+				// With clearList true, the map is rebuilt from scratch, even when every image is in
+				// a work item already; this happens on connection and on a change of granularity.
+				// With clearList false, the existing groups are kept and images are added to them,
+				// but the current selection is dropped.
 				if (clearList)
 				{
 					worklistMap.clear();
@@ -226,7 +227,7 @@ namespace lornevia.application.data
 				currentWorkItem = null;
 				worklistMap.clear();
 			}
-			else if (isReconfigureRequired())
+			else if (clearList || isReconfigureRequired())
 			{
 				if (clearList)
 				{
