@@ -284,6 +284,7 @@ namespace lornevia.application.fdm
 			}
 			this.lowBValue = 0;
 			this.highBValue = 1000;
+			this.scaleFactor = 100000;
 			this.policy = ADCGenerator.Policy.AbsLowMinusHigh;
 			this.threshold = 0;
 			this.listeners = new java.util.ArrayList(1);
