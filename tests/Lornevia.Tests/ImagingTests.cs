@@ -461,6 +461,20 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void InverseTransformTakesAPointBack()
+        {
+            // a quarter turn about z and a shift, applied as the registration applies them (R * p + t):
+            // (1, 0, 0) goes to (10, 21, 30)
+            lornevia.application.imaging.utilities.Xform inverse = new lornevia.application.imaging.utilities.Xform(
+                new double[] { 0, -1, 0, 1, 0, 0, 0, 0, 1 }, new double[] { 10, 20, 30 }, null).makeInverse();
+            double[] r = inverse.getRotation(), t = inverse.getTranslation(), p = { 10, 21, 30 };
+            double[] back = new double[3];
+            for (int i = 0; i < 3; i++)
+                back[i] = r[3 * i] * p[0] + r[3 * i + 1] * p[1] + r[3 * i + 2] * p[2] + t[i];
+            Assert.Equal(new double[] { 1, 0, 0 }, back);
+        }
+
+        [Fact]
         public void CineScrollerReportsTheCineViewerItScrolls()
         {
             OnUiThread(() =>

@@ -119,10 +119,13 @@ namespace lornevia.application.imaging.utilities
 
 			// inv translation
 			double[] ot = getTranslation();
+			double[] rt = getRotation();
 			for (int i = 0; i < inv_translation.Length; i++)
 			{
-				// Each component is only negated and is not passed through the rotation or scale.
-				inv_translation[i] = -ot[i];
+				// A point maps as p' = R * p + t, so p = R^T * p' - R^T * t: the translation is
+				// turned back by the transposed rotation. The scale is the view's zoom, which moves
+				// no point, so it leaves the translation as it is.
+				inv_translation[i] = -(rt[i] * ot[0] + rt[3 + i] * ot[1] + rt[6 + i] * ot[2]);
 			}
 
 			// inv rotation
