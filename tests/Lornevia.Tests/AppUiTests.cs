@@ -391,6 +391,25 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>A double click on the node list with no row selected opens nothing and fails nothing.</summary>
+        [Fact]
+        public void DicomNodeEditorIgnoresADoubleClickWithNoRowSelected()
+        {
+            DicomNodesFormCLR nodes = null;
+            Script(() => new DicomNodesFormCLR(false).ShowDialog(),
+                () => (nodes = Open<DicomNodesFormCLR>()) != null,
+                () =>
+                {
+                    Control editor = Field<Control>(nodes, "dicomNodeEditorCLR");
+                    Assert.Empty(Field<ListView>(editor, "listView1").SelectedItems);
+                    Click(editor, "listView1_DoubleClick");
+                    Click(nodes, "buttonCancel_Click");
+                    return true;
+                },
+                () => Open<DicomNodesFormCLR>() == null);
+            Assert.Null(Ui.Call(() => Open<NewDicomNode>()));
+        }
+
         /// <summary>
         /// The login, the main menu and the status bar with its progress panel on a page of the product's main window, as
         /// the products place them (ProductUtil.createControl), each on its model; the login asks the product's

@@ -718,8 +718,11 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		private void listView1_DoubleClick(object sender, System.EventArgs e)
 		{
-			// A double click on an empty area leaves no selected item, and indexing SelectedItems
-			// then throws.
+			// A double click on an empty area leaves no selected item; it opens nothing.
+			if (listView1.SelectedItems.Count == 0)
+			{
+				return ;
+			}
 			string title = listView1.SelectedItems[0].Text;
 			NewDicomNode editDialog = new NewDicomNode(core, title);
 			editDialog.Show();
