@@ -574,7 +574,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image of the given modality (16 bit, a ramp), written by dcmtk's dump2dcm.</summary>
-        internal static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1", int value = -1, int location = 0)
+        internal static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1", int value = -1, int location = 0, string orientation = "1\\0\\0\\0\\1\\0")
         {
             byte[] pixels = new byte[columns * rows * 2];
             for (int i = 0; i < columns * rows; i++)
@@ -593,7 +593,7 @@ namespace Lornevia.Tests
                 + "(0008,0016) UI " + sopClass + "\n(0008,0018) UI [" + sop + "]\n(0008,0020) DA [20240102]\n(0008,0060) CS [" + modality + "]\n"
                 + "(0008,103e) LO [" + modality + " series]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n(0020,000d) UI [" + study + "]\n"
                 + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + location + "]\n"
-                + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + location + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
+                + "(0020,0037) DS [" + orientation + "]\n(0020,1041) DS [" + location + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
                 + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [" + spacing + "]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
                 + "(0028,0102) US 11\n(0028,0103) US 0\n(7fe0,0010) OW =" + raw + "\n");
             string file = Path.Combine(dir, sop + ".dcm");

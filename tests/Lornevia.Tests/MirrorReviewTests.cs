@@ -834,6 +834,27 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// Two series of the study whose planes lie 45 degrees apart (the second tilted about its rows): the sync scroller,
+        /// which links planes up to 30 degrees apart, puts each in a link group of its own.
+        /// </summary>
+        [Fact]
+        public void SyncScrollerGroupsSeriesTiltedBeyondItsToleranceApart()
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.12";
+            string[] files = new string[4];
+            for (int i = 0; i < 2; i++)
+            {
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+                files[2 + i] = MirrorProductTests.Image(dir, "MR", study, study + ".2", study + ".2." + (i + 1), i + 1, 16, 16, orientation: "1\\0\\0\\0\\0.7071068\\0.7071068");
+            }
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(files, out page);
+            object scroller = Ui.Call(() => page.getObjects().get("SyncScroller"));
+            Assert.True(Ui.Until(() => Field<java.util.ArrayList>(scroller, "seriesList").size() == 2), "the sync scroller was not given the two series");
+            Assert.Equal(2, Ui.Call(() => Field<java.util.ArrayList>(scroller, "linkGroupList").size()));
+        }
+
+        /// <summary>
         /// Sync scrolling, the viewers linked by image position: the right viewer follows the left one to the slice at the
         /// same location, 15 mm (its second).
         /// </summary>

@@ -371,8 +371,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 		}
 		
 		/// <summary>
-		/// Accepts normals when 2·asin(|v1−v2|/4) is at most π/6 (30°), which means |v1−v2| of
-		/// about 1.035 or less. A difference of 2 or more is rejected before Asin is called.
+		/// Accepts normals when 2·asin(|v1−v2|/2) is at most π/6 (30°), which means |v1−v2| of
+		/// about 0.518 or less. A difference of 2 or more is rejected before Asin is called.
 		/// </summary>
 		private bool isParallel(Vector v1, Vector v2)
 		{
@@ -386,7 +386,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				return false;
 			}
 			
-			angle = 2 * System.Math.Asin(half / 2);
+			angle = 2 * System.Math.Asin(half);
 			return (angle <= TOLERANCE_RAD?1:0) != 0;
 		}
 		
