@@ -162,6 +162,22 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void VolumeRendersAgilePerspectiveProjectorDrawsAtALowerQualityThanItsQualityOne()
+        {
+            Ui.Call(() =>
+            {
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                DataSet vr = Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 });
+                Render(Slices(0, 1, 2, 3, 4, 5, 6, 7), vr);
+                Pump(500);
+                // the render's perspective projectors: 1 of its quality pipe, 4 of its agile pipe
+                DataSet.ContextAspects render = vr.aspects((ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext"));
+                double quality = ((lornevia.toolkit.imaging.PerspectiveProjector)render.get(1)).getQuality();
+                Assert.True(((lornevia.toolkit.imaging.PerspectiveProjector)render.get(4)).getQuality() < quality);
+            });
+        }
+
+        [Fact]
         public void ResetterTakesAnObliqueImageWhosePlaneHasNoDirectionsYet()
         {
             Ui.Call(() =>

@@ -27,7 +27,7 @@ namespace lornevia.imaging.volume
 				compositeProjector.setPreprocess(1.0);
 				compositeProjector.setAtomic(true);
 				compositeProjector.setQuality(cprojQuality("UNSHADED", 0d, 1));
-				perspectiveProjector.setQuality(pprojQuality(1.0));
+				perspectiveProjector.setQuality(pprojQuality(0.0));
 			}
 			else
 			{
@@ -35,7 +35,7 @@ namespace lornevia.imaging.volume
 				compositeProjector.setPreprocess(0.0);
 				compositeProjector.setAtomic(false);
 				compositeProjector.setQuality(cprojQuality("UNSHADED", 1d, 1));
-				perspectiveProjector.setQuality(pprojQuality(0.0));
+				perspectiveProjector.setQuality(pprojQuality(1.0));
 			}
 			// Copied after the preset so the perspective projector always mirrors the composite
 			// projector's priority, zoom and atomic setting.
