@@ -178,6 +178,19 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void SeriesWhoseLastSliceIsFartherApartIsResampledToEquallySpacedSlicesForMeasuring()
+        {
+            Ui.Call(() =>
+            {
+                // slices at 0, 1, 2 and 4 mm: measured on five slices 1 mm apart
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                Render(Slices(0, 1, 2, 4), Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 2 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }));
+                Pump(500);
+                Assert.Equal(5, VolumeMeasurerUtility.interpolatedSliceStack(series).getInputs().Length);
+            });
+        }
+
+        [Fact]
         public void ResetterTakesAnObliqueImageWhosePlaneHasNoDirectionsYet()
         {
             Ui.Call(() =>

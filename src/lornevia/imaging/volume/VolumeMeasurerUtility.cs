@@ -262,7 +262,7 @@ public partial class VolumeMeasurerUtility : Context {
         if (first < 0.0) {
             throw new ArgumentException ("Slice Stack is not sorted correctly - the minimal gap between slices is negative. Measurement is disabled.");
         }
-        for (int r = 1; r < rasters.Length - 2; r++) {
+        for (int r = 1; r < rasters.Length - 1; r++) {
             double current = Math.Abs (distance (rasters [r + 1]) - distance (rasters [r]));
             if (Math.Abs (first - current) > MINIMUM_SPACING_VARIANCE)
                 return false;
