@@ -191,6 +191,23 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void TotalVolumeDeviationCountsTheVoxelsOfTheRangesTopDensity()
+        {
+            Ui.Call(() =>
+            {
+                // five voxels of density 0 and five of 10, the range 0-10: mean 5, sample deviation sqrt(250 / 9)
+                lornevia.toolkit.imaging.Measure3.Reply.HistogramReply reply = new lornevia.toolkit.imaging.Measure3.Reply.HistogramReply(0, 10, 1, 11);
+                reply.fscalar = 1;
+                reply.bins[0] = reply.bins[10] = 5;
+                VolumeMeasurerUtility.TotalVolumeMeasurer measurer = new VolumeMeasurerUtility.TotalVolumeMeasurer(null);
+                VolumeMeasurerUtility.Reply.Statistics statistics = measurer.calculate(new Measurer3D.Reply.Histogram(reply),
+                    new VolumeMeasurerUtility.VolumeMeasurer.QueryToken(measurer, null, new double[] { 0, 10 }, true));
+                Assert.Equal(5, statistics.getMean(), 6);
+                Assert.Equal(Math.Sqrt(250.0 / 9), statistics.getStandardDeviation(), 6);
+            });
+        }
+
+        [Fact]
         public void ResetterTakesAnObliqueImageWhosePlaneHasNoDirectionsYet()
         {
             Ui.Call(() =>

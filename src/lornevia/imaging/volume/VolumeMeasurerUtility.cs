@@ -1166,7 +1166,7 @@ public partial class VolumeMeasurerUtility : Context {
             // Sample deviation with the (count - 1) divisor, so at most one voxel gives 0.
             if (count > 1) {
                 double meanValue = 0;
-                for (int bin = start; bin < stop; bin++) {
+                for (int bin = start; bin <= stop; bin++) {
                     meanValue =
                       ModalityTransform.toModalityValue (
                         Renderer3D.modalityGLFromSeries (Renderer3D.series (volume)),
@@ -1530,7 +1530,7 @@ public partial class VolumeMeasurerUtility : Context {
             double deviation = 0;
             if (count > 1) {
                 double meanValue = 0;
-                for (int bin = start; bin < stop; bin++) {
+                for (int bin = start; bin <= stop; bin++) {
                     double hval = bin * histogram.getGranularity () + histogram.getStart ();
                     hStart = (int)Math.Floor (hval + 0.5);
                     int bVal = histogram.getBins()[bin];
