@@ -162,6 +162,52 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void VolumeRendersAgilePerspectiveProjectorDrawsAtALowerQualityThanItsQualityOne()
+        {
+            Ui.Call(() =>
+            {
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                DataSet vr = Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 });
+                Render(Slices(0, 1, 2, 3, 4, 5, 6, 7), vr);
+                Pump(500);
+                // the render's perspective projectors: 1 of its quality pipe, 4 of its agile pipe
+                DataSet.ContextAspects render = vr.aspects((ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext"));
+                double quality = ((lornevia.toolkit.imaging.PerspectiveProjector)render.get(1)).getQuality();
+                Assert.True(((lornevia.toolkit.imaging.PerspectiveProjector)render.get(4)).getQuality() < quality);
+            });
+        }
+
+        [Fact]
+        public void SeriesWhoseLastSliceIsFartherApartIsResampledToEquallySpacedSlicesForMeasuring()
+        {
+            Ui.Call(() =>
+            {
+                // slices at 0, 1, 2 and 4 mm: measured on five slices 1 mm apart
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                Render(Slices(0, 1, 2, 4), Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 2 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }));
+                Pump(500);
+                Assert.Equal(5, VolumeMeasurerUtility.interpolatedSliceStack(series).getInputs().Length);
+            });
+        }
+
+        [Fact]
+        public void TotalVolumeDeviationCountsTheVoxelsOfTheRangesTopDensity()
+        {
+            Ui.Call(() =>
+            {
+                // five voxels of density 0 and five of 10, the range 0-10: mean 5, sample deviation sqrt(250 / 9)
+                lornevia.toolkit.imaging.Measure3.Reply.HistogramReply reply = new lornevia.toolkit.imaging.Measure3.Reply.HistogramReply(0, 10, 1, 11);
+                reply.fscalar = 1;
+                reply.bins[0] = reply.bins[10] = 5;
+                VolumeMeasurerUtility.TotalVolumeMeasurer measurer = new VolumeMeasurerUtility.TotalVolumeMeasurer(null);
+                VolumeMeasurerUtility.Reply.Statistics statistics = measurer.calculate(new Measurer3D.Reply.Histogram(reply),
+                    new VolumeMeasurerUtility.VolumeMeasurer.QueryToken(measurer, null, new double[] { 0, 10 }, true));
+                Assert.Equal(5, statistics.getMean(), 6);
+                Assert.Equal(Math.Sqrt(250.0 / 9), statistics.getStandardDeviation(), 6);
+            });
+        }
+
+        [Fact]
         public void ResetterTakesAnObliqueImageWhosePlaneHasNoDirectionsYet()
         {
             Ui.Call(() =>

@@ -262,7 +262,7 @@ public partial class VolumeMeasurerUtility : Context {
         if (first < 0.0) {
             throw new ArgumentException ("Slice Stack is not sorted correctly - the minimal gap between slices is negative. Measurement is disabled.");
         }
-        for (int r = 1; r < rasters.Length - 2; r++) {
+        for (int r = 1; r < rasters.Length - 1; r++) {
             double current = Math.Abs (distance (rasters [r + 1]) - distance (rasters [r]));
             if (Math.Abs (first - current) > MINIMUM_SPACING_VARIANCE)
                 return false;
@@ -1166,7 +1166,7 @@ public partial class VolumeMeasurerUtility : Context {
             // Sample deviation with the (count - 1) divisor, so at most one voxel gives 0.
             if (count > 1) {
                 double meanValue = 0;
-                for (int bin = start; bin < stop; bin++) {
+                for (int bin = start; bin <= stop; bin++) {
                     meanValue =
                       ModalityTransform.toModalityValue (
                         Renderer3D.modalityGLFromSeries (Renderer3D.series (volume)),
@@ -1530,7 +1530,7 @@ public partial class VolumeMeasurerUtility : Context {
             double deviation = 0;
             if (count > 1) {
                 double meanValue = 0;
-                for (int bin = start; bin < stop; bin++) {
+                for (int bin = start; bin <= stop; bin++) {
                     double hval = bin * histogram.getGranularity () + histogram.getStart ();
                     hStart = (int)Math.Floor (hval + 0.5);
                     int bVal = histogram.getBins()[bin];
