@@ -531,6 +531,16 @@ namespace Lornevia.Tests
             Thread.Sleep(1000);
             OnUiThread(() => Assert.Equal(0, cluster.content().size()));
         }
+
+        [Fact]
+        public void TextNumberOfTenMillionKeepsItsExponent()
+        {
+            // the 12-byte number field a text's position or box is sent to the imaging server in
+            System.Reflection.MethodInfo field = typeof(lornevia.toolkit.imaging.Text).GetMethod("double2string",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static, null, new[] { typeof(double) }, null);
+            string sent = Encoding.ASCII.GetString((byte[])(Array)field.Invoke(null, new object[] { 12345678.9 })).TrimEnd('\0');
+            Assert.InRange(double.Parse(sent, System.Globalization.CultureInfo.InvariantCulture), 1.2345e7, 1.2346e7);
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>

@@ -801,15 +801,21 @@ namespace lornevia.toolkit.imaging
         /// <summary>
         /// Turns a number into a fixed 12-byte (TXT_PREC) text field. At most 11 bytes of
         /// Double.toString are copied, so at least one zero byte always ends the field. For
-        /// example, 0.3333333432674408 is cut to "0.333333343".
+        /// example, 0.3333333432674408 is cut to "0.333333343", and 1.23456789E7 to "1.2345678E7".
         /// </summary>
         private static sbyte[] double2string(double value)
         {
-            sbyte[] a = StringImpl.getBytes(Double.toString(value));
+            string s = Double.toString(value);
+            int e = s.IndexOf('E');
+            if (s.Length > 11 && e > 0)
+            {
+                s = s.Substring(0, 11 - (s.Length - e)) + s.Substring(e);
+            }
+            sbyte[] a = StringImpl.getBytes(s);
             sbyte[] b;
             b = new sbyte[TXT_PREC];
-            // Longer representations are cut at 11 characters, which can drop digits or an
-            // exponent suffix.
+            // Longer representations are cut at 11 characters: an exponent suffix is kept and
+            // the digits before it are cut.
             java.lang.System.arraycopy((object)a, 0, (object)b, 0, Math.min(11, a.Length));
             return b;
         }
