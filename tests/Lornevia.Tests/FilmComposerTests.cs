@@ -163,6 +163,30 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void PrintDataViewShowsTheImagesItsModelNamesAfterItIsConnected()
+        {
+            string file = Part10.Write("1.2.3.4.73", 0, 8, 8, new ushort[64], "500", "1000");
+            DataSet bundleModel = ContextBroker.infospace().createDataSet(lornevia.imaging.protocol.PresentationEngine.Model.Component.Name);
+            DataSet reference = ContextBroker.infospace().createDataSet(DataBundle.Model.DataReference.Name);
+            reference.setAt(DataBundle.Model.DataReference.referencedSopInstanceUid, 0, "1.2.3.4.73");
+            reference.setAt(DataBundle.Model.DataReference.referencedSopClassUid, 0, StandardSOPClasses.SCImage);
+            reference.setAt(DataBundle.Model.DataReference.referencedFileId, 0, file);
+            bundleModel.add(DataBundle.Model.dataReferenceSequence, reference);
+            Ui.Call(() =>
+            {
+                DataBundle bundle = new DataBundle();
+                bundle.setModel(bundleModel);
+                PrintDataView view = new PrintDataView();
+                view.port(PrintDataView.Ports.DATA_BUNDLE).connect(bundle);
+                DataSet model = ContextBroker.infospace().createDataSet(lornevia.imaging.protocol.PresentationEngine.Model.Component.Name);
+                view.setModel(model);
+                // the image and its presentation (none cached), named once the film's data view is cached
+                lornevia.util.ConfigHelper.setProperty(model, Config.textValue, PrintDataView.Model.Property.STATE_IMAGE_PAIR, new[] { "1.2.3.4.73", "1.2.3.4.74" });
+                Assert.True(Until(() => view.length(0) == 1, 5), "image not shown");
+            });
+        }
+
         /// <summary>A form's viewer showing the image, as the source viewer of the print manager.</summary>
         private static FormsViewer Showing(DataNode image, out Form form)
         {

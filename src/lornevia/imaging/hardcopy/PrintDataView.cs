@@ -57,6 +57,7 @@ namespace lornevia.imaging.hardcopy
             // reconcile through modelSink.
             this.modelSentry		= new DataDomainSentry(new ModelQualifier(this));
             this.modelSink			= new ModelSink(this);
+            this.modelSentry.addListener(this.modelSink);
 
             // Both ports are defined before listeners are attached, because port(name) looks up
             // these definitions.
@@ -72,6 +73,7 @@ namespace lornevia.imaging.hardcopy
         {
             portal.port(Ports.DATA_BUNDLE).removeListener(bundlePortListener);
             portal.port(Ports.MODEL).removeListener(modelPortListener);
+            this.modelSentry.removeListener(this.modelSink);
 
             // After dispose the view has no portal, so any later call to a Portal method will
             // fail.
