@@ -465,9 +465,9 @@ namespace lornevia.imaging.hardcopy
 		public double getDimensionRatio(string dicomMediumType, string dicomOrGDIMediumSize, string dicomOrGDIFormat)
 		{
 			// The format string must parse as an integer. A timed-out medium info query returns
-			// null, so reading dimRatio then throws.
+			// null, which gives the ratio of a square sheet, 1.0.
 			Printer.MediumInfoReply.MediumInfo mediumInfo = this.getMediumInfo(dicomMediumType, dicomOrGDIMediumSize, Integer.parseInt(dicomOrGDIFormat));
-			return mediumInfo.dimRatio;
+			return mediumInfo != null ? mediumInfo.dimRatio : 1.0;
 		}
 
 		public Printer.MediumInfoReply.MediumInfo getMediumInfo(string mediumType, string mediumSize, int formatID)
