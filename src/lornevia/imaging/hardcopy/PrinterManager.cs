@@ -370,6 +370,9 @@ namespace lornevia.imaging.hardcopy
 		/// </param>
 		private void attemptResume(Printer printer)
 		{
+			// After dispose the list is gone, and no resume is queued for an event still arriving.
+			if (suspendedPrinters == null)
+				return;
 			// Locking the list keeps the add and the size check together, so two printers reported
 			// at once cannot both see a size of 1 and both restart the timer.
 			lock (suspendedPrinters)
