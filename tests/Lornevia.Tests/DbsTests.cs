@@ -154,6 +154,39 @@ namespace Lornevia.Tests
             Assert.Equal(0L, calculator.calcSize());
         }
 
+        /// <summary>Files written into a volume while its size is summed are counted once, then exactly.</summary>
+        [Fact]
+        public void FilesWrittenWhileAVolumeIsSummedAreNotCountedTwice()
+        {
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dbs-" + System.Guid.NewGuid())).FullName;
+            foreach (string series in new[] { "b", "c" })
+                File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(root, series)).FullName, "1.dcm"), new byte[100]);
+            lornevia.data.dbs.DataSizeCalculator calculator = new lornevia.data.dbs.DataSizeCalculator(new StoringPostmaster(root), root);
+            // The first series' file is summed, then one file comes into each series: 500 bytes in all.
+            Assert.InRange(calculator.calcSize(), 0L, 500L);
+            Assert.Equal(500L, calculator.calcSize());
+        }
+
+        /// <summary>Writes a file into each series folder during the first pause of a traversal.</summary>
+        private class StoringPostmaster : Postmaster
+        {
+            private readonly string root;
+            private bool stored;
+
+            public StoringPostmaster(string root) { this.root = root; }
+            public override void doEvents() { }
+            public override void peerNotify() { }
+            public override void wait(int msec, bool blockUI)
+            {
+                if (stored)
+                    return;
+                stored = true;
+                foreach (string series in new[] { "b", "c" })
+                    File.WriteAllBytes(Path.Combine(root, series, "2.dcm"), new byte[150]);
+                System.Threading.Thread.Sleep(1500);
+            }
+        }
+
         [Fact]
         public void ACommentLongerThanOneMessageIsStoredAndReadBack()
         {

@@ -103,8 +103,13 @@ public partial class DataSizeCalculator
    private void onChanged(object source, System.IO.FileSystemEventArgs e)
    {
       java.io.File f = new java.io.File(e.FullPath);
-      // Created files are always added to the total, even while a traversal is running.
-      if (((System.Enum)e.ChangeType).Equals(((System.Enum)System.IO.WatcherChangeTypes.Created)))
+      // A file created while a traversal runs marks the cache stale, as the other changes do:
+      // the traversal may count it too. Otherwise created files are added to the total.
+      if (calculating == 1 && e.ChangeType == System.IO.WatcherChangeTypes.Created)
+      {
+         updateCache = true;
+      }
+      else if (((System.Enum)e.ChangeType).Equals(((System.Enum)System.IO.WatcherChangeTypes.Created)))
       {
          dataSize += f.length();
 
