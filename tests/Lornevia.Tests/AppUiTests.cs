@@ -717,6 +717,28 @@ namespace Lornevia.Tests
             Assert.Empty(saved());
         }
 
+        /// <summary>The filter editor's Reset unchecks each modality checked since the filter was saved.</summary>
+        [Fact]
+        public void FilterResetUnchecksEveryModalityCheckedSinceTheSave()
+        {
+            string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-config-" + Guid.NewGuid())).FullName;
+            foreach (string file in Directory.GetFiles(Path.Combine(MonoProcess.Out, "data", "config")))
+                File.Copy(file, Path.Combine(config, Path.GetFileName(file)));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/ui/studylistbrowser/data/config", config);
+            FilterCollection filters = new FilterCollection();
+            filters.LoadFilters();
+            Filter all = filters.GetFilter("All");
+            Assert.Empty(Ui.Call(() =>
+            {
+                ModalityPane modality = new ModalityPane(new object(), all);
+                for (int i = 0; i < 3; i++)
+                    modality.m_List.SetItemChecked(i, true);
+                all.Reset();
+                modality.UpdateData();
+                return modality.m_List.CheckedItems.Cast<object>().ToArray();
+            }));
+        }
+
         /// <summary>The long-term storage dialog answers each of its buttons apart: Retrieve, Wait and Cancel.</summary>
         [Fact]
         public void LongTermStorageDialogTellsItsButtonsApart()

@@ -343,9 +343,9 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		public virtual void SelectData(System.Collections.ArrayList valueList)
 		{
 
-			// Unchecking shrinks CheckedIndices while the loop moves forward, so with several
-			// items checked some can stay checked.
-			for (int i = 0; i < m_List.CheckedIndices.Count; i++)
+			// Unchecking shrinks CheckedIndices, so the loop runs from its end and every item
+			// checked before is unchecked.
+			for (int i = m_List.CheckedIndices.Count - 1; i >= 0; i--)
 			{
 				int Index = m_List.CheckedIndices[i];
 				m_List.SetItemChecked(Index, false);
