@@ -121,13 +121,13 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual void  updateTag(lornevia.data.model.DataSet model, int tag)
 		{
-			// Later tags in the same event skip the value refresh, so the display is refreshed
-			// only when the first attribute change is the bound one.
+			// The bound tag refreshes the value once per event, wherever it stands in the event;
+			// a later change of it in the same event skips the refresh.
 			if (!valueUpdated)
 			{
-				valueUpdated = true;
 				if (tag == core().activeTag)
 				{
+					valueUpdated = true;
 					updateValue();
 				}
 			}
