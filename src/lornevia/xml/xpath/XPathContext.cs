@@ -661,10 +661,9 @@ public class XPathContext : XmlNamespaceScope
             if (obj is XPathNavigator)
             {
                 XPathNavigator n=(XPathNavigator)obj;
-                // An element with no children also counts as text, matching the child axis, which
-                // gives such an element a synthetic text child.
-                return (n.nodeType()==XPathNodeType.Text ||
-                        (n.nodeType()==XPathNodeType.Element && !n.hasChildren()));
+                // An element with no children is no text itself: the child axis gives it a
+                // synthetic text child, which stands for its text.
+                return n.nodeType()==XPathNodeType.Text;
             }
             // The synthetic text node is the TextNodeIterator object itself.
             return (obj is TextNodeIterator);
