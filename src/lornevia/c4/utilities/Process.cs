@@ -188,11 +188,7 @@ namespace lornevia.c4.utilities
 		{
 			if (!process.HasExited)
 			{
-				if (process.CloseMainWindow())
-				{
-					process.Close();
-				}
-				else
+				if (!process.CloseMainWindow())
 				{
                     process.Kill();
 				}
