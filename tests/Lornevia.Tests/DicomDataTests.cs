@@ -485,6 +485,34 @@ namespace Lornevia.Tests
                 Assert.Equal<byte>(new System.ArraySegment<byte>(planes, 8 * i, 8), Dcmtk.Pixels(images[i].getBulkAt(Dicom.pixelData, 0, null)));
         }
 
+        /// <summary>The service bus's connection cache (over the infospace's bus infoset): once the last address of a URI is
+        /// cancelled, the URI's connector is revoked and a later closing of it reaches no dropped channel.</summary>
+        [Fact]
+        public void ConnectionCacheRevokesTheConnectorOfAUriWhoseLastAddressIsCancelled()
+        {
+            lornevia.services.utility.ConnectionCache cache = new lornevia.services.utility.ConnectionCache(new BusContext());
+            lornevia.services.messaging.Bus.Address address = new lornevia.services.messaging.Bus.Address("iap://127.0.0.1:1/queue");
+            cache.subscribe(address, null);
+            lornevia.services.messaging.Connector connector = lornevia.services.messaging.Connector.instance(address.uri());
+            cache.cancel(address);
+            connector.raiseClosedEvent();
+            Assert.Null(lornevia.services.messaging.Connector.instance(address.uri()));
+        }
+
+        /// <summary>A service context that runs no scheduled work.</summary>
+        private sealed class BusContext : lornevia.services.ServiceContext
+        {
+            public java.net.URI domain() { return null; }
+            public void schedule(java.lang.Runnable worker) { }
+            public void schedule(java.lang.Runnable worker, int delay) { }
+            public void subscribe(lornevia.services.messaging.Bus.Address address, lornevia.services.messaging.Bus.Listener listener) { }
+            public lornevia.services.messaging.Connection connection(lornevia.services.messaging.Bus.Address address) { return null; }
+            public void post(java.lang.Runnable e) { }
+            public void post(java.lang.Runnable e, int msec) { }
+            public void wait(AsyncResult result, int msec, bool blockUI) { }
+            public void wait(int msec, bool blockUI) { }
+        }
+
         private sealed class PlaneSequencer : lornevia.data.imageio.TiffSplicer.Sequencer
         {
             private int images;

@@ -49,11 +49,13 @@ namespace lornevia.services.utility
             lock (jloMonitor)
             {
                 Channel channel = (Channel)this.channels.get(address.uri());
-                // The channel is dropped only once its last address is cancelled; cancel on an
-                // unknown URI does nothing.
+                // The channel is dropped only once its last address is cancelled, and with it its
+                // connector and its listening to it; cancel on an unknown URI does nothing.
                 if (channel != null && channel.cancel(address) == 0)
                 {
                     this.channels.remove(address.uri());
+                    channel.connector.removeListener(channel);
+                    Connector.revoke(channel.connector);
                 }
             }
         }
@@ -76,7 +78,7 @@ namespace lornevia.services.utility
         {
             public readonly URI uri;
 
-            private Connector connector;
+            public Connector connector;
 
             private bool scheduled;
 
