@@ -121,6 +121,33 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>Closing the HTTP connection cache disposes the connection that a service point keeps idle for reuse.</summary>
+        [Fact]
+        public void ClosedServicePointCacheDisposesTheConnectionsItsPointsKeep()
+        {
+            lornevia.net.http.ServicePointCache cache = new lornevia.net.http.ServicePointCache(new CallingExecutor());
+            ConnectionTaker taker = new ConnectionTaker();
+            // The executor runs the worker at once: it takes a connection and returns it to the point, idle.
+            cache.servicePoint(new java.net.URL("http://127.0.0.1:1/")).request(taker, null);
+            cache.close();
+            Assert.Equal(0L, taker.connection.handle);
+        }
+
+        private class CallingExecutor : java.util.concurrent.Executor
+        {
+            public void execute(java.lang.Runnable command) { command.run(); }
+        }
+
+        private class ConnectionTaker : lornevia.net.http.ServicePoint.Requestor
+        {
+            public lornevia.net.http.ServicePoint.Connection connection;
+
+            public void proceed(lornevia.net.http.ServicePoint.Relay relay)
+            {
+                connection = (lornevia.net.http.ServicePoint.Connection)relay.GetType().GetField("connection").GetValue(relay);
+            }
+        }
+
         /// <summary>The gateway as NetContext makes it, its host setting naming the test's server.</summary>
         private static HttpGateway Gateway(Server server, Keeper keeper)
         {

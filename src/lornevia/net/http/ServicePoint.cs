@@ -231,6 +231,19 @@ namespace lornevia.net.http
                 }
             }
 		}
+		/// <summary>
+		/// Disposes the idle connections; an active one is disposed when its worker returns it.
+		/// </summary>
+		public virtual void  close()
+		{
+			lock (mutex)
+			{
+				session = 0;
+				foreach (ServicePoint.Connection connection in idle)
+					connection.dispose();
+				idle.Clear();
+			}
+		}
 		private void schedule()
 		{
 			lock (mutex)
@@ -272,11 +285,13 @@ namespace lornevia.net.http
 			{
 				active.remove(worker);
 				ServicePoint.Connection connection = worker.connection;
-				// The connection is kept only while active plus idle stays under the limit, and it
-				// is stamped so purge can time it out. Otherwise it is closed.
+				// The connection is kept only while active plus idle stays under the limit and the
+				// point is open, and it is stamped so purge can time it out. Otherwise it is closed.
 				if (active.size() + idle.Count < limit())
 				{
-					if (connection != null)
+					if (connection != null && session == 0)
+						connection.dispose();
+					else if (connection != null)
 					{
           				connection.timestamp = java.lang.System.currentTimeMillis();
 						idle.Add(connection);

@@ -97,9 +97,13 @@ namespace lornevia.net.http
 				if (session != 0)
 				{
 					// The timer is cancelled and a final purge runs before the session is
-					// disposed, so no scheduled purge runs against a dead session.
+					// disposed, so no scheduled purge runs against a dead session; every
+					// service point then closes its connections.
 					task.cancel();
 					purger.run();
+					java.util.Iterator iterator = context2point.values().iterator();
+					while (iterator.hasNext())
+						((ServicePoint) iterator.next()).close();
 					ServicePoint.nidispose(session);
 					session = 0;
 				}
