@@ -36,6 +36,7 @@ namespace lornevia.services.dicom
                 base(_parent, address, message)
             {
                 this._parent = _parent;
+                scu = new DcmStoreSCU(_parent.dcmctx);
                 reading = new ReadingStage(this);
                 sending = new SendingStage(this);
                 this.stage = reading;
