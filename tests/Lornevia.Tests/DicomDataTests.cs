@@ -499,6 +499,19 @@ namespace Lornevia.Tests
             Assert.Null(lornevia.services.messaging.Connector.instance(address.uri()));
         }
 
+        /// <summary>A service runner whose thread is interrupted while it waits for work ends its loop.</summary>
+        [Fact]
+        public void ServiceRunnerInterruptedWhileWaitingEnds()
+        {
+            java.lang.Thread thread = new java.lang.Thread(new lornevia.services.utility.ServiceRunner(), "runner");
+            thread.setDaemon(true);
+            thread.start();
+            System.Threading.Thread.Sleep(300);
+            thread.interrupt();
+            thread.join(5000L);
+            Assert.False(thread.isAlive());
+        }
+
         /// <summary>A service context that runs no scheduled work.</summary>
         private sealed class BusContext : lornevia.services.ServiceContext
         {

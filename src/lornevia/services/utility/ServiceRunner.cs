@@ -54,6 +54,8 @@ namespace lornevia.services.utility
                     java.lang.Throwable e;
                     e = ThrowableWrapper.wrapThrowable(ex);
                     Logger.getLogger(ObjectImpl.getClass(this)).error(e);
+                    // The interrupt cleared the flag; it is set again so that the loop ends.
+                    if (e is java.lang.InterruptedException) this.thread.interrupt();
                 }
             }
         }
