@@ -92,6 +92,25 @@ namespace Lornevia.Tests
             selector.close();
         }
 
+        /// <summary>A select with a timeout of zero waits without end: here until a channel is ready.</summary>
+        [Fact]
+        public void SelectWithZeroTimeoutWaitsForAReadyChannel()
+        {
+            ServerSocketChannel server = ServerSocketChannel.open();
+            ((JsServerSocketChannel)server).bind(new java.net.InetSocketAddress("127.0.0.1", 0), 0);
+            SocketChannel client = SocketChannel.open(new java.net.InetSocketAddress("127.0.0.1", server.socket().getLocalPort()));
+            SocketChannel accepted = server.accept();
+            Selector selector = Selector.open();
+            accepted.configureBlocking(false);
+            accepted.register(selector, SelectionKey.OP_READ, null);
+            new System.Threading.Thread(() => { System.Threading.Thread.Sleep(300); client.write(ByteBuffer.allocateDirect(1)); }).Start();
+            Assert.Equal(1, selector.select(0L));
+            client.close();
+            accepted.close();
+            server.close();
+            selector.close();
+        }
+
         [Fact]
         public void MovingToTheMarkKeepsIt()
         {

@@ -152,6 +152,11 @@ namespace talvetro.jsharp.nio
    {
     throw new IllegalArgumentException("negative timeout");
    }
+   // A timeout of zero waits without end, as select() does.
+   if (timeout==0L)
+   {
+    timeout = INFINITE;
+   }
    lock (this.selectSync)
    {
     if (!this.isOpen())
@@ -308,7 +313,12 @@ namespace talvetro.jsharp.nio
 
   public override int selectNow()
   {
-   return this.select(0L);
+   // Holding selectSync, no other select takes this wakeup, which makes the select non-blocking.
+   lock (this.selectSync)
+   {
+    this.wakeup();
+    return this.select(INFINITE);
+   }
   }
  }
 }
