@@ -457,6 +457,24 @@ namespace Lornevia.Tests
             Assert.Equal(0, Run("dcmdump", "-dc " + file, Path.GetTempPath()));
         }
 
+        /// <summary>An encapsulated frame of a known odd size is padded to even length, and its item's length counts the pad.</summary>
+        [Fact]
+        public void EncapsulatedFrameOfAnOddKnownSizeHasItsPaddedItemLength()
+        {
+            string file = Path.GetTempFileName();
+            EncapsulatedFrameEncoder encoder = new EncapsulatedFrameEncoder();
+            encoder.setDestination(new DcmIO(file, false, true), 1);
+            encoder.beginFrame(3);
+            System.Runtime.InteropServices.GCHandle pin = System.Runtime.InteropServices.GCHandle.Alloc(new byte[] { 1, 2, 3 }, System.Runtime.InteropServices.GCHandleType.Pinned);
+            encoder.addPixelData(pin.AddrOfPinnedObject().ToInt64(), 3);
+            pin.Free();
+            encoder.endFrame();
+            byte[] bytes = File.ReadAllBytes(file);
+            // the pixel data header and empty offset table (20 bytes), the item's tag, length and data, the delimiter
+            Assert.Equal(20 + 8 + 4 + 8, bytes.Length);
+            Assert.Equal(4, System.BitConverter.ToInt32(bytes, 24));
+        }
+
         /// <summary>A TIFF reader that has read a multi-plane (MetaMorph) file reads a later single-plane file's pixels as its pixel data.</summary>
         [Fact]
         public void TiffReaderReadsASinglePlaneFileAfterAMultiPlaneOneAsItsPixelData()

@@ -21,11 +21,11 @@ namespace lornevia.data.dicom
 			}
 			frameLen = 0;
 			// Each frame becomes its own item; an unknown size writes a placeholder that is
-			// patched afterwards.
+			// patched afterwards, and an odd known size counts the pad byte endFrame adds.
 			writeTag(itemTag);
 			if (size != 0)
 			{
-				writeInt(size);
+				writeInt((size & 1) != 0 ? size + 1 : size);
 				frameLenOffset = -1;
 			}
 			else
