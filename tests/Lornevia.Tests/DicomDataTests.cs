@@ -475,6 +475,21 @@ namespace Lornevia.Tests
             Assert.Equal(4, System.BitConverter.ToInt32(bytes, 24));
         }
 
+        /// <summary>The composite transformer stores the frame of a multi-frame image numbered from 0 (the infospace's image holds one).</summary>
+        [Fact]
+        public void CompositeTransformerStoresAFrameNumberedZero()
+        {
+            lornevia.data.imagemanager.CompositeTransformer transformer = new lornevia.data.imagemanager.CompositeTransformer(true);
+            Bulk frame = new lornevia.data.dicom.codec.DcmByteBufferBulk(java.nio.ByteBuffer.wrap(new sbyte[] { 1 }));
+            transformer.beginUpdate();
+            transformer.beginDataset("Image");
+            transformer.addAttribute(Dicom.frameNumber, new java.lang.Integer(0));
+            transformer.addAttribute(Dicom.framePixelData, frame);
+            transformer.endDataset();
+            transformer.endUpdate();
+            Assert.Same(frame, transformer.getData().getBulkAt(Dicom.framePixelData, 0));
+        }
+
         /// <summary>A TIFF reader that has read a multi-plane (MetaMorph) file reads a later single-plane file's pixels as its pixel data.</summary>
         [Fact]
         public void TiffReaderReadsASinglePlaneFileAfterAMultiPlaneOneAsItsPixelData()

@@ -128,7 +128,7 @@ namespace lornevia.data.imagemanager
         // Ignore attributes in sequence.
       } else if (tag == TAG_FRAME_NUMBER) {
         if (value is DataAttribute) {
-          // Frame numbers are used as 1-based array slots in endUpdate.
+          // Frame numbers order the frames in their array in endUpdate.
           frameNumber = ((java.lang.Number)((DataAttribute)value).getAt(0)).intValue();
         } else if (value is java.lang.Number) {
           frameNumber = ((java.lang.Number)value).intValue();
@@ -185,15 +185,15 @@ namespace lornevia.data.imagemanager
       
       if (frames.size() > 0) {
         int len = frames.size();
-        // Frame numbers must be exactly 1..n with no gaps: frames {1,2,3} fill a 3-slot array,
-        // while frame 5 among three frames throws an index error.
+        // The frames fill the slots in the order of their numbers, whatever the numbers are:
+        // frames {0,1,2} or {1,2,5} fill a 3-slot array in that order.
         var bulks = new Bulk[len];
         // (create a sorted list of frames.)
-        var it = frames.keySet().iterator();
+        var it = new java.util.TreeMap(frames).keySet().iterator();
+        int f = 0;
         while (it.hasNext()) {
           var n = (java.lang.Integer)it.next();
-          int f = n.intValue();
-          bulks[f-1] = (Bulk)frames.get(n);
+          bulks[f++] = (Bulk)frames.get(n);
         }
         dataSet.set(TAG_FRAME_BULK,bulks);
       } else if (frameBulk != null) {
