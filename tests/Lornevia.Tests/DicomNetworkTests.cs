@@ -149,6 +149,21 @@ namespace Lornevia.Tests
             Assert.Equal(pixels, Dcmtk.Pixels(stored.getBulkAt(0x7FE00010, 0, null)));
         }
 
+        /// <summary>The static store helper with auto-negotiation releases its association: storescp, serving one at a
+        /// time, then answers an echo.</summary>
+        [Fact]
+        public void StoreHelperWithAutoNegotiationReleasesItsAssociation()
+        {
+            string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.6", 4, 4, Dcmtk.Pattern(4, 4));
+            using (Peer peer = Dcmtk.Start("storescp", "--aetitle PEER -od " + Dcmtk.TempDir() + " " + PeerPort, PeerPort))
+            {
+                DcmOperationResult operation = DcmStoreSCU.storeObjects(new[] { (DataNode)Read(file) }, "PEER", null, true);
+                Context().getPostmaster().wait(operation, 20000, false);
+                Assert.True(operation.succeeded());
+                Assert.Equal(0, Dcmtk.Run("echoscu", "-ta 10 -aec PEER 127.0.0.1 " + PeerPort));
+            }
+        }
+
         /// <summary>The study list's source for a remote archive: patients and studies found, the images moved in.</summary>
         [Fact]
         public void StudyListOfARemoteNodeFindsAndMovesItsImages()

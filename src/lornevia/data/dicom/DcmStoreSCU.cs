@@ -161,12 +161,9 @@ namespace lornevia.data.dicom
                 storer.addImage(objects[i]);
             }
             DcmOperationResult result = storer.store(progressListener);
-            // Without auto-negotiation, a release command is queued on the association after
-            // storing. With auto-negotiation it is not.
-            if (!autoNegotiation)
-            {
-                storer.getAssociation().getAssocCommand().addCommand(new DcmReleaseCmd());
-            }
+            // A release command is queued on the association after storing, with or without
+            // auto-negotiation.
+            storer.getAssociation().getAssocCommand().addCommand(new DcmReleaseCmd());
             return result;
         }
 
