@@ -81,7 +81,7 @@ namespace lornevia.services.dicom
                 public virtual void run()
                 {
                     DataSet cluster = new DataSet(DcmSvc.CStoreRQCluster.def);
-                    DataSet sopref = null;
+                    DataSet sopref = _parent.message.getDataSetAt(DcmSvc.Action.referencedSopSequence, 0);
                     DataSet header = null;
                     _parent.action = _parent.scu.add(header);
                     try
