@@ -679,6 +679,21 @@ namespace Lornevia.Tests
             Assert.Null(drop.getModel());
         }
 
+        [Fact]
+        public void DataDropWithoutAModelTakesAViewer()
+        {
+            // A viewer connected before any model: its outputs wait for the model.
+            lornevia.application.telleren.ui.datadrop.DataDropCore drop = OnUi(() => new lornevia.application.telleren.ui.datadrop.DataDropCore());
+            OnUi(() =>
+            {
+                lornevia.imaging.viewer.FormsViewer viewer = new lornevia.imaging.viewer.FormsViewer();
+                viewer.port(lornevia.imaging.viewer.FormsViewer.MODEL).connect(lornevia.imaging.viewer.Viewer.Model.template());
+                drop.port("#ViewerPort").connect("0", viewer);
+                return true;
+            });
+            Assert.Equal(1, OnUi(() => drop.port("#ViewerPort").count()));
+        }
+
         private static bool DrawMeasurements()
         {
             lornevia.application.mirror.data.utilities.UserRoleManager roles = (lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");

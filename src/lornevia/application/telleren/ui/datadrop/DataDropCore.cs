@@ -938,7 +938,9 @@ namespace lornevia.application.telleren.ui.datadrop
 		[JavaFlags(4)]
 		public virtual void connectOutputData(Viewer viewer)
 		{
-			DataAttribute dataAttribute = this.getModel().get(DataDrop.Model.viewer);
+			// A viewer that connects before the model waits for it: the model port listener then
+			// connects the outputs of every viewer.
+			DataAttribute dataAttribute = (this.getModel() == null) ? null : this.getModel().get(DataDrop.Model.viewer);
 			if (dataAttribute == null)
 			{
 				return;
