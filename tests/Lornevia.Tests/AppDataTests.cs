@@ -443,6 +443,19 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void WorklistTakesASecondModel()
+        {
+            AppFixture.OnPostmaster(() =>
+            {
+                Worklist worklist = new Worklist();
+                worklist.setModel(AppFixture.Space.createDataSet(Worklist.Model.Name));
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                worklist.setModel(model);
+                Assert.Same(model, worklist.getModel());
+            });
+        }
+
         private static string DataModelUtilSeries(DataNode image)
         {
             return lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image).getStringAt(Dicom.SeriesInstanceUID, 0, null);

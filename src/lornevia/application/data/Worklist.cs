@@ -700,8 +700,10 @@ namespace lornevia.application.data
 		    public virtual void  disconnected(Pin pin)
 		    {
 		        owner.logger.debug("Model disconnected.");
-		        // The data set is detached before the reset.
+		        // The data set is detached before the reset; the output, connected for the model,
+		        // goes with it, so a model connected again can connect it.
 		        owner.model.setDataSet(null);
+		        owner.port(OUTPUTDATASOURCE).disconnect("#Worklist");
 		        owner.resetWorklist();
 		    }
 
