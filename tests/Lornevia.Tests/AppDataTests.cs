@@ -456,6 +456,25 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void WorklistGroupsItsInputForAModelConnectedAgain()
+        {
+            string image = AppFixture.Dicom(AppFixture.NewFolder(), "1.2.9.1.1", AppFixture.Image(CT, "CT", "1.2.9.1", 1, 0), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, image);
+                Worklist worklist = new Worklist();
+                worklist.port(Worklist.INPUTDATASOURCE).connect(input);
+                worklist.setModel(AppFixture.Space.createDataSet(Worklist.Model.Name));
+                worklist.setModel(null);
+                // a model of the same granularity, the input still connected
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                worklist.setModel(model);
+                Assert.Equal(new[] { "1.2.3" }, model.get(Worklist.Model.worklist).toArray());
+            });
+        }
+
         private static string DataModelUtilSeries(DataNode image)
         {
             return lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image).getStringAt(Dicom.SeriesInstanceUID, 0, null);

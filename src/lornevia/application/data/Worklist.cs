@@ -353,8 +353,8 @@ namespace lornevia.application.data
 		
 		private System.String getWorklistID(DataNode image)
 		{
-			// Granularity "all" puts every image under the single key "all". Granularity stays
-			// null until a model has been connected: until then no image is grouped, and the
+			// Granularity "all" puts every image under the single key "all". Granularity is
+			// null while no model is connected: until then no image is grouped, and the
 			// model's connect groups them by its granularity.
 			System.String id = "all";
 			
@@ -704,7 +704,12 @@ namespace lornevia.application.data
 		        // goes with it, so a model connected again can connect it.
 		        owner.model.setDataSet(null);
 		        owner.port(OUTPUTDATASOURCE).disconnect("#Worklist");
+		        DataSource input = owner.inputDataSource;
 		        owner.resetWorklist();
+		        // The input stays connected, and no granularity is held until a model is connected
+		        // again, whose connect then groups the input by its granularity.
+		        owner.inputDataSource = input;
+		        owner.granularity = null;
 		    }
 
 		}
