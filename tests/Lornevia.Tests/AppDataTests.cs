@@ -475,6 +475,31 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void WorklistTakesAnEditOfItsOutputAfterItsInputGrew()
+        {
+            string dir = AppFixture.NewFolder();
+            string first = AppFixture.Dicom(dir, "1.2.10.1.1", AppFixture.Image(CT, "CT", "1.2.10.1", 1, 0), 1, 2, 3, 4);
+            string second = AppFixture.Dicom(dir, "1.2.10.2.1", AppFixture.Image(CT, "CT", "1.2.10.2", 1, 0), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, first);
+                Worklist worklist = new Worklist();
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                model.setAt(Worklist.Model.granularity, 0, "Series");
+                worklist.setModel(model);
+                worklist.port(Worklist.INPUTDATASOURCE).connect(input);
+                model.setAt(Worklist.Model.currentWorkItem, 0, "1.2.10.1");
+                DataViewlet output = (DataViewlet)worklist.port(Worklist.OUTPUTDATASOURCE).pin(0).wire();
+                // a second series comes while the first is shown, whose image then takes a new presentation
+                new DcmReader().read(input, second);
+                DataNode image = AppFixture.Items<DataNode>(output.content())[0];
+                output.put(image, (DataNode)AppFixture.Space.createDataSet(Dicom.PresentationState));
+                Assert.Equal(1, output.content().size());
+            });
+        }
+
         private static string DataModelUtilSeries(DataNode image)
         {
             return lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image).getStringAt(Dicom.SeriesInstanceUID, 0, null);

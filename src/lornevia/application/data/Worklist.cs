@@ -414,7 +414,9 @@ namespace lornevia.application.data
 			{
 				DataViewlet activeWorkItem = (DataViewlet) worklistMap.get(currentWorkItem);
 				
-				if (source.content().size() != 0)
+				// No work item is current from an incremental change of the input, which drops the
+				// selection, until one is selected again: an edit then has no work item to go to.
+				if (activeWorkItem != null && source.content().size() != 0)
 				{
 					java.util.List keys = new java.util.ArrayList();
 					java.util.List values = new java.util.ArrayList();
@@ -445,9 +447,9 @@ namespace lornevia.application.data
 
 			if (!oldSchool)
 			{
-				// This assumes currentWorkItem is a key of the map.
+				// As above, an edit made while no work item is current has no work item to go to.
 				DataSourceViewlet activeWorkItem = (DataSourceViewlet) worklistMap.get(currentWorkItem);
-				if (source.content().size() != 0)
+				if (activeWorkItem != null && source.content().size() != 0)
 				{
 					activeWorkItem.beginUpdate();
 
