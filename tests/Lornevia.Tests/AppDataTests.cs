@@ -383,6 +383,29 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void DistributorGroupOfAnImageWithoutAGroupingAttributeTakesNoImageThatHasIt()
+        {
+            string dir = AppFixture.NewFolder();
+            string typed = AppFixture.Dicom(dir, "1.2.11.1.1", AppFixture.Image(CT, "CT", "1.2.11.1", 1, 0, "(0008,0008) CS [ORIGINAL\\PRIMARY\\AXIAL]"), 1, 2, 3, 4);
+            string untyped = AppFixture.Dicom(dir, "1.2.11.1.2", AppFixture.Image(CT, "CT", "1.2.11.1", 2, 5), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, typed);
+                new DcmReader().read(input, untyped);
+                List<DataNode> images = AppFixture.Items<DataNode>(input.content());
+                DataNode withType = images.Find(i => i.contains(0x00080008)), withoutType = images.Find(i => !i.contains(0x00080008));
+                // grouping on the modality and the image type
+                DataSet grouping = AppFixture.Space.createDataSet(Config.Element);
+                grouping.setAt(0x00080060, 0, "CT");
+                grouping.setAt(0x00080008, 0, "AXIAL");
+                DataDistributor.DataDistributorMatcher group = new DataDistributor.DataDistributorMatcher(DataDistributor.createCriteria(withoutType, grouping));
+                Assert.True(group.isMatch(withoutType));
+                Assert.False(group.isMatch(withType));
+            });
+        }
+
+        [Fact]
         public void TransientViewClearsARenderedImageButKeepsWhatItsModelGives()
         {
             AppFixture.OnPostmaster(() =>

@@ -90,11 +90,16 @@ namespace lornevia.application.data
 				while (it.hasNext())
 				{
 					DataAttribute a = (DataAttribute) it.next();
-					// A criterion with a database null value never matches, even if the node also
-					// lacks a value for it.
+					// A criterion with a database null value (an attribute its group's images lack)
+					// matches only a node without a value for it.
 					if (a.isDBNull())
 					{
-						return false;
+						DataAttribute none = DataModelUtil.getAttributeFromImage(node, a.tag());
+						if (none != null && !none.isDBNull())
+						{
+							return false;
+						}
+						continue;
 					}
 					// Every criterion must be present on the node with an equal value; a node
 					// missing any grouping attribute is rejected.
@@ -320,12 +325,16 @@ namespace lornevia.application.data
 
 			for (int i = 0; i < searched.size(); i++)
 			{
-				// Attributes absent from the image are left out, so two images both missing the
-				// same attribute fall into the same group.
+				// Attributes absent from the image are set empty, so two images both missing the
+				// same attribute fall into the same group, which takes no image that has it.
 				DataAttribute argument = DataModelUtil.getAttributeFromImage(image, ((java.lang.Integer) searched.get(i)).intValue());
 				if (argument != null)
 				{
 					criteria.set(argument);
+				}
+				else
+				{
+					criteria.set(ContextBroker.infospace().createDataAttribute(((java.lang.Integer) searched.get(i)).intValue()));
 				}
 			}
 
