@@ -383,6 +383,29 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void DistributorGroupOfAnImageWithoutAGroupingAttributeTakesNoImageThatHasIt()
+        {
+            string dir = AppFixture.NewFolder();
+            string typed = AppFixture.Dicom(dir, "1.2.11.1.1", AppFixture.Image(CT, "CT", "1.2.11.1", 1, 0, "(0008,0008) CS [ORIGINAL\\PRIMARY\\AXIAL]"), 1, 2, 3, 4);
+            string untyped = AppFixture.Dicom(dir, "1.2.11.1.2", AppFixture.Image(CT, "CT", "1.2.11.1", 2, 5), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, typed);
+                new DcmReader().read(input, untyped);
+                List<DataNode> images = AppFixture.Items<DataNode>(input.content());
+                DataNode withType = images.Find(i => i.contains(0x00080008)), withoutType = images.Find(i => !i.contains(0x00080008));
+                // grouping on the modality and the image type
+                DataSet grouping = AppFixture.Space.createDataSet(Config.Element);
+                grouping.setAt(0x00080060, 0, "CT");
+                grouping.setAt(0x00080008, 0, "AXIAL");
+                DataDistributor.DataDistributorMatcher group = new DataDistributor.DataDistributorMatcher(DataDistributor.createCriteria(withoutType, grouping));
+                Assert.True(group.isMatch(withoutType));
+                Assert.False(group.isMatch(withType));
+            });
+        }
+
+        [Fact]
         public void TransientViewClearsARenderedImageButKeepsWhatItsModelGives()
         {
             AppFixture.OnPostmaster(() =>
@@ -440,6 +463,63 @@ namespace Lornevia.Tests
                 // by patient: its ID and name
                 model.setAt(Worklist.Model.granularity, 0, "Patient");
                 Assert.Equal(new[] { "PID1Doe^Jane" }, model.get(Worklist.Model.worklist).toArray());
+            });
+        }
+
+        [Fact]
+        public void WorklistTakesASecondModel()
+        {
+            AppFixture.OnPostmaster(() =>
+            {
+                Worklist worklist = new Worklist();
+                worklist.setModel(AppFixture.Space.createDataSet(Worklist.Model.Name));
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                worklist.setModel(model);
+                Assert.Same(model, worklist.getModel());
+            });
+        }
+
+        [Fact]
+        public void WorklistGroupsItsInputForAModelConnectedAgain()
+        {
+            string image = AppFixture.Dicom(AppFixture.NewFolder(), "1.2.9.1.1", AppFixture.Image(CT, "CT", "1.2.9.1", 1, 0), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, image);
+                Worklist worklist = new Worklist();
+                worklist.port(Worklist.INPUTDATASOURCE).connect(input);
+                worklist.setModel(AppFixture.Space.createDataSet(Worklist.Model.Name));
+                worklist.setModel(null);
+                // a model of the same granularity, the input still connected
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                worklist.setModel(model);
+                Assert.Equal(new[] { "1.2.3" }, model.get(Worklist.Model.worklist).toArray());
+            });
+        }
+
+        [Fact]
+        public void WorklistTakesAnEditOfItsOutputAfterItsInputGrew()
+        {
+            string dir = AppFixture.NewFolder();
+            string first = AppFixture.Dicom(dir, "1.2.10.1.1", AppFixture.Image(CT, "CT", "1.2.10.1", 1, 0), 1, 2, 3, 4);
+            string second = AppFixture.Dicom(dir, "1.2.10.2.1", AppFixture.Image(CT, "CT", "1.2.10.2", 1, 0), 1, 2, 3, 4);
+            AppFixture.OnPostmaster(() =>
+            {
+                DataCluster input = new DataCluster(AppFixture.Space);
+                new DcmReader().read(input, first);
+                Worklist worklist = new Worklist();
+                DataSet model = AppFixture.Space.createDataSet(Worklist.Model.Name);
+                model.setAt(Worklist.Model.granularity, 0, "Series");
+                worklist.setModel(model);
+                worklist.port(Worklist.INPUTDATASOURCE).connect(input);
+                model.setAt(Worklist.Model.currentWorkItem, 0, "1.2.10.1");
+                DataViewlet output = (DataViewlet)worklist.port(Worklist.OUTPUTDATASOURCE).pin(0).wire();
+                // a second series comes while the first is shown, whose image then takes a new presentation
+                new DcmReader().read(input, second);
+                DataNode image = AppFixture.Items<DataNode>(output.content())[0];
+                output.put(image, (DataNode)AppFixture.Space.createDataSet(Dicom.PresentationState));
+                Assert.Equal(1, output.content().size());
             });
         }
 

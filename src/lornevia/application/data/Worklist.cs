@@ -353,8 +353,8 @@ namespace lornevia.application.data
 		
 		private System.String getWorklistID(DataNode image)
 		{
-			// Granularity "all" puts every image under the single key "all". Granularity stays
-			// null until a model has been connected: until then no image is grouped, and the
+			// Granularity "all" puts every image under the single key "all". Granularity is
+			// null while no model is connected: until then no image is grouped, and the
 			// model's connect groups them by its granularity.
 			System.String id = "all";
 			
@@ -414,7 +414,9 @@ namespace lornevia.application.data
 			{
 				DataViewlet activeWorkItem = (DataViewlet) worklistMap.get(currentWorkItem);
 				
-				if (source.content().size() != 0)
+				// No work item is current from an incremental change of the input, which drops the
+				// selection, until one is selected again: an edit then has no work item to go to.
+				if (activeWorkItem != null && source.content().size() != 0)
 				{
 					java.util.List keys = new java.util.ArrayList();
 					java.util.List values = new java.util.ArrayList();
@@ -445,9 +447,9 @@ namespace lornevia.application.data
 
 			if (!oldSchool)
 			{
-				// This assumes currentWorkItem is a key of the map.
+				// As above, an edit made while no work item is current has no work item to go to.
 				DataSourceViewlet activeWorkItem = (DataSourceViewlet) worklistMap.get(currentWorkItem);
-				if (source.content().size() != 0)
+				if (activeWorkItem != null && source.content().size() != 0)
 				{
 					activeWorkItem.beginUpdate();
 
@@ -700,9 +702,16 @@ namespace lornevia.application.data
 		    public virtual void  disconnected(Pin pin)
 		    {
 		        owner.logger.debug("Model disconnected.");
-		        // The data set is detached before the reset.
+		        // The data set is detached before the reset; the output, connected for the model,
+		        // goes with it, so a model connected again can connect it.
 		        owner.model.setDataSet(null);
+		        owner.port(OUTPUTDATASOURCE).disconnect("#Worklist");
+		        DataSource input = owner.inputDataSource;
 		        owner.resetWorklist();
+		        // The input stays connected, and no granularity is held until a model is connected
+		        // again, whose connect then groups the input by its granularity.
+		        owner.inputDataSource = input;
+		        owner.granularity = null;
 		    }
 
 		}
