@@ -346,6 +346,18 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void ClassificationEditorOnAVolumeWithoutTissuesFindsNoneToGetOrRemove()
+        {
+            Ui.Call(() =>
+            {
+                ClassificationEditor editor = new ClassificationEditor();
+                editor.setVolumeModel(Named("volume:Volume", "0"));
+                Assert.Null(editor.getClassification(0));
+                Assert.False(editor.removeClassification(ContextBroker.infospace().createDataSet("volume:Classification")));
+            });
+        }
+
+        [Fact]
         public void MprPlaneSpanAlongATiltedNormalIsTheStacksChordThroughThePlane()
         {
             Ui.Call(() =>

@@ -1811,7 +1811,7 @@ namespace lornevia.imaging.volume
 
         public virtual bool removeClassification(DataSet cl)
         {
-            if (cl == null || volumeModel == null)
+            if (cl == null || volumeModel == null || !volumeModel.contains(VOLUME_CLASSIFICATION))
             {
                 return false;
             }
@@ -1842,7 +1842,7 @@ namespace lornevia.imaging.volume
 
         public virtual int getNumClassifications()
         {
-            if (volumeModel == null)
+            if (volumeModel == null || !volumeModel.contains(VOLUME_CLASSIFICATION))
             {
                 return 0;
             }
