@@ -357,6 +357,29 @@ namespace Lornevia.Tests
             });
         }
 
+        private sealed class CountingClassificationEditor : ClassificationEditor
+        {
+            public int updates;
+            public override void updateUI() { updates++; base.updateUI(); }
+            public override void updateConfig(java.util.Vector propertyPaths) { updates++; base.updateConfig(propertyPaths); }
+        }
+
+        [Fact]
+        public void DisposedClassificationEditorNoLongerFollowsItsVolumeOrConfig()
+        {
+            Ui.Call(() =>
+            {
+                DataSet volume = Named("volume:Volume", "0");
+                CountingClassificationEditor editor = new CountingClassificationEditor();
+                editor.setVolumeModel(volume);
+                editor.dispose();
+                editor.updates = 0;
+                volume.set(537350752, new[] { 0, 1000 });
+                ((DataSet)editor.getModel().select(".//config:Property[config:name='#Scale'][1]")[0]).set(1074221075, new[] { 0, 500 });
+                Assert.Equal(0, editor.updates);
+            });
+        }
+
         [Fact]
         public void MprPlaneSpanAlongATiltedNormalIsTheStacksChordThroughThePlane()
         {

@@ -450,7 +450,11 @@ namespace lornevia.imaging.volume
         {
             if (configModel != null)
             {
-                configModel.removeListener(configListener);
+                configSentry.removeListener(configListener);
+            }
+            if (volumeSentry != null)
+            {
+                volumeSentry.removeListener(volumeListener);
             }
             if (updater != null)
             {
