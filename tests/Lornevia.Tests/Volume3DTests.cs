@@ -208,6 +208,26 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void FuzzyRegionGrowClipsQualityVolumeIsBoundedToTheSeriesExtents()
+        {
+            Ui.Call(() =>
+            {
+                // a tissue clipped by a fuzzy region grow, on the volume before its slices come: its quality volume spans
+                // the 16x16x8 stack
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                DataSet tissue = ContextBroker.infospace().createDataSet("volume:Classification");
+                DataSet clip = ContextBroker.infospace().createDataSet("volume:FuzzyRegionGrowClip");
+                tissue.add(537350791, clip);
+                volume.add(Classification, tissue);
+                Render(Slices(0, 1, 2, 3, 4, 5, 6, 7), Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 }));
+                Pump(500);
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+                lornevia.toolkit.utility.Extents box = ((lornevia.toolkit.imaging.BinaryVolume)clip.aspects(context).get(2)).getBoundingBox();
+                Assert.Equal(new double[] { 0, 0, 0, 15, 15, 7 }, new[] { box.getCorner().x(), box.getCorner().y(), box.getCorner().z(), box.getOtherCorner().x(), box.getOtherCorner().y(), box.getOtherCorner().z() });
+            });
+        }
+
+        [Fact]
         public void ResetterTakesAnObliqueImageWhosePlaneHasNoDirectionsYet()
         {
             Ui.Call(() =>

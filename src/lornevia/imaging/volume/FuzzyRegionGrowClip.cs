@@ -96,10 +96,10 @@ namespace lornevia.imaging.volume {
         /// <summary>
         /// Reads the series extents as six values, the minimum corner x, y, z then the maximum
         /// corner, and maps both corners from patient space into stack space so the quality volume
-        /// is bounded to the series.
+        /// is bounded to the series. A series without extents (no slices yet) leaves the box as it is.
         /// </summary>
         private void fullOutput() {
-            if (this.clipping().series() != null && this.clipping().series().host() != null) {
+            if (this.clipping().series() != null && this.clipping().series().host() != null && this.clipping().series().host().aspects(this.factory()).contains(11)) {
                 double[] bounds = (double[])(object)this.clipping().series().host().aspects(this.factory()).get(11);
                 lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform(this.factory(), this.clipping().series().host());
                 this.bvQuality.setBoundingBox(new lornevia.toolkit.utility.Extents(new lornevia.toolkit.utility.Vector(_st.patientToStack(new lornevia.toolkit.utility.Vector(bounds[0], bounds[1], bounds[2]))), new lornevia.toolkit.utility.Vector(_st.patientToStack(new lornevia.toolkit.utility.Vector(bounds[3], bounds[4], bounds[5])))));
@@ -895,6 +895,7 @@ namespace lornevia.imaging.volume {
             
             public virtual void occurred(object source, lornevia.data.model.StateChangeEvent e) {
                 this.clip.newSeries();
+                this.clip.fullOutput();
             }
 
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
