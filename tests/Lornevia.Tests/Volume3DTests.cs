@@ -191,6 +191,20 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void SliceResampledBetweenUnevenlySpacedSlicesLiesOnTheStacksAxis()
+        {
+            Ui.Call(() =>
+            {
+                // slices at 0, 1, 2 and 4 mm: the slice resampled at 3 mm lies over the others, its origin (0, 0, 3)
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                Render(Slices(0, 1, 2, 4), Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 2 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }));
+                Pump(500);
+                lornevia.toolkit.utility.Vector origin = VolumeMeasurerUtility.interpolatedSliceStack(series).getInputs()[3].getFrame()[0];
+                Assert.Equal(new double[] { 0, 0, 3 }, new[] { origin.x(), origin.y(), origin.z() });
+            });
+        }
+
+        [Fact]
         public void TotalVolumeDeviationCountsTheVoxelsOfTheRangesTopDensity()
         {
             Ui.Call(() =>

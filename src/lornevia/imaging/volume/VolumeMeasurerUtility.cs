@@ -343,12 +343,14 @@ public partial class VolumeMeasurerUtility : Context {
 
                     Vector origin = frame[0], normal = frame[1], up = frame[2];
                     
-                    // Each origin coordinate becomes the first raster's coordinate plus rIndex *
-                    // delta. For example, rIndex 2 with delta 2.5 adds 5 to x, y and z alike. The
-                    // normal and up vectors are kept from the source raster.
-                    origin.set (0, rIndex * delta + first.x());
-                    origin.set (1, rIndex * delta + first.y());
-                    origin.set (2, rIndex * delta + first.z());
+                    // The origin becomes the first raster's origin moved rIndex * delta along the
+                    // slice normal (normal x up, the axis distance measures on). For example,
+                    // rIndex 2 with delta 2.5 moves it 5 along that axis. The normal and up vectors
+                    // are kept from the source raster.
+                    Vector step = normal.vectorproduct (up).scale (rIndex * delta);
+                    origin.set (0, step.x() + first.x());
+                    origin.set (1, step.y() + first.y());
+                    origin.set (2, step.z() + first.z());
 
                     result.setFrame(origin, normal, up);
                 }
