@@ -191,6 +191,20 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void SliceResampledBetweenUnevenlySpacedSlicesLiesOnTheStacksAxis()
+        {
+            Ui.Call(() =>
+            {
+                // slices at 0, 1, 2 and 4 mm: the slice resampled at 3 mm lies over the others, its origin (0, 0, 3)
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                Render(Slices(0, 1, 2, 4), Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 2 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }));
+                Pump(500);
+                lornevia.toolkit.utility.Vector origin = VolumeMeasurerUtility.interpolatedSliceStack(series).getInputs()[3].getFrame()[0];
+                Assert.Equal(new double[] { 0, 0, 3 }, new[] { origin.x(), origin.y(), origin.z() });
+            });
+        }
+
+        [Fact]
         public void TotalVolumeDeviationCountsTheVoxelsOfTheRangesTopDensity()
         {
             Ui.Call(() =>
@@ -204,6 +218,26 @@ namespace Lornevia.Tests
                     new VolumeMeasurerUtility.VolumeMeasurer.QueryToken(measurer, null, new double[] { 0, 10 }, true));
                 Assert.Equal(5, statistics.getMean(), 6);
                 Assert.Equal(Math.Sqrt(250.0 / 9), statistics.getStandardDeviation(), 6);
+            });
+        }
+
+        [Fact]
+        public void FuzzyRegionGrowClipsQualityVolumeIsBoundedToTheSeriesExtents()
+        {
+            Ui.Call(() =>
+            {
+                // a tissue clipped by a fuzzy region grow, on the volume before its slices come: its quality volume spans
+                // the 16x16x8 stack
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                DataSet tissue = ContextBroker.infospace().createDataSet("volume:Classification");
+                DataSet clip = ContextBroker.infospace().createDataSet("volume:FuzzyRegionGrowClip");
+                tissue.add(537350791, clip);
+                volume.add(Classification, tissue);
+                Render(Slices(0, 1, 2, 3, 4, 5, 6, 7), Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 }));
+                Pump(500);
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+                lornevia.toolkit.utility.Extents box = ((lornevia.toolkit.imaging.BinaryVolume)clip.aspects(context).get(2)).getBoundingBox();
+                Assert.Equal(new double[] { 0, 0, 0, 15, 15, 7 }, new[] { box.getCorner().x(), box.getCorner().y(), box.getCorner().z(), box.getOtherCorner().x(), box.getOtherCorner().y(), box.getOtherCorner().z() });
             });
         }
 
@@ -342,6 +376,41 @@ namespace Lornevia.Tests
                 TreeView protocolTree = ((Control)protocols.getControl()).Controls.OfType<TreeView>().Single();
                 Assert.Equal(new[] { "CT", "new protocol", "new tissue" }, Texts(protocolTree.Nodes));
                 form.Close();
+            });
+        }
+
+        [Fact]
+        public void ClassificationEditorOnAVolumeWithoutTissuesFindsNoneToGetOrRemove()
+        {
+            Ui.Call(() =>
+            {
+                ClassificationEditor editor = new ClassificationEditor();
+                editor.setVolumeModel(Named("volume:Volume", "0"));
+                Assert.Null(editor.getClassification(0));
+                Assert.False(editor.removeClassification(ContextBroker.infospace().createDataSet("volume:Classification")));
+            });
+        }
+
+        private sealed class CountingClassificationEditor : ClassificationEditor
+        {
+            public int updates;
+            public override void updateUI() { updates++; base.updateUI(); }
+            public override void updateConfig(java.util.Vector propertyPaths) { updates++; base.updateConfig(propertyPaths); }
+        }
+
+        [Fact]
+        public void DisposedClassificationEditorNoLongerFollowsItsVolumeOrConfig()
+        {
+            Ui.Call(() =>
+            {
+                DataSet volume = Named("volume:Volume", "0");
+                CountingClassificationEditor editor = new CountingClassificationEditor();
+                editor.setVolumeModel(volume);
+                editor.dispose();
+                editor.updates = 0;
+                volume.set(537350752, new[] { 0, 1000 });
+                ((DataSet)editor.getModel().select(".//config:Property[config:name='#Scale'][1]")[0]).set(1074221075, new[] { 0, 500 });
+                Assert.Equal(0, editor.updates);
             });
         }
 

@@ -450,7 +450,11 @@ namespace lornevia.imaging.volume
         {
             if (configModel != null)
             {
-                configModel.removeListener(configListener);
+                configSentry.removeListener(configListener);
+            }
+            if (volumeSentry != null)
+            {
+                volumeSentry.removeListener(volumeListener);
             }
             if (updater != null)
             {
@@ -1811,7 +1815,7 @@ namespace lornevia.imaging.volume
 
         public virtual bool removeClassification(DataSet cl)
         {
-            if (cl == null || volumeModel == null)
+            if (cl == null || volumeModel == null || !volumeModel.contains(VOLUME_CLASSIFICATION))
             {
                 return false;
             }
@@ -1842,7 +1846,7 @@ namespace lornevia.imaging.volume
 
         public virtual int getNumClassifications()
         {
-            if (volumeModel == null)
+            if (volumeModel == null || !volumeModel.contains(VOLUME_CLASSIFICATION))
             {
                 return 0;
             }
